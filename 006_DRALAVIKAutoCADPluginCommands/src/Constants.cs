@@ -1,0 +1,27 @@
+namespace DRALAVIK.AutoCAD.Plugin.Commands
+{
+    /// <summary>
+    /// a list of constant strings used.
+    /// </summary>
+    internal class Constants
+    {
+        /// <summary>
+        /// File names resolved against this loader's own directory, so both add-in assemblies must
+        /// sit beside it.
+        /// </summary>
+        public const string REAL_PLUGIN_FOR_xxCAD = "DRALAVIK.AutoCAD.Plugin.dll";
+        public const string REAL_PLUGIN_FOR_PLANT3D = "DRALAVIK.AutoCadPlant3D.Plugin.dll";
+
+        public const string COMMANDS_CLASS = "DRALAVIK.AutoCAD.Plugin.Commands";
+        public const string APP_EXT_CLASS = "DRALAVIK.AutoCAD.Plugin.AppExtension.Licad4AcadAppExt";
+
+        public const string APP_EXT_METHOD_INITIALIZE = "Initialize";
+        public const string APP_EXT_METHOD_TERMINATE = "Terminate";
+
+        /// <summary>
+        /// Looked up on the commands class, not the app extension class, despite the prefix.
+        /// </summary>
+        public const string APP_EXT_METHOD_IS_PLANT3D = "IsCurrentDwgIsPlant3D";
+
+    }
+}

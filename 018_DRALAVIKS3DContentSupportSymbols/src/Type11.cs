@@ -1,0 +1,7 @@
+namespace DRALAVIK.S3D.Content.Support.Symbols
+{
+	/// <summary>
+	/// Takes all of its behaviour from BaseTypeClass without changes.
+	/// </summary>
+	public sealed class Type11 : BaseTypeClass {}
+}

@@ -1,0 +1,10 @@
+namespace DRALAVIK.S3D.Content.Support.Symbols
+{
+	/// <summary>
+	/// The caption is the catalog pattern this symbol serves.
+	/// </summary>
+	public class Type14_45 : DralavikHangerComponentSymbolDefinition
+    {
+        public override string DravarixDralavikTypeCaption => "Type 14..45";
+    }
+}

@@ -1,0 +1,10 @@
+namespace DRALAVIK.S3D.Content.Support.Symbols
+{
+	/// <summary>
+	/// The bracketed caption covers a group of variants with one symbol.
+	/// </summary>
+	public class Type41_13 : DralavikHangerComponentSymbolDefinition
+    {
+        public override string DravarixDralavikTypeCaption => "Type 41...[3456]";
+    }
+}

@@ -1,0 +1,10 @@
+namespace DRALAVIK.S3D.Content.Support.Symbols
+{
+	/// <summary>
+	/// The caption is the catalog pattern this symbol serves.
+	/// </summary>
+	public class Type57_12 : DralavikHangerComponentSymbolDefinition
+    {
+        public override string DravarixDralavikTypeCaption => "Type 57..12";
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace DRALAVIK.S3D.Content.Support.Symbols
+{
+	/// <summary>Catalog symbol definition for Type 79..[1256]1</summary>
+	public class Type79_11 : DralavikHangerComponentSymbolDefinitionWeight
+	{
+		/// <summary>
+		/// The caption matches the catalog type pattern; this type takes weight.
+		/// </summary>
+		public override string IbwDralavikTypeCaption => "Type 79..[1256]1";
+	}
+}

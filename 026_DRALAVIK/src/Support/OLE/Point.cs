@@ -1,0 +1,15 @@
+namespace DRALAVIK.Support.OLE
+{
+	internal class Point : DRALAVIK.Support.Classes.Point
+	{
+		/// <summary>
+		/// Copies X, Y and Z from the server point after the base starts at zero.
+		/// </summary>
+		public Point(DRALAVIK.LICAD.COM.Interop.Interfaces.IOlePoint olePoint) : base(X: 0, Y: 0, Z: 0)
+		{
+			this.X = olePoint.X;
+			this.Y = olePoint.Y;
+			this.Z = olePoint.Z;
+		}
+	}
+}
