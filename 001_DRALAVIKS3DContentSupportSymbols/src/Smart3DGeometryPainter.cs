@@ -1,6 +1,6 @@
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Geometry.Curves;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Geometry.Curves;
+using Dravarix.Habitus.Model.Primitives;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

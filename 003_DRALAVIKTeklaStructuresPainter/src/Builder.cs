@@ -7,9 +7,9 @@ using DRALAVIK.TeklaStructures.Utilities;
 using DRALAVIK.Utilities.Logging;
 using Tekla.Structures.Catalogs;
 using Tekla.Structures.Model;
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 using static DRALAVIK.TeklaStructures.Painter.Transform;
-using Orientation = Ibw.Habitus.Geometry.Orientation;
+using Orientation = Dravarix.Habitus.Geometry.Orientation;
 using Part = Tekla.Structures.Model.Part;
 
 namespace DRALAVIK.TeklaStructures.Painter
@@ -166,7 +166,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return CreateSolid($"skipped {what}", null, string.Empty);
         }
 
-        internal Solid Cuboid(Ibw.Habitus.Model.Primitives.CuboidData data, string className)
+        internal Solid Cuboid(Dravarix.Habitus.Model.Primitives.CuboidData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -197,7 +197,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return CreateSolid(System.Reflection.MethodBase.GetCurrentMethod().Name, beam, className,anchor);
         }
 
-        internal Solid Cylinder(Ibw.Habitus.Model.Primitives.CylinderData data, string className)
+        internal Solid Cylinder(Dravarix.Habitus.Model.Primitives.CylinderData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -220,7 +220,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return CreateSolid(System.Reflection.MethodBase.GetCurrentMethod().Name, beam, className, anchor.LocalToGlobal(AnchorXtoZ));
         }
 
-        internal Solid Dish(Ibw.Habitus.Model.Primitives.DishData data, string className)
+        internal Solid Dish(Dravarix.Habitus.Model.Primitives.DishData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -243,7 +243,7 @@ namespace DRALAVIK.TeklaStructures.Painter
                 return EllipsedDish(data, className);
             }
         }
-        internal Solid EllipsedDish(Ibw.Habitus.Model.Primitives.DishData data, string className)
+        internal Solid EllipsedDish(Dravarix.Habitus.Model.Primitives.DishData data, string className)
         {
             if (IsZero(data.Diameter))
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, $"diameter is {data.Diameter}");
@@ -265,7 +265,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return CreateSolid(System.Reflection.MethodBase.GetCurrentMethod().Name, beam, className, localAnchor);
         }
 
-        internal Solid Pyramid(Ibw.Habitus.Model.Primitives.PyramidData data, string className)
+        internal Solid Pyramid(Dravarix.Habitus.Model.Primitives.PyramidData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -314,11 +314,11 @@ namespace DRALAVIK.TeklaStructures.Painter
         /// <param name="pdata">Pyramid data</param>
         /// <param name="className">Class of the created part</param>
         /// <returns>Solid created</returns>
-        private Solid Triangle(Ibw.Habitus.Model.Primitives.PyramidData pdata,  string className)
+        private Solid Triangle(Dravarix.Habitus.Model.Primitives.PyramidData pdata,  string className)
         {
             // The triangle is extruded across the full bottom width. Its origin is placed half a
             // width along that axis from BottomCenter, so the extrusion is centred on the pyramid.
-            Ibw.Habitus.Model.Primitives.ExtrusionData data;
+            Dravarix.Habitus.Model.Primitives.ExtrusionData data;
             
             if (pdata.TopCWidth == 0)
             {
@@ -329,13 +329,13 @@ namespace DRALAVIK.TeklaStructures.Painter
                 Vector3D v_local = pdata.CAxis;
                 Vector3D v_global = pdata.Up;
                 Point3D Center = Origin;
-                var PolygonSquare = new List<Ibw.Habitus.Geometry.Curves.PositionWithFillet>
+                var PolygonSquare = new List<Dravarix.Habitus.Geometry.Curves.PositionWithFillet>
                 {
-                    new Ibw.Habitus.Geometry.Curves.PositionWithFillet(ref v0),
-                    new Ibw.Habitus.Geometry.Curves.PositionWithFillet(ref v1),
-                    new Ibw.Habitus.Geometry.Curves.PositionWithFillet(ref v2)};
+                    new Dravarix.Habitus.Geometry.Curves.PositionWithFillet(ref v0),
+                    new Dravarix.Habitus.Geometry.Curves.PositionWithFillet(ref v1),
+                    new Dravarix.Habitus.Geometry.Curves.PositionWithFillet(ref v2)};
 
-                data = new Ibw.Habitus.Model.Primitives.ExtrusionData(extrusionOrigen, v_local, v_global, Center, pdata.BottomBWidth, PolygonSquare);
+                data = new Dravarix.Habitus.Model.Primitives.ExtrusionData(extrusionOrigen, v_local, v_global, Center, pdata.BottomBWidth, PolygonSquare);
             }
             else if (pdata.TopBWidth == 0)
             {
@@ -346,13 +346,13 @@ namespace DRALAVIK.TeklaStructures.Painter
                 Vector3D v_local = pdata.BAxis;
                 Vector3D v_global = pdata.Up;
                 Point3D Center = Origin;
-                var PolygonSquare = new List<Ibw.Habitus.Geometry.Curves.PositionWithFillet>
+                var PolygonSquare = new List<Dravarix.Habitus.Geometry.Curves.PositionWithFillet>
                 {
-                    new Ibw.Habitus.Geometry.Curves.PositionWithFillet(ref v0),
-                    new Ibw.Habitus.Geometry.Curves.PositionWithFillet(ref v1),
-                    new Ibw.Habitus.Geometry.Curves.PositionWithFillet(ref v2)};
+                    new Dravarix.Habitus.Geometry.Curves.PositionWithFillet(ref v0),
+                    new Dravarix.Habitus.Geometry.Curves.PositionWithFillet(ref v1),
+                    new Dravarix.Habitus.Geometry.Curves.PositionWithFillet(ref v2)};
 
-                data = new Ibw.Habitus.Model.Primitives.ExtrusionData(extrusionOrigen, v_local, v_global, Center, pdata.BottomCWidth, PolygonSquare);
+                data = new Dravarix.Habitus.Model.Primitives.ExtrusionData(extrusionOrigen, v_local, v_global, Center, pdata.BottomCWidth, PolygonSquare);
             }
             else
             {
@@ -363,7 +363,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return Extrusion(data, className);
         }
 
-        internal Solid Snout(Ibw.Habitus.Model.Primitives.SnoutData data, string className)
+        internal Solid Snout(Dravarix.Habitus.Model.Primitives.SnoutData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -401,7 +401,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return polyBeam;
         }
 
-        internal Solid RectangularTorus(Ibw.Habitus.Model.Primitives.RectangularTorusData data, string className)
+        internal Solid RectangularTorus(Dravarix.Habitus.Model.Primitives.RectangularTorusData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -409,7 +409,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             // Builds a frame whose X is ADirection and whose Y points from A towards B, then moves
             // it to APosition. After the inversion, s maps world coordinates into that frame, so
             // the polybeam is laid out with A at the local origin.
-            var s = Ibw.Habitus.Geometry.Orientation.FromXAndAdjustedY(data.ADirection, data.BPosition - data.APosition).RotationMatrix;
+            var s = Dravarix.Habitus.Geometry.Orientation.FromXAndAdjustedY(data.ADirection, data.BPosition - data.APosition).RotationMatrix;
             s.Translate(data.APosition - Origin);
             s.Invert();
 
@@ -438,7 +438,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return CreateSolid(System.Reflection.MethodBase.GetCurrentMethod().Name, torus, className,localAnchor);
         }
 
-        internal Solid CircularTorus(Ibw.Habitus.Model.Primitives.CircularTorusData data, string className)
+        internal Solid CircularTorus(Dravarix.Habitus.Model.Primitives.CircularTorusData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -451,7 +451,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return CreateSolid(System.Reflection.MethodBase.GetCurrentMethod().Name, torus, className);
         }
 
-        internal Solid Extrusion(Ibw.Habitus.Model.Primitives.ExtrusionData data, string className)
+        internal Solid Extrusion(Dravarix.Habitus.Model.Primitives.ExtrusionData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");
@@ -489,7 +489,7 @@ namespace DRALAVIK.TeklaStructures.Painter
             return CreateSolid(System.Reflection.MethodBase.GetCurrentMethod().Name, plate, className, localAnchor);
         }
 
-        internal Solid Revolution(Ibw.Habitus.Model.Primitives.RevolutionData data, string className)
+        internal Solid Revolution(Dravarix.Habitus.Model.Primitives.RevolutionData data, string className)
         {
             if (!data.HasVolume)
                 return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "no volume");

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Geometry.Curves;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Geometry.Curves;
+using Dravarix.Habitus.Model.Primitives;
 using DRALAVIK.Painter;
 using System.Windows.Media.Media3D;
 using Exception = System.Exception;
 using Solid = DRALAVIK.Painter.Solid;
-using Arc = Ibw.Habitus.Geometry.Arc;
+using Arc = Dravarix.Habitus.Geometry.Arc;
 
 // Indications for StyleCop
 #pragma warning disable SA1629  // remove dot in summary texts

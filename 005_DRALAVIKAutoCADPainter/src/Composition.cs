@@ -4,7 +4,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using static System.FormattableString;
 using DRALAVIK.Painter;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Model.Primitives;
 
 namespace DRALAVIK.AutoCAD.Painter {
   /// <summary>

@@ -6,13 +6,13 @@ using Autodesk.AutoCAD.BoundaryRepresentation;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Geometry.Curves;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Geometry.Curves;
+using Dravarix.Habitus.Model.Primitives;
 using Matrix3d = Autodesk.AutoCAD.Geometry.Matrix3d;
 using Point3d = Autodesk.AutoCAD.Geometry.Point3d;
-using IGeometry = Ibw.Habitus.Geometry.IGeometry;
-using HabVector = Ibw.Habitus.Geometry.Vector;
+using IGeometry = Dravarix.Habitus.Geometry.IGeometry;
+using HabVector = Dravarix.Habitus.Geometry.Vector;
 
 namespace DRALAVIK.AutoCAD.Painter {
   /// <summary>
@@ -105,7 +105,7 @@ namespace DRALAVIK.AutoCAD.Painter {
     #endregion
     #region Vectors
     /// <summary>
-    /// Converts a vector from <see cref="Ibw.Habitus.Geometry"/> into a <see cref="Vector3d"/> from <see cref="Autodesk.AutoCAD.Geometry"/>.
+    /// Converts a vector from <see cref="Dravarix.Habitus.Geometry"/> into a <see cref="Vector3d"/> from <see cref="Autodesk.AutoCAD.Geometry"/>.
     /// </summary>
     /// <returns>A <see cref="Vector3d"/> class.</returns>
     public Vector3d TranscribeVector() {

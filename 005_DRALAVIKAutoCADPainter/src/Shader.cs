@@ -1,7 +1,7 @@
 using Autodesk.AutoCAD.BoundaryRepresentation;
 using System.Collections.Generic;
 using Color = Autodesk.AutoCAD.Colors.Color;
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 

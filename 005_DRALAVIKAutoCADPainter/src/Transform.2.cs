@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.Geometry;
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 
-using I = Ibw.Habitus;
+using I = Dravarix.Habitus;
 
 namespace DRALAVIK.AutoCAD.Painter
 {

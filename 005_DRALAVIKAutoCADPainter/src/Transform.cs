@@ -1,12 +1,12 @@
 using System.Windows.Media.Media3D;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Model.Primitives;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using System;
 using DRALAVIK.Painter;
 using Matrix3d = Autodesk.AutoCAD.Geometry.Matrix3d;
 using Matrix3D = System.Windows.Media.Media3D.Matrix3D;
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
 
 namespace DRALAVIK.AutoCAD.Painter {

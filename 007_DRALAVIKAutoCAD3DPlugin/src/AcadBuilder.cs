@@ -1,8 +1,8 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Geometry.Curves;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Geometry.Curves;
+using Dravarix.Habitus.Model.Primitives;
 using DRALAVIK.AutoCAD3D.Plugin.Properties;
 using DRALAVIK.Utilities.Logging;
 using System;
@@ -10,8 +10,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using Point2D = Ibw.Habitus.Geometry.Point2D; // disambiguation for Point2D
-using Vector2D = Ibw.Habitus.Geometry.Vector2D; // disambiguation for Vector2D
+using Point2D = Dravarix.Habitus.Geometry.Point2D; // disambiguation for Point2D
+using Vector2D = Dravarix.Habitus.Geometry.Vector2D; // disambiguation for Vector2D
 
 namespace DRALAVIK.AutoCAD3D.Plugin {
 
@@ -408,7 +408,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin {
       return entity;
     }
 
-    private Solid Torus(Region region, Ibw.Habitus.Geometry.Arc arc, Point3d bPosition, Vector3d bDirection)
+    private Solid Torus(Region region, Dravarix.Habitus.Geometry.Arc arc, Point3d bPosition, Vector3d bDirection)
     {
       // The profile is aligned so its local Z runs along bDirection and its local Y along the arc
       // normal, placing it at bPosition in the plane that contains the revolve axis.

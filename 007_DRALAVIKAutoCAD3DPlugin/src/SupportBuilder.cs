@@ -1,10 +1,10 @@
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Model.Catalogs;
-using Ibw.Habitus.Model.Primitives;
-using Ibw.Dralavik.Constructor;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Model.Catalogs;
+using Dravarix.Habitus.Model.Primitives;
+using Dravarix.Dralavik.Constructor;
 using DRALAVIK.AutoCAD3D.Plugin.Jig;
 using DRALAVIK.Support.Interface;
 using System;

@@ -1,8 +1,8 @@
 using Bricscad.ApplicationServices;
 
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Geometry.Curves;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Geometry.Curves;
+using Dravarix.Habitus.Model.Primitives;
 
 using DRALAVIK.Utilities.Logging;
 
@@ -16,7 +16,7 @@ using System.Windows.Media.Media3D;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
 
-using static Ibw.Habitus.Model.Primitives.DishData;
+using static Dravarix.Habitus.Model.Primitives.DishData;
 using static DRALAVIK.Utilities.Logging.Logger;
 using static System.Linq.Enumerable;
 using static System.Math;
@@ -495,7 +495,7 @@ namespace DRALAVIK.BricsCAD.Painter
             }
         }
 
-        private Painter.Solid Torus(Region region, Ibw.Habitus.Geometry.Arc arc, Point3d bPosition, Vector3d bDirection)
+        private Painter.Solid Torus(Region region, Dravarix.Habitus.Geometry.Arc arc, Point3d bPosition, Vector3d bDirection)
         {
             // The profile is mapped from the XY plane into a frame at bPosition. Local X becomes
             // the direction bDirection × arc axis, local Y becomes the arc axis, and local Z

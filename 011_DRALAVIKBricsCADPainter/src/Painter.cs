@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Media.Media3D;
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Geometry.Curves;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Geometry.Curves;
+using Dravarix.Habitus.Model.Primitives;
 using DRALAVIK.Utilities.Logging;
 
 namespace DRALAVIK.BricsCAD.Painter

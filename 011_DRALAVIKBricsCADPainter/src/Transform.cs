@@ -117,7 +117,7 @@ namespace DRALAVIK.BricsCAD.Painter
       entity.TransformBy(TeighaMatrixmd.Rotation(angle, ToVector3d(axis), Point3d.Origin));
     }
 
-    internal static void TransformBy(this Entity entity, Ibw.Habitus.Geometry.Orientation orientation)
+    internal static void TransformBy(this Entity entity, Dravarix.Habitus.Geometry.Orientation orientation)
     {
       entity.TransformBy(ToMatrix3d(orientation));
     }
@@ -139,7 +139,7 @@ namespace DRALAVIK.BricsCAD.Painter
       return tm;
     }
 
-    internal static TeighaMatrixmd ToMatrix3d(this Ibw.Habitus.Geometry.Orientation o)
+    internal static TeighaMatrixmd ToMatrix3d(this Dravarix.Habitus.Geometry.Orientation o)
     {
       Vector3D x = o.X;
       Vector3D y = o.Y;
@@ -181,7 +181,7 @@ namespace DRALAVIK.BricsCAD.Painter
       return new Point2d(p.X, p.Y);
     }
 
-    internal static Point3d ToPoint3d(this Ibw.Habitus.Geometry.Point2D p)
+    internal static Point3d ToPoint3d(this Dravarix.Habitus.Geometry.Point2D p)
     {
       // The 2D point is placed at Z = 0.
       return new Point3d(p.X, p.Y, 0);

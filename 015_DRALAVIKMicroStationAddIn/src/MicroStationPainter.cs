@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Geometry.Curves;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Geometry.Curves;
+using Dravarix.Habitus.Model.Primitives;
 
 using System.Windows.Media.Media3D;
 
@@ -103,7 +103,7 @@ namespace DRALAVIK.MicroStation.AddIn
                     o = ((Sub)o).Master; 
                 }
 
-                var painter = o as Ibw.Habitus.Model.Primitives.IPainter3D;
+                var painter = o as Dravarix.Habitus.Model.Primitives.IPainter3D;
                 return painter != null ? (painter.CurrentConstructionName ?? "UNSPECIFIED") : "UNKNOWN";
             }
         }
@@ -380,8 +380,8 @@ namespace DRALAVIK.MicroStation.AddIn
         }
 
 
-        Ibw.Habitus.Model.Primitives.ISubPainter3D CurrentSub;
-        public ISubPainter3D BeginGroup(Ibw.Habitus.Geometry.Anchor anchor)
+        Dravarix.Habitus.Model.Primitives.ISubPainter3D CurrentSub;
+        public ISubPainter3D BeginGroup(Dravarix.Habitus.Geometry.Anchor anchor)
         {
             Console.WriteLine(ToString() + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + "()");
             this.BeforeModification();

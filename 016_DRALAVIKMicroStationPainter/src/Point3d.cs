@@ -1,5 +1,5 @@
 using System.Windows.Media.Media3D;
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 using Point3D = System.Windows.Media.Media3D.Point3D;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
 

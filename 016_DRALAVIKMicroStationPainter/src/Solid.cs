@@ -1,7 +1,7 @@
 using Bentley.Interop.MicroStationDGN;
-using Ibw.Habitus.Model.Catalogs;
-using Ibw.Habitus.Model.Primitives;
-using Ibw.Dralavik.Constructor;
+using Dravarix.Habitus.Model.Catalogs;
+using Dravarix.Habitus.Model.Primitives;
+using Dravarix.Dralavik.Constructor;
 using DRALAVIK.MicroStation.Painter.Extensions;
 using DRALAVIK.Support.Interface;
 using System;

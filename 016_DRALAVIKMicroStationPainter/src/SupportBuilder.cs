@@ -1,8 +1,8 @@
 using Bentley.Interop.MicroStationDGN;
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Model.Catalogs;
-using Ibw.Habitus.Model.Primitives;
-using Ibw.Dralavik.Constructor;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Model.Catalogs;
+using Dravarix.Habitus.Model.Primitives;
+using Dravarix.Dralavik.Constructor;
 using DRALAVIK.Support.Interface;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Media.Media3D;
 using DRALAVIK.Support.Interface;
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 namespace DRALAVIK.MicroStation.Painter {
     public static class Transform {

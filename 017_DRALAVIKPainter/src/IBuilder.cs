@@ -1,5 +1,5 @@
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Model.Primitives;
 
 namespace DRALAVIK.Painter
 {

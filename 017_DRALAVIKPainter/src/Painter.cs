@@ -1,6 +1,6 @@
 using System.Reflection;
 using System.Windows.Media.Media3D;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Model.Primitives;
 using DRALAVIK.Utilities.Logging;
 
 namespace DRALAVIK.Painter
@@ -358,34 +358,34 @@ namespace DRALAVIK.Painter
             return CurrentSub;
         }
 
-        public ISubPainter3D BeginGroup(Ibw.Habitus.Geometry.Anchor anchor)
+        public ISubPainter3D BeginGroup(Dravarix.Habitus.Geometry.Anchor anchor)
         {
             BeforeModification();
             CurrentSub = new Group(this, anchor);
             return CurrentSub;
         }
 
-        public void AddBoxing(Ibw.Habitus.Geometry.Curves.Spine spine, BoxingData data)
+        public void AddBoxing(Dravarix.Habitus.Geometry.Curves.Spine spine, BoxingData data)
         {
             AddRectangleAlongSpine(spine, data.ToRectangleForSpineData());
         }
 
-        public void AddTubing(Ibw.Habitus.Geometry.Curves.Spine spine, TubingData data)
+        public void AddTubing(Dravarix.Habitus.Geometry.Curves.Spine spine, TubingData data)
         {
             AddProfileAlongSpine(spine, data.ToProfileForSpineData());
         }
 
-        public void AddRectangleAlongSpine(Ibw.Habitus.Geometry.Curves.Spine spine, RectangleForSpineData data)
+        public void AddRectangleAlongSpine(Dravarix.Habitus.Geometry.Curves.Spine spine, RectangleForSpineData data)
         {
             AddProfileAlongSpine(spine, new ProfileForSpineData(data));
         }
 
-        public void AddAnnulusAlongSpine(Ibw.Habitus.Geometry.Curves.Spine spine, AnnulusForSpineData data)
+        public void AddAnnulusAlongSpine(Dravarix.Habitus.Geometry.Curves.Spine spine, AnnulusForSpineData data)
         {
             AddProfileAlongSpine(spine, new ProfileForSpineData(data));
         }
 
-        public void AddProfileAlongSpine(Ibw.Habitus.Geometry.Curves.Spine spine, ProfileForSpineData data)
+        public void AddProfileAlongSpine(Dravarix.Habitus.Geometry.Curves.Spine spine, ProfileForSpineData data)
         {
             if (spine == null)
                 throw new ArgumentNullException(nameof(spine));
@@ -402,7 +402,7 @@ namespace DRALAVIK.Painter
 
             // Ortho-normalise the spine Z-axis (unit) and adjusted spine Y-axis
             Vector3D yAdjust = spine.YDirection;
-            Ibw.Habitus.Geometry.Orientation spineOrientation = Ibw.Habitus.Geometry.Orientation.FromZAndAdjustedY(rawSpineVector, yAdjust);
+            Dravarix.Habitus.Geometry.Orientation spineOrientation = Dravarix.Habitus.Geometry.Orientation.FromZAndAdjustedY(rawSpineVector, yAdjust);
 
             // Express the section orientation in terms of the orientation of the spine
             Vector3D extrudedX = data.Axis.X * spineOrientation.X + data.Axis.Y * spineOrientation.Y;
@@ -410,7 +410,7 @@ namespace DRALAVIK.Painter
 
             // Extrudes along the spine from its start for its full length, with the local origin
             // at zero.
-            var extrusionData = new ExtrusionData(spine.Start, extrudedY, extrudedX, new Point3D(0, 0, 0), spineLength, data.Vertices.Cast<Ibw.Habitus.Geometry.Curves.PositionWithFillet>().ToList());
+            var extrusionData = new ExtrusionData(spine.Start, extrudedY, extrudedX, new Point3D(0, 0, 0), spineLength, data.Vertices.Cast<Dravarix.Habitus.Geometry.Curves.PositionWithFillet>().ToList());
             try
             {
                 AddSolid(ApplyAttributes(Builder.Extrusion(extrusionData)));
@@ -471,7 +471,7 @@ namespace DRALAVIK.Painter
         }
         private class Group : Sub
         {
-            public Group(Painter master, Ibw.Habitus.Geometry.Anchor anchor) : base(master, master.Builder.NewBulder(anchor)) { }
+            public Group(Painter master, Dravarix.Habitus.Geometry.Anchor anchor) : base(master, master.Builder.NewBulder(anchor)) { }
             public override IEnumerable<Solid> MergeUnion() => Solids;
         }
         private class Difference : Sub

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Media.Media3D;
 
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 using DRALAVIK.Support.Interface;
 

@@ -1,5 +1,5 @@
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Model.Catalogs;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Model.Catalogs;
 
 namespace DRALAVIK.S3D.Content.Support.Symbols
 {

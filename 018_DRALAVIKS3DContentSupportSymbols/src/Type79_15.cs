@@ -8,6 +8,6 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
 		/// <summary>
 		/// Caption of the catalog type pattern, without the weight variant.
 		/// </summary>
-		public override string IbwDralavikTypeCaption => "Type 79..[1256][35]";
+		public override string DravarixDralavikTypeCaption => "Type 79..[1256][35]";
 	}
 }

@@ -1,4 +1,4 @@
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 using System;
 
 namespace DRALAVIK.S3D.Content.Support.Symbols
@@ -8,7 +8,7 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
 	{
 		#region Catalog symbol definition properties
 
-		public override string IbwDralavikTypeCaption => "Type 79..[38][49]";
+		public override string DravarixDralavikTypeCaption => "Type 79..[38][49]";
 
 		#endregion
 
@@ -40,17 +40,17 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
 
 		/// <inheritdoc/>
 		/// <remarks>Special handling for Type 79..9 4 "additional length".</remarks>
-		public override Anchor LocalAnchor(Ibw.Habitus.Model.Catalogs.ConstructionPart ConstructionPart)
+		public override Anchor LocalAnchor(Dravarix.Habitus.Model.Catalogs.ConstructionPart ConstructionPart)
 		{
 			// The cast throws if the part is not a Construction; a null Name fails in Is79xxx4.
-			string? Name = ((Ibw.Habitus.Model.Catalogs.Construction)ConstructionPart).Name;
+			string? Name = ((Dravarix.Habitus.Model.Catalogs.Construction)ConstructionPart).Name;
 
 			// For the "4" variant the anchor is shifted down by the part's own Z position, so the
 			// origin ends up at Z zero; other variants anchor at the origin. Both share the same
 			// orientation.
 			return Is79xxx4(Name)
-				? new Anchor(new System.Windows.Media.Media3D.Point3D(0, 0, -((Ibw.Habitus.Model.Catalogs.Construction)ConstructionPart).Position.Z), Ibw.Habitus.Geometry.Orientation.FromXAndAdjustedY(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), new System.Windows.Media.Media3D.Vector3D(-1, 0, 0)))
-				: new Anchor(new System.Windows.Media.Media3D.Point3D(0, 0, 0), Ibw.Habitus.Geometry.Orientation.FromXAndAdjustedY(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), new System.Windows.Media.Media3D.Vector3D(-1, 0, 0)));
+				? new Anchor(new System.Windows.Media.Media3D.Point3D(0, 0, -((Dravarix.Habitus.Model.Catalogs.Construction)ConstructionPart).Position.Z), Dravarix.Habitus.Geometry.Orientation.FromXAndAdjustedY(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), new System.Windows.Media.Media3D.Vector3D(-1, 0, 0)))
+				: new Anchor(new System.Windows.Media.Media3D.Point3D(0, 0, 0), Dravarix.Habitus.Geometry.Orientation.FromXAndAdjustedY(new System.Windows.Media.Media3D.Vector3D(0, 1, 0), new System.Windows.Media.Media3D.Vector3D(-1, 0, 0)));
 		}
 
 		#endregion

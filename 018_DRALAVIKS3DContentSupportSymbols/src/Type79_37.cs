@@ -8,6 +8,6 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
 		/// <summary>
 		/// The caption matches the catalog type pattern; this type takes weight.
 		/// </summary>
-		public override string IbwDralavikTypeCaption => "Type 79..[38]7";
+		public override string DravarixDralavikTypeCaption => "Type 79..[38]7";
 	}
 }

@@ -1343,7 +1343,7 @@ namespace DRALAVIK.S3D.Plugin
       Information.CatalogPartData catalogPartData = Information.CatalogPartDataFor(part.PartNo);
 
       DralavikHangerComponentSymbolDefinition
-        symboldef = (DralavikHangerComponentSymbolDefinition)Activator.CreateInstance(Type.GetType($"{typeof(Type11).Namespace}.{catalogPartData.IbwTypesInfo?.ClassName}, {typeof(Type11).Assembly}"));
+        symboldef = (DralavikHangerComponentSymbolDefinition)Activator.CreateInstance(Type.GetType($"{typeof(Type11).Namespace}.{catalogPartData.DravarixTypesInfo?.ClassName}, {typeof(Type11).Assembly}"));
       
       double del = .0;
       if (symboldef.OriginPosition(part.PartNo, part.Ori)

@@ -1,5 +1,5 @@
 using System;
-using Ibw.Dralavik.Constructor;
+using Dravarix.Dralavik.Constructor;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;

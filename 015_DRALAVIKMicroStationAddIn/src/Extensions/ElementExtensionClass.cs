@@ -6,7 +6,7 @@ using Bentley.DgnPlatformNET;
 using Bentley.DgnPlatformNET.Elements;
 using Bentley.GeometryNET;
 using Bentley.MstnPlatformNET;
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 namespace DRALAVIK.MicroStation.AddIn.Extensions
 {

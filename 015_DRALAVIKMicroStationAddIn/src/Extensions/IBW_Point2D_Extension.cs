@@ -1,5 +1,5 @@
 using Bentley.GeometryNET;
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 namespace DRALAVIK.MicroStation.AddIn.Extensions
 {

@@ -1,7 +1,7 @@
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Model.Catalogs;
-using Ibw.Habitus.Model.Primitives;
-using Ibw.Habitus.Structures;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Model.Catalogs;
+using Dravarix.Habitus.Model.Primitives;
+using Dravarix.Habitus.Structures;
 
 namespace DRALAVIK.MicroStation.Painter.Extensions {
     public static class IBW_Extension {

@@ -1,11 +1,11 @@
 using System.Windows.Media.Media3D;
-using Ibw.Habitus.Model.Primitives;
+using Dravarix.Habitus.Model.Primitives;
 
 namespace DRALAVIK.Painter.Extensions
 {
     public  static class IBW_Extension
     {
-        internal static Point3D ToPoint3d(this Ibw.Habitus.Geometry.Point2D p)
+        internal static Point3D ToPoint3d(this Dravarix.Habitus.Geometry.Point2D p)
         {
             return new Point3D(p.X, p.Y, 0);
         }

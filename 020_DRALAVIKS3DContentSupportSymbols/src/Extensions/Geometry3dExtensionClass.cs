@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 namespace DRALAVIK.S3D.Content.Support.Symbols.Geometry.Extensions;
 

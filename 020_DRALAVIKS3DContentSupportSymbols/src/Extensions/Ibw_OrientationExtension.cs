@@ -1,4 +1,4 @@
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 namespace DRALAVIK.S3D.Content.Support.Symbols.Geometry.Extensions;
 

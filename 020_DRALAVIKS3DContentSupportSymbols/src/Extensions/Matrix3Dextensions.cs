@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media.Media3D;
 
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 namespace DRALAVIK.S3D.Content.Support.Symbols.Geometry.Extensions;
 

@@ -4,7 +4,7 @@ namespace DRALAVIK.S3D.Content.Support.Symbols.Geometry.Extensions;
 
 using Ingr.SP3D.Common.Middle;
 
-using Ibw.Habitus.Geometry;
+using Dravarix.Habitus.Geometry;
 
 public static class PositionExtension
 {

@@ -3,8 +3,8 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Model.Catalogs;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Model.Catalogs;
 
 using System;
 using System.Collections.Generic;

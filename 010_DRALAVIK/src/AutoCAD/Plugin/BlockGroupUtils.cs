@@ -4,8 +4,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
-using Ibw.Habitus.Geometry;
-using Ibw.Habitus.Model;
+using Dravarix.Habitus.Geometry;
+using Dravarix.Habitus.Model;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using DRALAVIK.AutoCAD.Painter;
@@ -293,7 +293,7 @@ namespace DRALAVIK.AutoCAD.Plugin
         }
 
         public static Entity MakePartBlock(DatabaseAccess dba,
-            Tuple<Entity, Ibw.Habitus.Model.Catalogs.ConstructionPart> PartDef)
+            Tuple<Entity, Dravarix.Habitus.Model.Catalogs.ConstructionPart> PartDef)
         {
             GlobalFunctions.LogAndPrint("Function MakePartBlock (a) (1)");
             // The catalogue part's linked object supplies the part data; the block is built at the

@@ -18,9 +18,9 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.ProcessPower.PnP3dDataLinks;
 using Autodesk.ProcessPower.DataObjects;
 using PlantApplication = Autodesk.ProcessPower.PlantInstance.PlantApplication;
-using ConstructionGroup = Ibw.Habitus.Model.Catalogs.ConstructionGroup;
-using ConstructionPart = Ibw.Habitus.Model.Catalogs.ConstructionPart;
-using Anchor = Ibw.Habitus.Geometry.Anchor;
+using ConstructionGroup = Dravarix.Habitus.Model.Catalogs.ConstructionGroup;
+using ConstructionPart = Dravarix.Habitus.Model.Catalogs.ConstructionPart;
+using Anchor = Dravarix.Habitus.Geometry.Anchor;
 
 
 namespace DRALAVIK.AutoCAD.Plugin
