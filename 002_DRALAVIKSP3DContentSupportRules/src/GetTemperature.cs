@@ -72,7 +72,7 @@ namespace DRALAVIK.SP3D.Content.Support.Rules
             {
                 if (item != null)
                 {
-                    RelationCollection relationships = item.Relationships;
+                    var relationships = item.Relationships;
                 }
             }
         }
