@@ -9,13 +9,32 @@ public delegate void EventException(Exception e);
 public enum Hint {
     CommentSignFoundNotAtTheBeginningOfTheLine,
     NoPartsFoundAbortingL3DFileProcessing,
-    LicadNotInstalled
+    LicadNotInstalled,
+    // The names the hosts use for the same three meanings.
+    CommentOutOfLine = CommentSignFoundNotAtTheBeginningOfTheLine,
+    CommentFoundOutsideFirstColumn = CommentSignFoundNotAtTheBeginningOfTheLine,
+    CommentSignFound = CommentSignFoundNotAtTheBeginningOfTheLine,
+    MisplacedComment = CommentSignFoundNotAtTheBeginningOfTheLine,
+    NoPartsFound = NoPartsFoundAbortingL3DFileProcessing,
+    NoPartFound = NoPartsFoundAbortingL3DFileProcessing,
+    ParseError = NoPartsFoundAbortingL3DFileProcessing,
+    LicadNotFound = LicadNotInstalled,
+    NoLICAD = LicadNotInstalled,
+    LicadIsNotRegistered = LicadNotInstalled,
+    LicadLicenseNotFound = LicadNotInstalled,
+    InstalledLicadVersionNotFound = LicadNotInstalled,
+    LicadNotAvailable = LicadNotInstalled,
+    Error = LicadNotInstalled
 }
 public delegate void EventHint(Hint hint);
 public delegate void EventSupport(ISupport support);
 public enum SupportAlignments {
     Perpendicular,
-    Inline
+    Inline,
+    Horizontal,
+    Vertical,
+    none,
+    ClockwiseUp
 }
 
 

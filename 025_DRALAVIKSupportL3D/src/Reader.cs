@@ -8,11 +8,11 @@ using DRALAVIK.Support.Classes;
 using DRALAVIK.Support.Interface;
 
 using VersionClass = DRALAVIK.Support.Classes.Version;
-using PartClass = DRALAVIK.Support.Classes.Part;
+using PartClass = DRALAVIK.Support.L3D.Part;
 using PointClass = DRALAVIK.Support.Classes.Point;
-using PipeClass = DRALAVIK.Support.Classes.Pipe;
+using PipeClass = DRALAVIK.Support.L3D.Pipe;
 using VectorClass = DRALAVIK.Support.Classes.Vector;
-using SupportClass = DRALAVIK.Support.Classes.Support;
+using SupportClass = DRALAVIK.Support.L3D.Support;
 
 namespace DRALAVIK.Support.L3D
 {
