@@ -2,6 +2,7 @@ using DRALAVIK.Support.Interface;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
@@ -15,14 +16,14 @@ namespace DRALAVIK.Support.Classes
     [Serializable]
     public class Part : IPart2, IPartInternal
     {
-        readonly ReadOnlyDictionary<string, IParamDef> fParameters_ro;
+        ReadOnlyDictionary<string, IParamDef> fParameters_ro;
 
         #region Backing storage for Parameters
         /// <summary>
         /// Every default must be assignable to its declared type, or ParamDef throws
         /// EParamDefinition while a Part is being constructed. NaN marks an unset double.
         /// </summary>
-        readonly Dictionary<string, IParamDef> fParameters =
+        Dictionary<string, IParamDef> fParameters =
             new Dictionary<string, IParamDef>()
             {
                 //ID  mm Definition                                 Muss Geotrennt werden Sollen
@@ -319,6 +320,9 @@ namespace DRALAVIK.Support.Classes
         public Part Clone()
         {
             Part p = (Part)this.MemberwiseClone();
+            // The copy gets its own parameter storage, so setting a value on it leaves this part as it is.
+            p.fParameters = fParameters.ToDictionary(kv => kv.Key, kv => (IParamDef)new ParamDef(kv.Value.Type, kv.Value.Value));
+            p.fParameters_ro = new ReadOnlyDictionary<string, IParamDef>(p.fParameters);
 
             p.Position = new Point(p.Position);
             p.Offset3DFromPipeCenter = (p.Offset3DFromPipeCenter != null) ? new DRALAVIK.Support.Classes.Point(p.Offset3DFromPipeCenter) : null;

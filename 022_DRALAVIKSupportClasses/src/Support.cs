@@ -141,7 +141,7 @@ namespace DRALAVIK.Support.Classes
                 lastPart = p;
             }
 
-            foreach (IPart2 p in PartList.Cast<IPart2>())
+            foreach (IPart2 p in PartList.Cast<IPart2>().ToList())
             {
                 var pno = p.PartNo.Substring(0, 2);
                 // A 67 rod whose fourth character is 1 gets no nuts.
@@ -338,6 +338,7 @@ namespace DRALAVIK.Support.Classes
                     {
                         var ListMathsInInch = KV.Value.Key < 0;
                         var ListIndex = Math.Abs(KV.Value.Key);
+                        if (!m.Groups[ListIndex].Success) continue;
                         var sValue = m.Groups[ListIndex].Value.Trim();
                         var dValue = Millimeter(sValue, ListMathsInInch, 0, 1);
                         if (!double.IsNaN(dValue))

@@ -747,6 +747,7 @@ namespace DRALAVIK.Support.L3D
                     tlPart.No = dicPartInfo[tlPart.Type].no;
                     tlPart.Typ = dicPartInfo[tlPart.Type].orderpartno;
                     tlPart.Qty = dicPartInfo[tlPart.Type].qty;
+                    tlPart.Weight = dicPartInfo[tlPart.Type].weight;
                     tlPart.Material = dicPartInfo[tlPart.Type].material;
                     tlPart.Description = dicPartInfo[tlPart.Type].description;
                     tlPart.Dimension = dicPartInfo[tlPart.Type].dimension;
