@@ -7,6 +7,8 @@ using Xunit;
 
 namespace DRALAVIK.Tests.Smart3D
 {
+    using Support = Ingr.SP3D.Support.Middle.Support;
+
     public class RulesTests
     {
         /// <summary>A support on a route feature whose path specification leads to the pipe run.</summary>
