@@ -6,11 +6,12 @@ namespace DRALAVIK.AutoCAD.Plugin.Commands
     internal class Constants
     {
         /// <summary>
-        /// File names resolved against this loader's own directory, so both add-in assemblies must
-        /// sit beside it.
+        /// File names resolved against this loader's own directory, so the add-in assembly must
+        /// sit beside it. The Plant 3D add-in is the same assembly (its commands check the Plant
+        /// project themselves).
         /// </summary>
         public const string REAL_PLUGIN_FOR_xxCAD = "DRALAVIK.AutoCAD.Plugin.dll";
-        public const string REAL_PLUGIN_FOR_PLANT3D = "DRALAVIK.AutoCadPlant3D.Plugin.dll";
+        public const string REAL_PLUGIN_FOR_PLANT3D = "DRALAVIK.AutoCAD.Plugin.dll";
 
         public const string COMMANDS_CLASS = "DRALAVIK.AutoCAD.Plugin.Commands";
         public const string APP_EXT_CLASS = "DRALAVIK.AutoCAD.Plugin.AppExtension.Licad4AcadAppExt";

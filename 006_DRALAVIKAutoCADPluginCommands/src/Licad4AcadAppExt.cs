@@ -46,10 +46,10 @@ namespace DRALAVIK.AutoCAD.Plugin.Commands
                 switch (product) {
                     case "PLNT3D": // Plant3D
                         {
-                            // Plant3D host loads both add-ins so plain drawings still reach the
-                            // AutoCAD one; a load failure here leaves PluginAutoCAD unset.
+                            // Plant3D host: one add-in serves both (same assembly, initialized
+                            // once); a load failure here leaves PluginAutoCAD unset.
                             PluginPlant3D = new PluginHandler(Constants.REAL_PLUGIN_FOR_PLANT3D);
-                            PluginAutoCAD = new PluginHandler(Constants.REAL_PLUGIN_FOR_xxCAD);
+                            PluginAutoCAD = PluginPlant3D;
                             break;
                         }
                     default:

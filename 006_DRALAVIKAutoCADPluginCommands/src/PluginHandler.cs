@@ -30,6 +30,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Commands
         public string PluginName { get; private set; }
         public Type? CommandType { get; private set; } = null;
         public Type? AppType { get; private set; } = null;
+        private object? AppInstance { get; set; } = null;
         public bool IsValid { get; private set; } = false;
         private bool IsDisposed { get; set; } = false;
 
@@ -52,7 +53,10 @@ namespace DRALAVIK.AutoCAD.Plugin.Commands
             string actMethodName = System.Reflection.MethodBase.GetCurrentMethod()!.Name;
             string qName = System.Reflection.MethodBase.GetCurrentMethod()!.DeclaringType!.FullName!;
             Logger.LogAndPrint($"{qName}.{actMethodName} on {this.PluginName} started");
-            // Set unconditionally once construction reaches here; nothing later clears it.
+            // The add-in's own extension object is created once and initialized, as the host does
+            // for a loaded assembly; Dispose terminates this same instance.
+            AppInstance = Activator.CreateInstance(this.AppType!);
+            this.AppType!.GetMethod(Constants.APP_EXT_METHOD_INITIALIZE)!.Invoke(AppInstance, null);
             IsValid = true;
         }
 
@@ -113,11 +117,8 @@ namespace DRALAVIK.AutoCAD.Plugin.Commands
             // get the method info
             MethodInfo? methodInfo = this.AppType!.GetMethod(Constants.APP_EXT_METHOD_TERMINATE);
 
-            // create an instance of the object that contains the method
-            var thePluginAppExtensionInstance = Activator.CreateInstance(this.AppType!);
-
-            // finally, call the method
-            methodInfo!.Invoke(thePluginAppExtensionInstance, null);
+            // finally, call the method on the instance that Init initialized
+            methodInfo!.Invoke(AppInstance, null);
 
             // Set only after Terminate returns; if it throws, a later Dispose retries.
             IsDisposed = true;

@@ -1,4 +1,4 @@
-namespace DRALAVIK.AutoCAD3D.Plugin.Properties {
+namespace DRALAVIK.AutoCAD.Plugin.Properties {
     using System;
     
     
@@ -29,7 +29,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Properties {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DRALAVIK.AutoCAD3D.Plugin.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DRALAVIK.AutoCAD.Plugin.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -2274,6 +2274,50 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Properties {
         public static string Yes {
             get {
                 return ResourceManager.GetString("Yes", resourceCulture);
+            }
+        }
+            /// <summary>
+        ///   Looks up a localized string similar to Connected.
+        /// </summary>
+        public static string Connected {
+            get {
+                return ResourceManager.GetString("Connected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DRALAVIK hangers.
+        /// </summary>
+        public static string DRALAVIK_hangers {
+            get {
+                return ResourceManager.GetString("DRALAVIK_hangers", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Not connected.
+        /// </summary>
+        public static string Not_connected {
+            get {
+                return ResourceManager.GetString("Not_connected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to DRALAVIK plug-in for {0} {1}.
+        /// </summary>
+        public static string SetDlg_Description {
+            get {
+                return ResourceManager.GetString("SetDlg_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The plug-in is not initialized.
+        /// </summary>
+        public static string Plugin_not_initialized {
+            get {
+                return ResourceManager.GetString("Plugin_not_initialized", resourceCulture);
             }
         }
     }
