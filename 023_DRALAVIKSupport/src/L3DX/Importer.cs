@@ -1,4 +1,3 @@
-using DRALAVIK.Support.L3D;
 using DRALAVIK.Support.L3DX;
 using DRALAVIK.Support.Importer.Interface;
 using DRALAVIK.Support.Interface;

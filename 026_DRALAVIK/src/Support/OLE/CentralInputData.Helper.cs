@@ -34,11 +34,11 @@ namespace DRALAVIK.Support.OLE
             this.LicadDrwNo = LicadDrwNo;
             this.ConfigNo = ConfigNo;
             // The cast to Pipe further down depends on this concrete type.
-            this.Pipe = new Pipe(PipeDiameter, PipeCenter, SupportOrientation);            
-            this.Connection1 = new ConnectionPoint(ConPoint1, ConPoint1Normal);
+            this.Pipe = new Classes.Pipe(PipeDiameter, PipeCenter, SupportOrientation);            
+            this.Connection1 = new Classes.ConnectionPoint(ConPoint1, ConPoint1Normal);
             
             if (ConPoint2 != null)
-                this.Connection2 = new ConnectionPoint(ConPoint2, ConPoint2Normal);
+                this.Connection2 = new Classes.ConnectionPoint(ConPoint2, ConPoint2Normal);
             else
                 this.Connection2 = null;
             
@@ -53,9 +53,9 @@ namespace DRALAVIK.Support.OLE
             // so xDir.Y is always ≥ 0 afterwards.
             if (this.Pipe.Orientation.xDir.Y < 0)
             {
-                Vector xx = new Vector(-this.Pipe.Orientation.xDir.X, -this.Pipe.Orientation.xDir.Y, -this.Pipe.Orientation.xDir.Z);
-                Vector yy = new Vector(-this.Pipe.Orientation.yDir.X, -this.Pipe.Orientation.yDir.Y, -this.Pipe.Orientation.yDir.Z);
-                (this.Pipe as Pipe).Orientation = new CoorSys(xx, yy, this.Pipe.Orientation.zDir);
+                Classes.Vector xx = new Classes.Vector(-this.Pipe.Orientation.xDir.X, -this.Pipe.Orientation.xDir.Y, -this.Pipe.Orientation.xDir.Z);
+                Classes.Vector yy = new Classes.Vector(-this.Pipe.Orientation.yDir.X, -this.Pipe.Orientation.yDir.Y, -this.Pipe.Orientation.yDir.Z);
+                (this.Pipe as Classes.Pipe).Orientation = new Classes.CoorSys(xx, yy, this.Pipe.Orientation.zDir);
             }
             #endregion
         }

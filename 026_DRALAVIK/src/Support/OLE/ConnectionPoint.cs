@@ -20,7 +20,7 @@ namespace DRALAVIK.Support.OLE
 	/// </summary>
 	internal class BuildingConnectionPoint : DRALAVIK.Support.Classes.BuildingConnectionPoint
 	{
-		public BuildingConnectionPoint(DRALAVIK.LICAD.COM.Interop.Interfaces.IOleBuildingConnectionPoint oleConnectionPoint) : base(position: new Point(oleConnectionPoint), orientation: new CoorSys(oleConnectionPoint.Orientation),
+		public BuildingConnectionPoint(DRALAVIK.LICAD.COM.Interop.Interfaces.IOleBuildingConnectionPoint oleConnectionPoint) : base(new Point(oleConnectionPoint), new CoorSys(oleConnectionPoint.Orientation),
 			oleConnectionPoint.StructureDetails, oleConnectionPoint.Beam, oleConnectionPoint.ConnectionPartType)
 		{
 		}

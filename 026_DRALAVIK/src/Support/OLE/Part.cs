@@ -14,7 +14,7 @@ namespace DRALAVIK.Support.OLE
 			this.No = olePart.No;
 			this.Ori = olePart.L3D_KIPP;
 			this.Rot90 = olePart.L3D_DREH90;
-			this.Ori_Bottom = olePart.L3D_UANSCHL;
+			this.BotCon = olePart.L3D_UANSCHL;
 			if (this.NeedsWidth)
 			{
 				// Bei SB-NR: 405843 ist Brt 120 falsch, da die RG dieser Konsole eine LXE ist bei 18.3.40

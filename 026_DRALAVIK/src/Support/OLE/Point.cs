@@ -5,7 +5,7 @@ namespace DRALAVIK.Support.OLE
 		/// <summary>
 		/// Copies X, Y and Z from the server point after the base starts at zero.
 		/// </summary>
-		public Point(DRALAVIK.LICAD.COM.Interop.Interfaces.IOlePoint olePoint) : base(X: 0, Y: 0, Z: 0)
+		public Point(DRALAVIK.LICAD.COM.Interop.Interfaces.IOlePoint olePoint) : base(0, 0, 0)
 		{
 			this.X = olePoint.X;
 			this.Y = olePoint.Y;

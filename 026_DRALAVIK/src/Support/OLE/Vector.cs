@@ -5,7 +5,7 @@ namespace DRALAVIK.Support.OLE
 		/// <summary>
 		/// A null server vector leaves a zero vector instead of throwing.
 		/// </summary>
-		public Vector(DRALAVIK.LICAD.COM.Interop.Interfaces.IOlePoint? oleVector) : base(X: 0, Y: 0, Z: 0)
+		public Vector(DRALAVIK.LICAD.COM.Interop.Interfaces.IOlePoint? oleVector) : base(0, 0, 0)
 		{
 			if (oleVector != null)
 			{

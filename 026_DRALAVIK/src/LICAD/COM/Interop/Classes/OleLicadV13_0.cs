@@ -132,8 +132,10 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
 
         public override void DeleteSupport(string HangerMarkNo, object LicadDrwNo)
         {
-            // LicadDrwNo must be a string; any other type throws InvalidCastException.
-            if (string.IsNullOrEmpty((string)LicadDrwNo)) throw new ArgumentNullException(nameof(LicadDrwNo));
+            // LicadDrwNo must be a string; any other type throws InvalidCastException. Without a
+            // drawing number the support is keyed by its hanger mark.
+            string key = string.IsNullOrEmpty((string)LicadDrwNo) ? HangerMarkNo : (string)LicadDrwNo;
+            if (string.IsNullOrEmpty(key)) throw new ArgumentNullException(nameof(LicadDrwNo));
 
             // Stays 98 when the version check skips the call, which ends in the default branch as
             // unknown error 98.
@@ -145,7 +147,7 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
                 {
                     // Without RaiseException a failed call returns null, and the parse below then
                     // sets 99.
-                    object ret = CallMethod(MethodeName: "Execute", MethodParameters: new object[] { InterfaceVersion, MethodBase.GetCurrentMethod()?.Name ?? string.Empty, (string)LicadDrwNo,""}, RaiseException: false);
+                    object ret = CallMethod(MethodeName: "Execute", MethodParameters: new object[] { InterfaceVersion, MethodBase.GetCurrentMethod()?.Name ?? string.Empty, key,""}, RaiseException: false);
                     // The server answers with a numeric string; anything unparsable becomes 99 and
                     // is reported as an unknown error.
                     if(!int.TryParse((string)ret,out hr)) hr = 99;

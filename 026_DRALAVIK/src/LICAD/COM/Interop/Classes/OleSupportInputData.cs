@@ -7,6 +7,8 @@ using System.Text;
 using DRALAVIK.Support.Classes;
 using DRALAVIK.Support.Interface;
 using DRALAVIK.Support.OLE;
+using Vector = DRALAVIK.Support.Classes.Vector;
+using Pipe = DRALAVIK.Support.Classes.Pipe;
 
 namespace DRALAVIK.LICAD.COM.Interop.Classes
 {

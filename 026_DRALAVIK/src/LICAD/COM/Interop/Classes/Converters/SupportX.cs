@@ -11,7 +11,7 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes.Converters
     /// Copies a calculated support into the automation shape; a null source gives zeros, empty
     /// lists and null strings.
     /// </summary>
-    internal class SupportX : Support, Interfaces.IOleSupport // extends the ISupport with further inheritances and enum types needed in the OCX interface
+    internal class SupportX : DRALAVIK.Support.Classes.Support, Interfaces.IOleSupport // extends the ISupport with further inheritances and enum types needed in the OCX interface
     {
         internal SupportX(ISupport sup)
         {
@@ -58,7 +58,7 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes.Converters
         }
 
         // returns the catalog used to create this support
-        public string UsedCatalog => Catalog;
+        public string UsedCatalog => CatalogKind;
 
         public string ProjectDatabasePath => ProjectDatabase;
 
