@@ -369,25 +369,25 @@ namespace DRALAVIK.AutoCAD.Painter {
           cut_front.Dispose();
           cut_back.Dispose();
           cut_right.Dispose();
-          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of front returns null volume");
+          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of left returns null volume");
         }
         g3d.BooleanOperation(BooleanOperationType.BoolSubtract, cut_right);
         if (g3d.IsNull) {
           g3d.Dispose();
           cut_front.Dispose();
           cut_back.Dispose();
-          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of back returns null volume");
+          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of right returns null volume");
         }
         g3d.BooleanOperation(BooleanOperationType.BoolSubtract, cut_front);
         if (g3d.IsNull) {
           g3d.Dispose();
           cut_back.Dispose();
-          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of left returns null volume");
+          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of front returns null volume");
         }
         g3d.BooleanOperation(BooleanOperationType.BoolSubtract, cut_back);
         if (g3d.IsNull) {
           g3d.Dispose();
-          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of right returns null volume");
+          return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "subtraction of back returns null volume");
         }
 
         Transform.Move(g3d, data.BottomCenter);

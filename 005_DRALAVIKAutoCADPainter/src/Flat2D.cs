@@ -212,7 +212,7 @@ namespace DRALAVIK.AutoCAD.Painter
                 switch (acMgHlrData.EntityVisibility)
                 {
                     case Visibility.Visible:
-                        SetObjLayerColorLineType( outputEntity, Layers.PartLines );
+                        outputEntity.SetObjLayerColorLineType( Layers.PartLines );
                         break;
                     case Visibility.Hidden:
                         outputEntity.ColorIndex = acMgHlrData.HlrVisibility == Visibility.Visible ? 2 : 3;

@@ -38,6 +38,7 @@ internal static class Utilities {
           //erstellt das Layer
           using ModelSpace modelSpace = new();
           AddLayer(layerName, modelSpace); 
+          modelSpace.Commit();
 
           // This second assignment is outside the try, so a failure here reaches the caller.
           entity.Layer = layerName;
@@ -104,6 +105,7 @@ internal static class Utilities {
     // loaded.
     if (ltt?.Has(lineType) == false) {
       modelSpace.DB.LoadLineTypeFile(lineType, "acad.lin");
+      modelSpace.Commit();
     }
 
     return lineType;

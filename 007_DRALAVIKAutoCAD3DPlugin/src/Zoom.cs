@@ -4,12 +4,10 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;
-using Autodesk.AutoCAD.BoundaryRepresentation;
-using Autodesk.AutoCAD.Internal;
 
-namespace DRALAVIK.AutoCAD3D.Plugin
+namespace DRALAVIK.AutoCAD.Plugin
 {
-    public static class Zoom
+    public static class ZoomExtensions
     {
         // Zoom to the passed in entity
         public static void ZoomToEntity(Entity ent)

@@ -2,7 +2,7 @@ using System;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 
-namespace DRALAVIK.AutoCAD3D.Plugin.Jig
+namespace DRALAVIK.AutoCAD.Plugin.Jig
 {
     /// <summary>
     /// Jig for picking a building connection point below the pipe; the chosen point keeps the
@@ -25,10 +25,8 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                                         ActiveDoc,
                                     Editor
                                         ActiveEditor,
-                                    Autodesk.AutoCAD.DatabaseServices.Database
-                                        ActiveDb,
-                                    Autodesk.AutoCAD.DatabaseServices.Transaction
-                                        ActiveTrans,
+                                    DatabaseAccess
+                                        dba,
                                     Point3d
                                         PipeCenterPt,
                                     Vector3d
@@ -44,8 +42,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                                                       PipeKind,
                                                       ActiveDoc,
                                                       ActiveEditor,
-                                                      ActiveDb,
-                                                      ActiveTrans)
+                                                      dba)
         {
             // Limits arrive in millimetres and are scaled to drawing units so they compare
             // directly with coordinate differences.
@@ -53,7 +50,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
             m_min_z = min_Z * m_scaleFactor_MM2AcadUnits;
 
             m_JigMessage =
-                DRALAVIK.AutoCAD3D.Plugin.Properties.Resources
+                Properties.Resources
                     .SelectTheBuildingConnectionPointOrientatio;
 
             // Keywords X and Y let the user switch the build direction while dragging without
@@ -156,7 +153,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
 
                 string _message =
                     string.Format(
-                        DRALAVIK.AutoCAD3D.Plugin.Properties.Resources
+                        Properties.Resources
                             .X0Support_information_Height_X1,
                         Environment.NewLine,
                         h.ToString(_format));

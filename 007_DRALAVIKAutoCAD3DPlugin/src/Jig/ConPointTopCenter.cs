@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 
-namespace DRALAVIK.AutoCAD3D.Plugin.Jig
+namespace DRALAVIK.AutoCAD.Plugin.Jig
 {
     /// <summary>
     /// Jig for picking a building connection point above the pipe; the chosen point keeps the
@@ -26,10 +26,8 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                                      ActiveDoc,
                                  Editor
                                      ActiveEditor,
-                                 Database
-                                     ActiveDb,
-                                 Transaction
-                                     ActiveTrans,
+                                 DatabaseAccess
+                                     dba,
                                  Point3d
                                      PipeCenterPt,
                                  Vector3d
@@ -45,8 +43,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                                                    PipeKind,
                                                    ActiveDoc,
                                                    ActiveEditor,
-                                                   ActiveDb,
-                                                   ActiveTrans)
+                                                   dba)
         {
             // Limits are scaled from millimetres to drawing units before they are compared with Z
             // differences.
@@ -54,7 +51,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
             m_Max_Z = Max_Z * m_scaleFactor_MM2AcadUnits;
 
             m_JigMessage =
-                DRALAVIK.AutoCAD3D.Plugin.Properties.Resources
+                Properties.Resources
                     .SelectTheBuildingConnectionPointOrientatio1;
             jigOpt = new JigPromptPointOptions(Environment.NewLine + m_JigMessage);
             jigOpt.UserInputControls = UserInputControls.Accept3dCoordinates;
@@ -150,7 +147,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
 
                 string _message =
                     string.Format(
-                        DRALAVIK.AutoCAD3D.Plugin.Properties.Resources
+                        Properties.Resources
                             .X0Support_information_Height_X1,
                         Environment.NewLine,
                         h.ToString(_format));

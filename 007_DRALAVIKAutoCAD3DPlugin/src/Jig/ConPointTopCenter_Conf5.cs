@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 
-namespace DRALAVIK.AutoCAD3D.Plugin.Jig
+namespace DRALAVIK.AutoCAD.Plugin.Jig
 {
     /// <summary>
     /// Variant of the top connection-point jig that also stores a width and a trapeze Z offset, and
@@ -26,10 +26,8 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                                            ActiveDoc,
                                        Editor
                                            ActiveEditor,
-                                       Database
-                                           ActiveDb,
-                                       Transaction
-                                           ActiveTrans,
+                                       DatabaseAccess
+                                           dba,
                                        Point3d
                                            PipeCenterPt,
                                        Vector3d
@@ -49,8 +47,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                                                          PipeKind,
                                                          ActiveDoc,
                                                          ActiveEditor,
-                                                         ActiveDb,
-                                                         ActiveTrans)
+                                                         dba)
         {
             // Z limits are scaled to drawing units; the width is stored unscaled.
             m_Min_Z = Min_Z * m_scaleFactor_MM2AcadUnits;
@@ -58,7 +55,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
             m_width = Width;
 
             m_JigMessage =
-                DRALAVIK.AutoCAD3D.Plugin.Properties.Resources
+                Properties.Resources
                     .SelectTheBuildingConnectionPointOrientatio2;
             jigOpt = new JigPromptPointOptions(Environment.NewLine + m_JigMessage);
             jigOpt.UserInputControls = UserInputControls.Accept3dCoordinates;
@@ -144,7 +141,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                     try
                     {
                         ObjectId Viewport_VPId = m_ed.ActiveViewportId;
-                        using (ViewportTableRecord Viewport_Record = this.m_tr.GetObject(Viewport_VPId,
+                        using (ViewportTableRecord Viewport_Record = this.m_Dba.GetObject(Viewport_VPId,
                                                                                          OpenMode
                                                                                              .ForRead) as
                                    ViewportTableRecord)

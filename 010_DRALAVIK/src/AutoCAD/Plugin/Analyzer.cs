@@ -15,6 +15,8 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace DRALAVIK.AutoCAD.Plugin;
 
+using Support = Autodesk.ProcessPower.PnP3dObjects.Support;
+
 /// <summary>
 /// Lazily created singleton that owns the hanger palette and its two lists; it is not thread-safe,
 /// so it should only be used from the AutoCAD UI thread.
@@ -76,30 +78,35 @@ internal class Analyzer
         Document doc = Application.DocumentManager.MdiActiveDocument;
         using (DatabaseAccess dba = DatabaseAccess.Create(doc, true))
         {
-            // If anything below throws, the wait cursor is never restored.
             var oldCursor = Mouse.OverrideCursor;
             Mouse.OverrideCursor = Cursors.Wait;
-            foreach (var oid in GetAllSupports(dba))
+            try
             {
-                DBObject db = dba.GetObject(oid);
-                // Only supports that this plug-in recognises as its own are listed.
-                if (!db.IsDralavikSupport()) continue;
-                if (db is Support supp)
+                foreach (var oid in GetAllSupports(dba))
                 {
-                    using DBObject symDBO = dba.GetObject(supp.SymbolId);
-                    ResultBuffer rb = XData.GetExtensionData(dba, symDBO);
-                    string hanger = XData.GetSupportValue(rb, DxfCode.ExtendedDataAsciiString, "Hangermark")?.ToString();
-                    // Supports without a Hangermark value still get listed, with this placeholder
-                    // text.
-                    hanger ??= @"not a DRALAVIK hanger";
-                    Pipe pipeOfHanger = GetPipeFromSupport(dba, supp);
-                    if (pipeOfHanger == null)
-                        AddListBoxEntry(Instance.ListBoxUnCon, supp.ObjectId, hanger);
-                    else
-                        AddListBoxEntry(Instance.ListBoxCon, supp.ObjectId, hanger);
+                    DBObject db = dba.GetObject(oid);
+                    // Only supports that this plug-in recognises as its own are listed.
+                    if (!db.IsDralavikSupport()) continue;
+                    if (db is Support supp)
+                    {
+                        using DBObject symDBO = dba.GetObject(supp.SymbolId);
+                        ResultBuffer rb = XData.GetExtensionData(dba, symDBO);
+                        string hanger = XData.GetSupportValue(rb, DxfCode.ExtendedDataAsciiString, "Hangermark")?.ToString();
+                        // Supports without a Hangermark value still get listed, with this placeholder
+                        // text.
+                        hanger ??= @"not a DRALAVIK hanger";
+                        Pipe pipeOfHanger = GetPipeFromSupport(dba, supp);
+                        if (pipeOfHanger == null)
+                            AddListBoxEntry(Instance.ListBoxUnCon, supp.ObjectId, hanger);
+                        else
+                            AddListBoxEntry(Instance.ListBoxCon, supp.ObjectId, hanger);
+                    }
                 }
             }
-            Mouse.OverrideCursor = oldCursor;
+            finally
+            {
+                Mouse.OverrideCursor = oldCursor;
+            }
             Instance.PSHangers.Visible = true;
         }
     }

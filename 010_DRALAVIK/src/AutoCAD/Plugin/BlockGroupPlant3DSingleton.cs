@@ -9,7 +9,6 @@ using Autodesk.AutoCAD.ApplicationServices.Core; // for finding "Piping" part of
 using Autodesk.AutoCAD.Colors;
 
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 
 using Autodesk.AutoCAD.EditorInput;
 
@@ -27,7 +26,6 @@ using Autodesk.ProcessPower.ProjectManager;
 using Autodesk.ProcessPower.DataLinks;
 using Autodesk.ProcessPower.PnP3dDataLinks;
 
-using DRALAVIK.AutoCAD.Plugin.Resources;
 using DRALAVIK.AutoCAD.Plugin.Utilities;
 
 using DRALAVIK.AutoCAD.Plugin.SupportClasses;

@@ -44,7 +44,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                 if (entity != null) // must be a part
                 {
                     dba.AppendEntityToModelSpace(entity);
-                    dba.AddNewlyCreatedDBObject(entity, commitCreation: true);
+                    dba.AddNewlyCreatedDBObject(entity, true);
                     
                     // Part data is attached after the entity is in the database, which XData needs
                     // for its registered application.
@@ -93,7 +93,7 @@ namespace DRALAVIK.AutoCAD.Plugin
 
                     // dimE is in millimetres; e.g. dimE 100 in a drawing using metres gives an
                     // offset of 0.1.
-                    var conv = dba.Database.MM2AcadUnits();
+                    var conv = UnitConverter.MM2AcadUnits(dba.Database);
                     using (var endPoint = new DBPoint(insertPoint + (YisZ?Vector3d.YAxis:Vector3d.ZAxis) * dir * dimE * conv))
                     {
                         btr.AppendEntity(endPoint);
@@ -140,7 +140,7 @@ namespace DRALAVIK.AutoCAD.Plugin
 
             // Must follow bt.Add and come before AppendEntity and XData, which need the record
             // registered in the transaction.
-            dba.AddNewlyCreatedDBObject(blockTableRecord, commitCreation: true);
+            dba.AddNewlyCreatedDBObject(blockTableRecord, true);
 
             foreach (var entity in entities)
             {

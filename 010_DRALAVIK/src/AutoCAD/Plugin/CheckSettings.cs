@@ -23,7 +23,7 @@ namespace DRALAVIK.AutoCAD.Plugin
             {
                 bool DralavikSupportLayerExists = false;
 
-                using (DatabaseAccess dba = DatabaseAccess.Create(acDoc, startTransaction: true))
+                using (DatabaseAccess dba = DatabaseAccess.Create(acDoc, true))
                 {
                     var lyrTbl = dba.GetObject(dba.Database.LayerTableId, OpenMode.ForRead) as LayerTable;
 

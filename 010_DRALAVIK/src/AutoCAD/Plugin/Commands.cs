@@ -44,7 +44,7 @@ namespace DRALAVIK.AutoCAD.Plugin
 
       #region public static methods
 
-      private static bool IsDwgOk4PlugIn()
+      internal static bool IsDwgOk4PlugIn()
       {
          // Any exception in the project check counts as "not part of the project" and gets the
          // same message.
@@ -133,7 +133,7 @@ namespace DRALAVIK.AutoCAD.Plugin
 
          GlobalFunctions.LogAndPrint("Command LIPART3D / method( " + methodName + " ) called");
 
-         CheckSettings.CheckDbSettings();
+         CheckSettings.CheckDbSettings(false);
 
          if (!IsDwgOk4PlugIn())
             return;
@@ -166,7 +166,7 @@ namespace DRALAVIK.AutoCAD.Plugin
          {
             var doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
-            using (var dba = DatabaseAccess.Create(doc))
+            using (var dba = DatabaseAccess.Create(doc, true))
             {
                Editor editor = doc.Editor;
 
@@ -248,7 +248,7 @@ namespace DRALAVIK.AutoCAD.Plugin
 				var methodName = System.Reflection.MethodBase.GetCurrentMethod().Name;
 
 				GlobalFunctions.LogAndPrint("Command LIPART2D / method( " + methodName + " ) called");
-				CheckSettings.CheckDbSettings();
+				CheckSettings.CheckDbSettings(false);
 
 				if (!IsDwgOk4PlugIn())
 					return;
@@ -281,7 +281,7 @@ namespace DRALAVIK.AutoCAD.Plugin
 
          GlobalFunctions.LogAndPrint("Command L3DIMP / method( " + methodName + " ) called");
 
-         CheckSettings.CheckDbSettings();
+         CheckSettings.CheckDbSettings(false);
 
          if (!IsDwgOk4PlugIn())
             return;
@@ -320,7 +320,7 @@ namespace DRALAVIK.AutoCAD.Plugin
 
          GlobalFunctions.LogAndPrint("Command -L3DIMP / method( " + methodName + " ) called");
 
-         CheckSettings.CheckDbSettings();
+         CheckSettings.CheckDbSettings(false);
 
          if (!IsDwgOk4PlugIn())
             return;
@@ -485,8 +485,8 @@ namespace DRALAVIK.AutoCAD.Plugin
          {
             GlobalFunctions.LogAndPrint($"method( {MethodBase.GetCurrentMethod().Name} ) called, Configno = {m_LastConfigNo}");
 
-            CheckSettings.CheckDbSettings();
-            CheckSettings.CheckDoc4DralavikSupportLayer();
+            CheckSettings.CheckDbSettings(false);
+            CheckSettings.CheckDoc4DralavikSupportLayer(false);
 
             if (!IsDwgOk4PlugIn())
                return;

@@ -207,6 +207,9 @@ namespace DRALAVIK.AutoCAD.Plugin
             }
         }
 
+        // A wrapper to the Transaction.GetObject(), for reading
+        public DBObject GetObject(ObjectId id) => GetObject(id, OpenMode.ForRead);
+
         // A wrapper to the Transaction.GetObject()
         public DBObject GetObject(ObjectId id, OpenMode mode)
         {

@@ -7,11 +7,11 @@ public interface IPartInfo
     /// Nullable members leave a value unset instead of defaulting to zero.
     /// </summary>
     short? Index { get; }
-    double? Elevation { get; }
-    double? BaseOffset { get; }
-    double? Length { get; }
-    double? Spacing { get; }
-    double? ZOffset { get; }
+    double? E { get; }
+    double? B { get; }
+    double? L { get; }
+    double? S { get; }
+    double? Z { get; }
     double? Width { get; }
     double? BlockPos { get; }
     bool? UseExtension { get; }

@@ -1,7 +1,7 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
 using Autodesk.AutoCAD.Runtime;
 
-using DRALAVIK.LICAD.Versions;
+using static DRALAVIK.LICAD.Versions;
 using DRALAVIK.Support.Classes;
 using DRALAVIK.Support.L3D;
 using DRALAVIK.Support.OLE.Project;

@@ -9,7 +9,6 @@ using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.PlantInstance;
 using Autodesk.ProcessPower.ProjectManager;
-using Configurator = DRALAVIK.Plugin.Dialogs.Configurator;
 using DRALAVIK.Support.OLE;
 using DRALAVIK.AutoCAD.Painter;
 using DRALAVIK.Support.Interface;

@@ -8,7 +8,7 @@ using Dravarix.Dralavik.Constructor;
 using Dravarix.Dralavik.Constructor.SingleParts;
 using DRALAVIK.AutoCAD.Painter;
 using DRALAVIK.LICAD;
-using DRALAVIK.Plugin.Dialogs;
+using static DRALAVIK.Plugin.Dialogs;
 using DRALAVIK.Plugin.Utilities;
 using DRALAVIK.Products.Model;
 using DRALAVIK.Products.Parameters;
@@ -90,6 +90,8 @@ public class PartBuilder
   void InsertNewSolid3d(DRALAVIK.Painter.Solid solid)
   {
     var graph = solid.Element as Painter.Graphic;
+    // A solid without geometry (a skipped primitive) has nothing to place.
+    if (graph == null) return;
     var cursor = Mouse.OverrideCursor;
     Mouse.OverrideCursor = Cursors.Wait;
     var scale = UnitConverter.MM2AcadUnits(Application.DocumentManager.MdiActiveDocument.Database);
@@ -147,6 +149,7 @@ public class PartBuilder
   /// </summary>
   void InsertNewSolid2d(DRALAVIK.Painter.Solid solid)
   {
+    if (solid.Element is not Painter.Graphic) return;
     var cursor = Mouse.OverrideCursor;
     Mouse.OverrideCursor = Cursors.Wait;
     try
@@ -286,6 +289,7 @@ public class PartBuilder
   void ExportNewSolid3d(DRALAVIK.Painter.Solid solid)
   {
     var graph = solid.Element as Painter.Graphic;
+    if (graph == null) return;
     var scale = UnitConverter.MM2AcadUnits(Database);
     graph.TransformBy(Matrix3d.Scaling(scale, Point3d.Origin));
 

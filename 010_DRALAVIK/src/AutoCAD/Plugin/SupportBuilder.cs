@@ -204,7 +204,8 @@ namespace DRALAVIK.AutoCAD.Plugin
                         databaseAccess,
                         constructionGroup,
                         Parts,
-                        System.Reflection.Assembly.GetExecutingAssembly().GetName().Name
+                        // Supports built by LICAD are marked so that ERASE reaches LICAD too.
+                        fromL3D ? System.Reflection.Assembly.GetExecutingAssembly().GetName().Name : "LICAD_OLE"
                         );
                     // Zoom needs both the setting and the static flag, and is skipped after
                     // interactive placement.
@@ -246,6 +247,8 @@ namespace DRALAVIK.AutoCAD.Plugin
         static void Painter_NewSolid(DRALAVIK.Painter.Solid solid)
         {
             Graphic graphic = solid.Element as Graphic;
+            // A solid without geometry (a skipped primitive) adds no part.
+            if (graphic == null) return;
             Parts.Add(new Tuple<Entity, HabitusModel.Catalogs.ConstructionPart>(graphic as Entity, CurrentConstructionPart));
         }
 
@@ -275,7 +278,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                 { sText.Layer = Settings.Instance.Settings3D.LayerHangermark; }
                 catch (System.Exception e)
                 {
-                    Utilities.Logging.Logger.ShowExceptionMessage("Layer of hanger mark text can't be set!", e);
+                    DRALAVIK.Utilities.Logging.Logger.ShowExceptionMessage("Layer of hanger mark text can't be set!", e);
 
                 }
                 sText.Height = Settings.Instance.Settings3D.HangermarkFontHeight;

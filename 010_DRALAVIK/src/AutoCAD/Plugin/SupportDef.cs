@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices;
-using DRALAVIK.AutoCAD.Plugin.Resources;
 using Autodesk.AutoCAD.Runtime;
 using AcGe = Autodesk.AutoCAD.Geometry;
 
@@ -283,7 +282,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                     Int32 dialogResult        = 0;
 
                     // for selection of pipes see SupportDefPlant3D.cs
-                    DralavikConfig conf         = null;
+                    PipeCenter     conf         = null;
                     // StartJig returning -1 means "pick another pipe". The next pass clears
                     // SelectedPipeOid before SelectPipe runs again. Only 0 goes on to the
                     // connection points; any other result aborts below.
@@ -339,7 +338,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                     {
                         case 1:
                             {
-                                PipeClamp gh  = new ConPointTopCenter(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, pipeDiameter / 2 + 200.0, 10000.0);
+                                Template  gh  = new ConPointTopCenter(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, pipeDiameter / 2 + 200.0, 10000.0);
                                 if (!((ConPointTopCenter)gh).StartJig())
                                 {
                                     Editor.WriteMessage(String.Format(Properties.Resources.X0CommandSupAborted3X0, Environment.NewLine));
@@ -352,7 +351,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                             break;
                         case 2:
                             {
-                                PipeClamp gi  = new ConPointBottomCenter(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, pipeDiameter / 2 + 50.0, pipeDiameter / 2 + 1000.0);
+                                Template  gi  = new ConPointBottomCenter(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, pipeDiameter / 2 + 50.0, pipeDiameter / 2 + 1000.0);
                                 if (!((ConPointBottomCenter)gi).StartJig())
                                 {
                                     Editor.WriteMessage(Environment.NewLine + Properties.Resources.CommandSupAborted3 + Environment.NewLine);
@@ -364,7 +363,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                             break;
                         case 3:
                             {
-                                PipeClamp gj          = new ConPointBottomCenter(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, pipeDiameter / 2 + 50.0 + 200.0, pipeDiameter / 2 + 2000.0);
+                                Template  gj          = new ConPointBottomCenter(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, pipeDiameter / 2 + 50.0 + 200.0, pipeDiameter / 2 + 2000.0);
                                 if (!((ConPointBottomCenter)gj).StartJig())
                                 {
                                     Editor.WriteMessage(Environment.NewLine + Properties.Resources.CommandSupAborted3 + Environment.NewLine);
@@ -377,7 +376,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                         case 4:
                             {
                                 Double supportEdim;
-                                PipeClamp gk          = new ConPoint1_Conf4(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, 1.1 * (pipeDiameter / 2), 1400.0, pipeDiameter / 2, 10000.0);
+                                Template  gk          = new ConPoint1_Conf4(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, 1.1 * (pipeDiameter / 2), 1400.0, pipeDiameter / 2, 10000.0);
                                 if (!((ConPoint1_Conf4)gk).StartJig())
                                 {
                                     Editor.WriteMessage(Environment.NewLine + Properties.Resources.CommandSupAborted3 + Environment.NewLine);
@@ -389,7 +388,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                                 supportEdim           = ((ConPoint1_Conf4)gk).SupportEdim;
                                 // The signed width from the first jig is passed on here. Its sign
                                 // is only dropped after this second jig has run.
-                                PipeClamp gl          = new ConPoint2_Conf4(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.ConPoint, Info.SupportOrientation, Info.PipeDiameter, rotationMatrix, Info.Width * UnitConverter.AcadUnits2MM(dba.Database), pipeDiameter / 2, 10000.0, supportEdim);
+                                Template  gl          = new ConPoint2_Conf4(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.ConPoint, Info.SupportOrientation, Info.PipeDiameter, rotationMatrix, Info.Width * UnitConverter.AcadUnits2MM(dba.Database), pipeDiameter / 2, 10000.0, supportEdim);
                                 if (!((ConPoint2_Conf4)gl).StartJig())
                                 {
                                     Editor.WriteMessage(Environment.NewLine + Properties.Resources.CommandSupAborted3 + Environment.NewLine);
@@ -404,7 +403,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                             break;
                         case 5:
                             {
-                                PipeClamp gj          = new TrapezeEdgePoint_Conf5(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, 1.1 * (pipeDiameter / 2), 1400.0, pipeDiameter / 2 + 100.0, 9000.0);
+                                Template  gj          = new TrapezeEdgePoint_Conf5(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, 1.1 * (pipeDiameter / 2), 1400.0, pipeDiameter / 2 + 100.0, 9000.0);
                                 if (!((TrapezeEdgePoint_Conf5)gj).StartJig())
                                 {
                                     Editor.WriteMessage(Environment.NewLine + Properties.Resources.CommandSupAborted3 + Environment.NewLine);
@@ -417,7 +416,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                                 // jig. It is overwritten in millimetres after the conversion
                                 // below.
                                 Info.Trapeze2Zoffset  = Info.ConPoint2.Z - Info.PipeCenter.Z;
-                                PipeClamp gk          = new ConPointTopCenter_Conf5(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, Info.Trapeze2Zoffset, Info.Width, Info.Trapeze2Zoffset * UnitConverter.AcadUnits2MM(dba.Database), 10000.0);
+                                Template  gk          = new ConPointTopCenter_Conf5(Info.ConfigNo, Info.PipeKind, mdiDoc, Editor, dba, Info.PipeCenter, Info.SupportOrientation, pipeDiameter, rotationMatrix, Info.Trapeze2Zoffset, Info.Width, Info.Trapeze2Zoffset * UnitConverter.AcadUnits2MM(dba.Database), 10000.0);
                                 if (!((ConPointTopCenter_Conf5)gk).StartJig())
                                 {
                                     Editor.WriteMessage(Environment.NewLine + Properties.Resources.CommandSupAborted3 + Environment.NewLine);

@@ -15,6 +15,8 @@ using System;
 
 namespace DRALAVIK.AutoCAD.Plugin
 {
+	using Support = Autodesk.ProcessPower.PnP3dObjects.Support;
+
 	internal class SupportDefPlant3D : SupportDef
 	{
 		private readonly DBObjectCollection markers = [];

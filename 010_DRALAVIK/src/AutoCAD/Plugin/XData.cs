@@ -7,7 +7,6 @@ using System.Windows;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
-using DRALAVIK.AutoCAD.DatabaseService;
 
 namespace DRALAVIK.AutoCAD.Plugin
 {
@@ -71,7 +70,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                 using Xrecord xrec = new Xrecord();
                 using ResultBuffer resBuf = ForDralavikSupport(dba, Support, SupportGeneratedBy);
                 xrec.Data = resBuf;
-                _ = ExtDictionary.UpgradeOpen();
+                ExtDictionary.UpgradeOpen();
                 _ = ExtDictionary.SetAt(DataName, xrec);
                 // Registers the new Xrecord with the running transaction after it has been added
                 // to the dictionary.
@@ -267,7 +266,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                     using Xrecord xrec = new Xrecord();
                     using ResultBuffer resBuf = new ResultBuffer(xDataArray.ToArray());
                     xrec.Data = resBuf;
-                    _ = ExtDictionary.UpgradeOpen();
+                    ExtDictionary.UpgradeOpen();
                     _ = ExtDictionary.SetAt(AppName_Part, xrec);
                     dba.AddNewlyCreatedDBObject(xrec, true);
                 }

@@ -17,7 +17,7 @@ namespace DRALAVIK.AutoCAD.Plugin
         public bool UseLayer { get; set; } = false;
 
         public String PartColor { get; set; } = LineColor.Magenta.ToString();
-        public String PartLineType { get; set; } = LineType.Auto.ToString();
+        public String PartLineType { get; set; } = LineType.Solid.ToString();
         public String PartLayerName { get; set; } = String.Empty;
         /// <summary>
         /// When true, the current layer is used instead of PartLayerName, so an empty name is
@@ -26,7 +26,7 @@ namespace DRALAVIK.AutoCAD.Plugin
         public bool PartUseActualLayer { get; set; } = true;
 
         public String CenterLineColor { get; set; } = LineColor.Red.ToString();
-        public String CenterLineLineType { get; set; } = LineType.CenterLine.ToString();
+        public String CenterLineLineType { get; set; } = LineType.DashDot.ToString();
         /// <summary>
         /// Default centre-line layer name is the string "3".
         /// </summary>
@@ -34,7 +34,7 @@ namespace DRALAVIK.AutoCAD.Plugin
         public bool CenterlineUseActualLayer { get; set; } = true;
 
         public String HelpLineColor { get; set; } = LineColor.Yellow.ToString();
-        public String HelpLineLineType { get; set; } = LineType.HelpLine.ToString();
+        public String HelpLineLineType { get; set; } = LineType.Dash.ToString();
         public String HelplineLayerName { get; set; } = String.Empty;
         public bool HelplineUseActualLayer { get; set; } = true;
     }

@@ -86,7 +86,7 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
                         // supports.
                         if (MovedPipes.Any())
                         {
-                            using (var dba = DatabaseAccess.Create(m_Doc,prompt4Start:false))
+                            using (var dba = DatabaseAccess.Create(m_Doc, false))
                             {
                                 foreach (var _movedPipe in MovedPipes)
                                 {
@@ -94,8 +94,7 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
                                     // displacement).
                                     MoveSupport(dba, _movedPipe.Key, _movedPipe.Value.Item1, _movedPipe.Value.Item2, _movedPipe.Value.Item3);
                                 }
-                                // Commits the outer access after all supports are moved;
-                                // MoveSupport also commits per support.
+                                // Commits the outer access after all supports are moved.
                                 dba.Commit();
                             }
                         }
@@ -122,7 +121,6 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
                     Transform.Move(e, move);
                     BlockGroupSingleton.Instance.AddPortToSupport(dba, supportOId, oPort);
                     BlockGroupSingleton.Instance.ConnectSupportToPipe(dba, supportOId, pipeOId);
-                    dba.Commit();
                 }
             }
         }

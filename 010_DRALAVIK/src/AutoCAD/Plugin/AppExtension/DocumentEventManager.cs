@@ -104,7 +104,7 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
             {
                 // Project membership is checked before the support layer, on every activation.
                 Plant3DProjectInfo.CheckDwgBelongsToPlant3DProject();
-                CheckSettings.CheckDoc4DralavikSupportLayer();
+                CheckSettings.CheckDoc4DralavikSupportLayer(true);
             }
             catch (Exception ex)
             {

@@ -59,7 +59,7 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
                 // Creating the singleton here attaches document events and per-document command
                 // events.
                 DocEventMgr = DocumentEventManager.Instance;
-                CheckSettings.CheckAll();
+                CheckSettings.CheckAll(true);
                 // Not awaited, so initialization returns while catalog data loads in the
                 // background.
                 LoadCatalogData();

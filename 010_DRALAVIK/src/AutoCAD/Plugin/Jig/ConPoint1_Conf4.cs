@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using DRALAVIK.AutoCAD.Plugin.Jig.Helpers;
 using DRALAVIK.AutoCAD.Plugin.Properties;
 using System;
 

@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using DRALAVIK.AutoCAD.Plugin.Jig.Helpers;
 using DRALAVIK.AutoCAD.Plugin.Properties;
 using System;
 
