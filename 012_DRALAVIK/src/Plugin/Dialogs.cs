@@ -1,5 +1,9 @@
 using System.Windows;
+#if AUTOCAD
+using DRALAVIK.AutoCAD.Plugin;
+#else
 using DRALAVIK.BricsCAD.Plugin;
+#endif
 using DRALAVIK.Products.Views;
 
 namespace DRALAVIK.Plugin

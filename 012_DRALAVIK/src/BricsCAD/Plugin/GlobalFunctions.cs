@@ -1,27 +1,31 @@
 using System;
 
+#if AUTOCAD
+namespace DRALAVIK.AutoCAD.Plugin
+#else
 namespace DRALAVIK.BricsCAD.Plugin
+#endif
 {
 	internal static class GlobalFunctions
 	{
 		public static void LogAndPrint(string s)
 		{
-			Utilities.Logging.Logger.LogAndPrint(s);
+			DRALAVIK.Utilities.Logging.Logger.LogAndPrint(s);
 		}
 
 		public static void LogAndPrint(Exception ex)
 		{
-			Utilities.Logging.Logger.LogAndPrint(ex);
+			DRALAVIK.Utilities.Logging.Logger.LogAndPrint(ex);
 		}
 
 		public static void ShowExceptionMessage(Exception e)
 		{
-			Utilities.Logging.Logger.ShowExceptionMessage(e);
+			DRALAVIK.Utilities.Logging.Logger.ShowExceptionMessage(e);
 		}
 
 		static public void ShowExceptionMessage(string str, Exception e)
 		{
-			Utilities.Logging.Logger.ShowExceptionMessage(str, e);
+			DRALAVIK.Utilities.Logging.Logger.ShowExceptionMessage(str, e);
 		}
 
 		/// <summary>

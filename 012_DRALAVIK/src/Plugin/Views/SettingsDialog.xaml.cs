@@ -5,11 +5,22 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+#if AUTOCAD
+using Autodesk.AutoCAD.ApplicationServices;
+using Exception = System.Exception;
+using DRALAVIK.AutoCAD.Plugin.Properties;
+using DRALAVIK.Plugin.Utilities;
+using Autodesk.AutoCAD.DatabaseServices;
+using DRALAVIK.Support.OLE.WPF.Model;
+using BricsCAD = DRALAVIK.AutoCAD;
+using Bricscad = Autodesk.AutoCAD;
+#else
 using Bricscad.ApplicationServices;
 using Exception = System.Exception;
 using DRALAVIK.BricsCAD.Plugin.Properties;
 using DRALAVIK.Plugin.Utilities;
 using Teigha.DatabaseServices;
+#endif
 
 namespace DRALAVIK.Plugin.Views
 {
@@ -63,7 +74,7 @@ namespace DRALAVIK.Plugin.Views
                 // current drawing has settings. On an exception the dialog stays open and the
                 // message is shown.
                 BricsCAD.Plugin.Settings.Instance.SaveUserSettings();
-                var ds = Configuration.Instance.CurrentDrawingSettings;
+                var ds = Configuration.CurrentDrawingSettings;
                 if (ds != null)
                     ds.ProjectConfiguration = projectConfigCtrl.Model.Data;
 
@@ -123,11 +134,17 @@ namespace DRALAVIK.Plugin.Views
         {
             get
             {
+#if AUTOCAD
+                string strFormat = DRALAVIK.AutoCAD.Plugin.Properties.Resources.SetDlg_Description;
+                string probj = $"AutoCAD Plant 3D";
+                string supp = $"R25";
+#else
                 string strFormat = DRALAVIK.BricsCAD.Plugin.Properties.Resources.SetDlg_Description;
                 // The product name and the supported versions fill the first and second
                 // placeholders of the resource format.
                 string probj = $"BricsCAD";
                 string supp = $"V24/V25";
+#endif
                 var desc = string.Format(strFormat, probj, supp);
                 return (desc);
             }

@@ -1,5 +1,5 @@
 using System;
-using Teigha.Geometry;
+using Autodesk.AutoCAD.Geometry;
 
 namespace DRALAVIK.AutoCAD.Plugin.Utilities
 {
@@ -11,10 +11,10 @@ namespace DRALAVIK.AutoCAD.Plugin.Utilities
         /// A vector within 45° of +Z or −Z is vertical; anything else is horizontal. For example,
         /// 30° from Z is vertical, 90° is horizontal and 160° is vertical.
         /// </summary>
-        public static Orientation GetVectorOrientation(Teigha.Geometry.Vector3d v)
+        public static Orientation GetVectorOrientation(Vector3d v)
         { 
 
-            double angle = Teigha.Geometry.Vector3d.ZAxis.GetAngleTo(v);
+            double angle = Vector3d.ZAxis.GetAngleTo(v);
             angle = Math.Abs(angle);
             double c = (Math.PI / 4);
             if (0 <= angle && angle < c)

@@ -1,5 +1,15 @@
 using System;
 using System.Collections.Generic;
+#if AUTOCAD
+using Autodesk.AutoCAD.EditorInput;
+using DRALAVIK.AutoCAD.Plugin.Properties;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.GraphicsInterface;
+using Autodesk.AutoCAD.Runtime;
+
+namespace DRALAVIK.AutoCAD.Plugin.Jig
+#else
 using Bricscad.EditorInput;
 using DRALAVIK.BricsCAD.Plugin.Properties;
 using Teigha.DatabaseServices;
@@ -8,6 +18,7 @@ using Teigha.GraphicsInterface;
 using Teigha.Runtime;
 
 namespace DRALAVIK.BricsCAD.Plugin.Jig
+#endif
 {
     /// <summary>
     /// Previews a group of entities by moving them in place on each redraw; the entities passed in
