@@ -29,6 +29,12 @@ namespace DRALAVIK.TeklaStructures.Painter
         private static readonly Anchor AnchorXtoZ = new Anchor(Origin, Orientation.FromXAndAdjustedY(AxisZ, AxisY));
 
         private static readonly Profiles Profiles = new Profiles();
+
+        // Transform's extension methods, called below by their simple names (using static does not bring those in).
+        private static Tekla.Structures.Geometry3d.Point ToTekla(Point3D p) => p.ToTekla();
+        private static Tekla.Structures.Geometry3d.Point ToTekla(Point2D p) => p.ToTekla();
+        private static double ToProfile(double d) => d.ToProfile();
+        private static bool IsZero(double d) => d.IsZero();
         private bool MatExist = false;
         public string Material
         {

@@ -529,8 +529,7 @@ namespace DRALAVIK.TeklaStructures.Painter
                 if (Solids.Count == 0)
                 {
                     // The first rule is that we must always have a positive.
-                    var unified = solids.Aggregate(
-                        new Solid("Union", ToString()),
+                    var unified = solids.DefaultIfEmpty(new Solid("Union", ToString())).Aggregate(
                         (pre, next) => pre.Unite(next));
                     AddSolid(unified);
                 }

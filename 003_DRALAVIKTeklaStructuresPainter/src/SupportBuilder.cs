@@ -193,7 +193,7 @@ namespace DRALAVIK.TeklaStructures.Painter
                 var pos1 = new Point(0, 0, -side / 2);
                 var pos2 = new Point(0, 0, side / 2);
 
-                _ = new Beam(pos1, pos2)
+                var marker = new Beam(pos1, pos2)
                 {
                     Profile = { ProfileString = Profiles.Rectangle(side, side) },
                     Position =
@@ -206,8 +206,8 @@ namespace DRALAVIK.TeklaStructures.Painter
                                 MaterialString = "acc. manu."
                             },
                     Class = "0"
-                }
-                .Move(anchor);
+                };
+                _ = marker.Insert() && marker.Move(anchor);
             }
         }
     }

@@ -22,6 +22,7 @@ namespace DRALAVIK.TeklaStructures.Support
         {
             this.InitializeComponent();
             dataModel = DataModel;
+            DataContext = dataModel;
             this.AttributesLoadedFromModel += PluginWindow_AttributesLoadedFromModel;
         }
 
@@ -86,7 +87,7 @@ namespace DRALAVIK.TeklaStructures.Support
         }
 
         private string hangerMarkNo = string.Empty;
-        [StructuresDialog("HangerMarkNo", typeof(TD.String))]
+        [StructuresDialog("HangerMarkNumber", typeof(TD.String))]
         public string HangerMarkNo
         {
             get { return hangerMarkNo; }

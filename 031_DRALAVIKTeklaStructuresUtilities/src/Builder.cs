@@ -181,10 +181,10 @@ namespace DRALAVIK.TeklaStructures.Utilities
                 component.SetAttribute("Move2", support?.DYN_WEG_NEG.NAN2Zero() ?? 0);
             }
             component.SetAttribute("PipeDiameter", support?.Pipe?.Diameter.NAN2Zero() ?? 0);
-            component.SetAttribute("Insulation", support?.Pipe?.Insulation.NAN2Zero() ?? 0d);
-            component.SetAttribute("Temperature", support?.Pipe?.Temperature.NAN2Zero() ?? 0d);
+            component.SetAttribute("Insulation", support?.Pipe?.Insulation.NAN2Zero() ?? 0);
+            component.SetAttribute("Temperature", support?.Pipe?.Temperature.NAN2Zero() ?? 0);
             component.SetAttribute("WorkingRange", support?.WorkingRange.NAN2Zero() ?? 0);
-            component.SetAttribute("ForceDeviation", support?.ForceDeviation.NAN2Zero() ?? 0d);
+            component.SetAttribute("ForceDeviation", support?.ForceDeviation.NAN2Zero() ?? 0);
             component.SetAttribute("PresetPosition", support?.PresetPosition.NAN2Zero() ?? 0);
 
             // This throws ArgumentNullException when the support or its part list is null, after

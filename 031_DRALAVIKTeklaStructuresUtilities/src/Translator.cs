@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Collections.Generic;
 using System;
 using TsDialogs = Tekla.Structures.Dialog.Dialogs;
+using Localization = Tekla.Structures.Dialog.Localization;
 
 
 namespace DRALAVIK.TeklaStructures.Utilities
