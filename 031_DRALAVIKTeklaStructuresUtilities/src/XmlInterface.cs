@@ -18,12 +18,12 @@ namespace DRALAVIK.TeklaStructures.Utilities
 
         public double Length
         {
-            get { throw new NotImplementedException(); }
+            get { return Math.Sqrt(X * X + Y * Y + Z * Z); }
         }
 
         public IVector Cross(IVector v)
         {
-            throw new NotImplementedException();
+            return new Vector(new XmlVector(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X));
         }
 
         internal Vector(XmlVector v)

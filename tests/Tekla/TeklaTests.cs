@@ -61,7 +61,9 @@ namespace DRALAVIK.Tests.TeklaStructures
                 Assert.Equal(new[] { "25101", "74120" }, read.PartList.Select(p => p.PartNo));
                 Assert.Equal(-300, read.PartList[1].Position.Z);
                 Assert.Equal(420, read.PartList[1].E_Dim);
-                Assert.Equal(1, read.PartList[0].CoorSys.xDir.X);
+                var axes = read.PartList[0].CoorSys;
+                Assert.Equal(1, axes.xDir.Cross(axes.yDir).Z);
+                Assert.Equal(1, read.zDirection.Length);
             }
         }
 
