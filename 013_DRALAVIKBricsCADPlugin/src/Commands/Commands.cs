@@ -47,16 +47,15 @@ namespace DRALAVIK.BricsCAD.Plugin.Commands
             lang = lang.Replace("_", "-");
             var new_culture = new System.Globalization.CultureInfo(lang);
             // Only a German system locale switches the thread culture, and only when the UI
-            // culture differs; every other locale keeps the current culture and loads no menu file
-            // here.
+            // culture differs; every other locale keeps the current culture.
             if (new_culture.Name == "de-DE" && old_culture.Name != new_culture.Name)
             {
-                // The culture must be set before LoadDralavikCui, because that method picks the
-                // menu file from the current UI culture.
                 System.Threading.Thread.CurrentThread.CurrentCulture = new_culture;
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new_culture;
-                UIcustomization.UIupdate.LoadDralavikCui();
             }            
+            // The culture must be set before LoadDralavikCui, because that method picks the
+            // menu file from the current UI culture.
+            UIcustomization.UIupdate.LoadDralavikCui();
             // The plugin is loaded after the culture switch so resources it reads at startup
             // already see the new culture.
             InitializeInternal();

@@ -71,15 +71,19 @@ namespace DRALAVIK.BricsCAD.Plugin.Commands
             Init();
         }
         /// <summary>
-        /// private helper function to log the used plugin
+        /// private helper function to log the used plugin and initialize it
         /// </summary>
         private void Init()
         {
             string methodname = System.Reflection.MethodBase.GetCurrentMethod().Name;
             string classname = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName;
             Logger.LogAndPrint($"{ classname}.{methodname} on {PluginName} started");
-            // IsValid is set only after loading succeeds; a throw from LoadFrom leaves no handler
-            // at all.
+            // The plugin's Initialize runs on a fresh instance of its extension class.
+            MethodInfo methodInfo = AppType.GetMethod(Constants.APP_EXT_METHOD_INITIALIZE);
+            var domain_object = Activator.CreateInstance(AppType);
+            methodInfo.Invoke(domain_object, null);
+            // IsValid is set only after loading and Initialize succeed; a throw from LoadFrom or
+            // Initialize leaves no handler at all.
             IsValid = true;
         }
         /// <summary>
