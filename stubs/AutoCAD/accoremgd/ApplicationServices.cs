@@ -76,9 +76,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
             }
         }
         /// <summary>Opens a new drawing and makes it the active one.</summary>
-        public Document Add(string templateFileName)
+        public Document Add(string templateFileName) => Open("Drawing" + (documents.Count + 1) + ".dwg", false);
+        /// <summary>Opens the drawing file (as an empty drawing: the stand-in reads no DWG) and makes it the active one.</summary>
+        public Document Open(string fileName, bool forReadOnly)
         {
-            var doc = new Document("Drawing" + (documents.Count + 1) + ".dwg", new Database(true, false));
+            var doc = new Document(fileName, new Database(true, false));
             documents.Add(doc);
             DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             MdiActiveDocument = doc;

@@ -37,8 +37,8 @@ namespace DRALAVIK.AutoCAD.Plugin
 		{
 			// The new position is the source position shifted by minus v, while the orientation is
 			// turned by the jig matrix only, without the shift.
-			Point3d pt = Transform.ToPoint3D(Transform.ToPoint3d(source.Position) - v);
-			Vector3d direction = Transform.TransformBy(source.Orientation, jig.TransformationMatrix);
+			var pt = Transform.ToPoint3D(Transform.ToPoint3d(source.Position) - v);
+			var direction = Transform.TransformBy(source.Orientation, jig.TransformationMatrix);
 			return new Anchor(pt, direction);
 		}
 

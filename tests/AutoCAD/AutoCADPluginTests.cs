@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+using Autodesk.ProcessPower.P3dProjectParts;
+using Autodesk.ProcessPower.PlantInstance;
+using DRALAVIK.AutoCAD.Painter;
+using AcPainter = DRALAVIK.AutoCAD.Painter;
+using DRALAVIK.AutoCAD.Plugin;
+using DRALAVIK.AutoCAD.Plugin.AppExtension;
+using DRALAVIK.Support.OLE.Project;
+using Xunit;
+using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Document = Autodesk.AutoCAD.ApplicationServices.Document;
+
+namespace DRALAVIK.Tests.AutoCAD
+{
+    /// <summary>
+    /// The AutoCAD plug-in as the host runs it: a drawing of a Plant 3D project open, the plug-in's
+    /// user settings in a temporary folder, the command line read from and written to strings.
+    /// </summary>
+    public class AutoCADPluginTests : IDisposable
+    {
+        readonly string folder = Path.Combine(Path.GetTempPath(), "acad-" + Guid.NewGuid().ToString("N"));
+        readonly TextReader input = Editor.Input;
+        readonly TextWriter output = Editor.Output;
+        readonly StringWriter commandLine = new StringWriter();
+        readonly Document doc;
+
+        public AutoCADPluginTests()
+        {
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
+            Environment.SetEnvironmentVariable("APPDATA", Path.Combine(folder, "config"));
+            var project = new PlantProject(folder);
+            project.ProjectParts["Piping"] = new PipingProject();
+            PlantApplication.CurrentProject = project;
+            doc = AcadApp.DocumentManager.Open(Path.Combine(folder, "Plant.dwg"), false);
+            Editor.Output = commandLine;
+        }
+
+        public void Dispose()
+        {
+            Editor.Input = input;
+            Editor.Output = output;
+            PlantApplication.CurrentProject = null;
+            AcadApp.DocumentManager.Close(doc);
+            try { Directory.Delete(folder, true); } catch { }
+        }
+
+        [Fact]
+        public void CommandsStopOnADrawingOutsideThePlantProject()
+        {
+            var other = AcadApp.DocumentManager.Open(Path.Combine(Path.GetTempPath(), "elsewhere.dwg"), false);
+            try
+            {
+                Assert.False(new Commands().IsCurrentDwgIsPlant3D());
+                Assert.Contains(DRALAVIK.AutoCAD.Plugin.Properties.Resources.Licad4Plant3DTheCurrentDwgFilesIsnTPartOfT, commandLine.ToString());
+            }
+            finally
+            {
+                AcadApp.DocumentManager.Close(other);
+            }
+            Assert.True(new Commands().IsCurrentDwgIsPlant3D());
+        }
+
+        [Fact]
+        public void ProjectConfigurationIsStoredInTheDrawing()
+        {
+            var config = new ProjectConfiguration { CurrentEntryID = 2, Items = new List<ProjectInfo> { new LocalProjectInfo(1) { Name = "A" }, new LocalProjectInfo(2) { Name = "B" } } };
+            new DrawingSettings(doc).ProjectConfiguration = config;
+
+            var read = new DrawingSettings(doc).ProjectConfiguration;
+
+            Assert.Equal("B", ((ProjectInfo)read.CurrentProject).Name);
+            Assert.Equal(2, read.Items.Count);
+        }
+
+        [Fact]
+        public void FlatViewOfASolidPutsItsVisibleEdgesOnThePartLayer()
+        {
+            AcPainter.Settings2D.Init(new PartLayer { PartLayerName = "DRALAVIK_2D" });
+            using var box = new Solid3d();
+            box.CreateBox(100, 50, 20);
+            var edges = new List<Entity>();
+
+            using (var flat = new Flat2D())
+                flat.MakeFlat(box, Flat2D.Projection.Front, edges);
+
+            Assert.NotEmpty(edges);
+            Assert.All(edges, e => Assert.Equal("DRALAVIK_2D", e.Layer));
+            // The layer the edges need was created in the drawing for good.
+            using var tr = doc.Database.TransactionManager.StartTransaction();
+            Assert.True(((LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead)).Has("DRALAVIK_2D"));
+        }
+
+        [Fact]
+        public void ErasingASupportBuiltByLicadIsRecordedForLicad()
+        {
+            var events = new ObjectEventManager(doc.Database);
+            ObjectId supportId;
+            using (var dba = DatabaseAccess.Create(doc, false))
+            {
+                var blocks = (BlockTable)dba.GetObject(doc.Database.BlockTableId, OpenMode.ForWrite);
+                var symbol = new BlockTableRecord { Name = "Licad4Plant3D_H1" };
+                blocks.Add(symbol);
+                dba.AddNewlyCreatedDBObject(symbol, true);
+                var data = new Support.Classes.Support { HangerMarkNo = "H1", Height = 400, Pipe = new Support.Classes.Pipe(219.1, new Support.Classes.Point(0, 0, 0), new Support.Classes.Vector(1, 0, 0)) };
+                Assert.True(symbol.AddSupportData(dba, XData.AppName_Support, data, "LICAD_OLE"));
+                var support = new DRALAVIK.AutoCAD.Plugin.SupportClasses.DRALAVIK_Support { SymbolId = symbol.ObjectId };
+                supportId = dba.AppendEntityToModelSpace(support);
+                dba.AddNewlyCreatedDBObject(support, true);
+                dba.Commit();
+            }
+
+            using (var dba = DatabaseAccess.Create(doc, false))
+            {
+                dba.GetObject(supportId, OpenMode.ForWrite).Erase();
+                dba.Commit();
+            }
+            events.DisableEventHandling();
+
+            Assert.Equal(new[] { new KeyValuePair<ObjectId, string>(supportId, "H1") }, events.DeletedSupports);
+        }
+
+        /// <summary>2-D settings that put the part lines on their own layer.</summary>
+        class PartLayer : AcPainter.ISettings2D
+        {
+            public bool UseLayer => true;
+            public AcPainter.Interface2D.LineColor PartColor => default;
+            public AcPainter.Interface2D.LineType PartLineType => default;
+            public string PartLayerName { get; set; }
+            public bool PartUseActualLayer => false;
+            public AcPainter.Interface2D.LineColor CenterLineColor => default;
+            public AcPainter.Interface2D.LineType CenterLineLineType => default;
+            public string CenterlineLayerName => string.Empty;
+            public bool CenterlineUseActualLayer => true;
+            public AcPainter.Interface2D.LineColor HelpLineColor => default;
+            public AcPainter.Interface2D.LineType HelpLineLineType => default;
+            public string HelplineLayerName => string.Empty;
+            public bool HelplineUseActualLayer => true;
+        }
+    }
+}
