@@ -116,7 +116,7 @@ namespace DRALAVIK.BricsCAD.Painter
       {
         Console.WriteLine($"{ToString()}.{MethodBase.GetCurrentMethod().Name}({solid3d})");
         // The subtracted solid is disposed afterwards, so callers must not use it again.
-        _ = BooleanOperation(BooleanOperationType.BoolSubtract, solid3d);
+        BooleanOperation(BooleanOperationType.BoolSubtract, solid3d);
         solid3d.Dispose();
         return this;
       }
@@ -135,7 +135,7 @@ namespace DRALAVIK.BricsCAD.Painter
       {
         Console.WriteLine($"{ToString()}.{MethodBase.GetCurrentMethod().Name}({solid3d})");
         // The united solid is disposed afterwards, so callers must not use it again.
-        _ = BooleanOperation(BooleanOperationType.BoolUnite, solid3d);
+        BooleanOperation(BooleanOperationType.BoolUnite, solid3d);
         solid3d.Dispose();
         return this;
       }

@@ -14,7 +14,7 @@ namespace DRALAVIK.BricsCAD.Painter
       {
         if (instance == null)
         {
-          throw new NotSupportedException("DRALAVIK.AutoCAD.Painter.Settings2D not initialised!");
+          throw new NotSupportedException("DRALAVIK.BricsCAD.Painter.Settings2D not initialised!");
         }
         return instance;
       }
@@ -38,7 +38,7 @@ namespace DRALAVIK.BricsCAD.Painter
       {
         if (instance == null)
         {
-          throw new NotSupportedException("DRALAVIK.AutoCAD.Painter.Settings not initialised!");
+          throw new NotSupportedException("DRALAVIK.BricsCAD.Painter.Settings3D not initialised!");
         }
         return instance;
       }

@@ -59,6 +59,7 @@ namespace DRALAVIK.BricsCAD.Painter
           {
             using ModelSpace modelSpace = new ModelSpace();
             AddLayer(layer, modelSpace);
+            modelSpace.Commit();
             entity.Layer = layer;
           }
         }
@@ -97,6 +98,7 @@ namespace DRALAVIK.BricsCAD.Painter
         Interface2D.LineColor.Cyan => Teigha.Colors.Color.FromColorIndex(Teigha.Colors.ColorMethod.ByAci, 4),
         Interface2D.LineColor.Blue => Teigha.Colors.Color.FromColorIndex(Teigha.Colors.ColorMethod.ByAci, 5),
         Interface2D.LineColor.Magenta => Teigha.Colors.Color.FromColorIndex(Teigha.Colors.ColorMethod.ByAci, 6),
+        Interface2D.LineColor.ByLayer => Teigha.Colors.Color.FromColorIndex(Teigha.Colors.ColorMethod.ByLayer, 256),
         _ => Teigha.Colors.Color.FromColorIndex(Teigha.Colors.ColorMethod.ByAci, 7),
       };
     }
@@ -115,6 +117,7 @@ namespace DRALAVIK.BricsCAD.Painter
         Interface2D.LineType.Dash => "ACAD_ISO02W100",
         Interface2D.LineType.DashDot => "ACAD_ISO10W100",
         Interface2D.LineType.Dot => "ACAD_ISO07W100",
+        Interface2D.LineType.ByLayer => "BYLAYER",
         _ => "CONTINUOUS"
       };
       using ModelSpace ms = new ModelSpace();

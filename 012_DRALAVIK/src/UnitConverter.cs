@@ -95,7 +95,7 @@ public class UnitConverter
             case Teigha.DatabaseServices.UnitsValue.Angstroms:    //  Angstroms
                 return ((1.0 / 10000000));
             case Teigha.DatabaseServices.UnitsValue.Nanometers:    //  Nanometers
-                return ((1.0 / (1000.0)));
+                return ((1.0 / (1000000.0)));
             case Teigha.DatabaseServices.UnitsValue.Microns:    //  Microns
                 return ((1.0 / (1000.0)));
             case Teigha.DatabaseServices.UnitsValue.Decimeters:    //  Decimeters    

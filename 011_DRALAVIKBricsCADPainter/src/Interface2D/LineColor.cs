@@ -14,6 +14,9 @@ namespace DRALAVIK.BricsCAD.Painter.Interface2D
     Green = 6,
     Cyan = 7,
     Blue = 8,
-    Magenta = 9
+    Magenta = 9,
+    ByLayer = 10,
+    Binary4 = 11,
+    Binary2 = 12
   }
 }

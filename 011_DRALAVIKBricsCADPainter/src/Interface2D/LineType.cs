@@ -8,6 +8,9 @@ namespace DRALAVIK.BricsCAD.Painter.Interface2D
     Solid,
     Dash,
     Dot,
-    DashDot
+    DashDot,
+    ByLayer,
+    ThreeDotDash,
+    Hidden
   }
 }

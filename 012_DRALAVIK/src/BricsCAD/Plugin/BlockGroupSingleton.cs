@@ -11,7 +11,6 @@ using Dravarix.Habitus.Geometry;
 using System;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using DRALAVIK.LICAD.BricsCAD;
 
 namespace DRALAVIK.BricsCAD.Plugin
 {

@@ -14,7 +14,6 @@ using System.Text.RegularExpressions;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
 
-using static DRALAVIK.BricsCAD.Plugin.BlocksXData;
 
 namespace DRALAVIK.BricsCAD.Plugin
 {

@@ -6,7 +6,6 @@ using Bricscad.Windows;
 using DRALAVIK.Plugin;
 using DRALAVIK.Plugin.Views;
 using DRALAVIK.Support.OLE;
-using DRALAVIK.Support.Classes.Win;
 using Application = Bricscad.ApplicationServices.Application;
 using CommandMethod = Teigha.Runtime.CommandMethodAttribute;
 using CommandFlags = Teigha.Runtime.CommandFlags;
@@ -32,6 +31,7 @@ namespace DRALAVIK.BricsCAD.Plugin
     private const string CMD_RUN_LICAD4 = CMD_PREFIX + "LICAD4";
     private const string CMD_RUN_LICAD5 = CMD_PREFIX + "LICAD5";
     private const string CMD_RUN_LICAD_MOD = CMD_PREFIX + "LICADmod";
+    private const string CMD_ANALYZE = CMD_PREFIX + "LIAnalyze";
     /// <summary>
     /// Support configuration 1 to 5 used by LICAD; it is passed by reference, so CreateSupport may
     /// change it for the next run.
@@ -289,6 +289,41 @@ namespace DRALAVIK.BricsCAD.Plugin
         sInfos += "=========================================================================" + GlobalConsts.CRLF;
 
         GlobalFunctions.ShowExceptionMessage( sInfos, ex );
+      }
+    }
+
+    /// <summary>
+    /// Lists the supports of the drawing by hanger mark. BricsCAD has no pipe ports to connect a
+    /// support to (BlockGroupSingleton.ConnectSupportToPipe), so every support is listed as not
+    /// connected.
+    /// </summary>
+    [CommandMethod( CMD_ANALYZE, CommandFlags.UsePickSet )]
+    public static void lise_analyze()
+    {
+      try
+      {
+        var doc = Application.DocumentManager.MdiActiveDocument;
+        var text = new StringBuilder( Environment.NewLine + Properties.Resources.DRALAVIK_hangers + " - " + Properties.Resources.Not_connected + ":" );
+        using( DatabaseAccess dba = DatabaseAccess.Create( doc, true ) )
+        {
+          var bt = (Teigha.DatabaseServices.BlockTable)dba.GetObject( dba.Database.BlockTableId, Teigha.DatabaseServices.OpenMode.ForRead );
+          foreach( Teigha.DatabaseServices.ObjectId id in bt )
+          {
+            var btr = (Teigha.DatabaseServices.BlockTableRecord)dba.GetObject( id, Teigha.DatabaseServices.OpenMode.ForRead, true );
+            if( btr.IsErased ) continue;
+            foreach( Teigha.DatabaseServices.ObjectId refId in btr.GetBlockReferenceIds( true, false ) )
+            {
+              var data = XData.GetExtensionData( dba, dba.GetObject( refId, Teigha.DatabaseServices.OpenMode.ForRead ) );
+              var mark = data == null ? null : XData.GetSupportValue( data, Teigha.DatabaseServices.DxfCode.ExtendedDataAsciiString, "Hangermark" )?.ToString();
+              if( mark != null ) text.Append( Environment.NewLine + mark );
+            }
+          }
+        }
+        doc.Editor.WriteMessage( text + Environment.NewLine );
+      }
+      catch( Exception ex )
+      {
+        GlobalFunctions.ShowExceptionMessage( ex );
       }
     }
 

@@ -1,5 +1,4 @@
 using Bricscad.ApplicationServices;
-using DRALAVIK.LICAD.Model;
 using DRALAVIK.Support.OLE.Project;
 using System;
 using Teigha.DatabaseServices;

@@ -87,7 +87,7 @@ namespace DRALAVIK.BricsCAD.Plugin
 
 		private static void Importer_UnKnownVersionException(DRALAVIK.LICAD.Versions.UnKnownVersionException uvex)
 		{
-			Version PluginVersion = Assembly.GetCallingAssembly().GetName().Version;
+			System.Version PluginVersion = Assembly.GetCallingAssembly().GetName().Version;
 			FileInfo fi = new FileInfo(currentL3Dfile);
 			// A missing major or minor version of the file is shown as "?".
 			string MajorVersion = uvex.UnknownMajorVersion.HasValue ? uvex.UnknownMajorVersion.Value.ToString() : "?";

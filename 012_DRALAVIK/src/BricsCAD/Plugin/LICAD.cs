@@ -1,7 +1,7 @@
 using Bricscad.ApplicationServices;
+using BricscadApplication = Bricscad.ApplicationServices.Application;
 using DRALAVIK.BricsCAD.Plugin.Jig;
 using DRALAVIK.BricsCAD.Plugin.Properties;
-using DRALAVIK.Product;
 using DRALAVIK.Support.Classes;
 using DRALAVIK.Support.Interface;
 using DRALAVIK.Support.OLE;
@@ -95,7 +95,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                     if (projectInfo == null && prjInfo != null)
                     {
                         // tell configuration system about the current project
-                        var PC = Configuration.Instance.CurrentDrawingSettings.ProjectConfiguration;
+                        var PC = Configuration.Instance.CurrentDrawingSettings.ProjectConfiguration ?? new ProjectConfiguration();
                         PC.CurrentProject = prjInfo;
                         // The configuration is assigned back to the settings property, not only
                         // changed in place, so that the setter runs.

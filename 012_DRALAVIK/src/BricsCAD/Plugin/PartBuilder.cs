@@ -1,17 +1,14 @@
 using Bricscad.ApplicationServices;
+using BricscadApplication = Bricscad.ApplicationServices.Application;
 using Bricscad.EditorInput;
 using Dravarix.Dralavik.Constructor;
 using Dravarix.Dralavik.Constructor.SingleParts;
 using DRALAVIK.BricsCAD.Plugin.Jig;
-using DRALAVIK.BricsCAD.Plugin.Primitives.Struct;
 using DRALAVIK.BricsCAD.Plugin.Properties;
 using DRALAVIK.Painter;
-using DRALAVIK.Plugin.Dialogs;
+using static DRALAVIK.Plugin.Dialogs;
 using DRALAVIK.Plugin.Utilities;
-using DRALAVIK.Product;
 using DRALAVIK.Support.Interface;
-using DRALAVIK.Support.Primitives;
-using PrecastElements.Base.GenericList;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -123,7 +120,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                 Document doc = BricscadApplication.DocumentManager.MdiActiveDocument;
                 using (DatabaseAccess da = DatabaseAccess.Create(doc, false))
                 {
-                    var guid = BlockGroupUtils.AddEntityToModelSpace(da, new EntWrapper<Teigha.DatabaseServices.Entity>(s3d), position, CurrentPartInfo);
+                    BlockGroupUtils.AddEntityToModelSpace(da, new[] { s3d }, position, CurrentPartInfo);
                     doc.Editor.Regen();
                 }
             }
@@ -210,7 +207,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                         {
                             using (DatabaseAccess da = DatabaseAccess.Create(doc, false))
                             {
-                                var id = BlockGroupUtils.AddEntityToModelSpace(da, entities2d, Jig.Position, CurrentPartInfo);
+                                BlockGroupUtils.AddEntityToModelSpace(da, entities2d, Jig.Position, CurrentPartInfo);
                                 da.Commit();
                             }
                             doc.Editor.Regen();
@@ -340,7 +337,7 @@ namespace DRALAVIK.BricsCAD.Plugin
             {
                 // Export places every solid at the origin without a jig, so the saved file holds
                 // the part at its construction position.
-                var guid = BlockGroupUtils.AddEntityToModelSpace(da, new EntWrapper<Teigha.DatabaseServices.Entity>(s3d), Teigha.Geometry.Point3d.Origin, CurrentPartInfo);
+                BlockGroupUtils.AddEntityToModelSpace(da, new[] { s3d }, Teigha.Geometry.Point3d.Origin, CurrentPartInfo);
             }
         }
 

@@ -2,7 +2,7 @@ using DRALAVIK.LICAD;
 using System.ComponentModel;
 using System;
 using System.Runtime.CompilerServices;
-using static DRALAVIK.BricsCAD.Painter.Interface2D;
+using DRALAVIK.BricsCAD.Painter.Interface2D;
 using DRALAVIK.BricsCAD.Painter;
 
 namespace DRALAVIK.BricsCAD.Plugin

@@ -120,6 +120,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                         // added.
                         if (!BlockGroupSingleton.Instance.DeleteDralavikBlock(dbAccess, support))
                         { 
+                            return;
                         }
 
 
@@ -220,7 +221,8 @@ namespace DRALAVIK.BricsCAD.Plugin
                             SupportBuilder.Parts.Add(new Tuple<Entity, ConstructionPart>(entity, SupportBuilder.Parts[0].Item2));
                         }
 
-                        var extent = BlockGroupSingleton.Instance.AddEntitiesAsSupport(dbAccess, constructionGroup, SupportBuilder.Parts, Assembly.GetExecutingAssembly().GetName().Name);
+                        // Supports built from LICAD over OLE are marked "LICAD_OLE", so erasing one removes it from LICAD too.
+                        var extent = BlockGroupSingleton.Instance.AddEntitiesAsSupport(dbAccess, constructionGroup, SupportBuilder.Parts, fromL3D ? Assembly.GetExecutingAssembly().GetName().Name : "LICAD_OLE");
                         // Zooms only when both the setting and the static switch allow it, and
                         // never after a drag.
                         if (Settings.Instance.Settings3D.ZoomToSupport && SupportBuilder.UseZoomToSupport && wasDragged != true)

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using Dravarix.Habitus.Geometry;
 using DRALAVIK.Support.Interface;
-using Plane = Dravarix.Habitus.Geometry.Plane;
 using Point2D = Dravarix.Habitus.Geometry.Point2D;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
-using Vector2d = Dravarix.Habitus.Geometry.Vector2d;
 using Vector3d = Teigha.Geometry.Vector3d;
-using Vector3dEx = Dravarix.Habitus.Geometry.Vector3d;
 
 namespace DRALAVIK.BricsCAD.Plugin
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using static DRALAVIK.BricsCAD.Painter.Interface2D;
+using DRALAVIK.BricsCAD.Painter.Interface2D;
 
 namespace DRALAVIK.BricsCAD.Plugin
 {

@@ -366,6 +366,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                     double pd = Info.PipeDiameter;
                     if (double.IsNaN(pd) || pd == 0)
                         pd = 300;
+                    Info.PipeDiameter = pd;
 
                     // Select support connections
                     if (Info.ConfigNo == 1)

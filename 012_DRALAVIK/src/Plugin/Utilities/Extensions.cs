@@ -38,15 +38,15 @@ namespace DRALAVIK.Plugin.Utilities
                 case Products.Views.Projection2D.Front:
                     return (Flat2D.Projection.Front);
                 case Products.Views.Projection2D.Rear:
-                    return (Flat2D.Projection.Rear);
+                    return (Flat2D.Projection.Back);
                 case Products.Views.Projection2D.Left:
                     return (Flat2D.Projection.Left);
                 case Products.Views.Projection2D.Right:
                     return (Flat2D.Projection.Right);
                 case Products.Views.Projection2D.Top:
-                    return (Flat2D.Projection.Top);
+                    return (Flat2D.Projection.Up);
                 case Products.Views.Projection2D.Bottom:
-                    return (Flat2D.Projection.Bottom);
+                    return (Flat2D.Projection.Down);
                 default:
                     {
                         throw (new Exception($"invalid 2D projection {p}"));

@@ -1,3 +1,4 @@
+using DRALAVIK.Support.OLE.WPF.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,7 +64,7 @@ namespace DRALAVIK.Plugin.Views
                 // current drawing has settings. On an exception the dialog stays open and the
                 // message is shown.
                 BricsCAD.Plugin.Settings.Instance.SaveUserSettings();
-                var ds = Configuration.Instance.CurrentDrawingSettings;
+                var ds = Configuration.CurrentDrawingSettings;
                 if (ds != null)
                     ds.ProjectConfiguration = projectConfigCtrl.Model.Data;
 
@@ -94,12 +95,12 @@ namespace DRALAVIK.Plugin.Views
                 Document doc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
                 using (var DA = BricsCAD.Plugin.DatabaseAccess.Create(doc, true))
                 {
-                    LayerTable LayerTable4Layer = (LayerTable)DA.GetObject(DA.Database.LayerTableId);
+                    LayerTable LayerTable4Layer = (LayerTable)DA.GetObject(DA.Database.LayerTableId, OpenMode.ForRead);
 
                     // The same layer names, in table order, fill both lists.
                     foreach (ObjectId id in LayerTable4Layer)
                     {
-                        LayerTableRecord ltr = (LayerTableRecord)DA.GetObject(id);
+                        LayerTableRecord ltr = (LayerTableRecord)DA.GetObject(id, OpenMode.ForRead);
                         LayerSupport.Add(ltr.Name);
                         LayerHangermark.Add(ltr.Name);
                     }

@@ -109,7 +109,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
                             // and the error is only logged.
                             foreach (var oidKVP in deletedOids)
                             {
-                                _ = LICAD.DelSupport(oidKVP.Value);
+                                LICAD.DelSupport(oidKVP.Value);
                             }
                             break;
                         }
@@ -152,11 +152,11 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
             {
                 if (obj is Entity supportEnt)
                 {
-                    _ = Transform.Move(supportEnt, move);
+                    Transform.Move(supportEnt, move);
 
                     BlockGroupSingleton.Instance.AddPortToSupport(dba, supportOId, oPort);
                     BlockGroupSingleton.Instance.ConnectSupportToPipe(dba, supportOId, pipeOId);
-                    _ = dba.Commit();
+                    dba.Commit();
                 }
             }
         }

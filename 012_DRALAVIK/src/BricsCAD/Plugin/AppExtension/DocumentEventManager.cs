@@ -115,7 +115,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
             {
                 // The support layer check is repeated here and on activation so every drawing gets
                 // it, not only those open at start-up.
-                CheckSettings.CheckDoc4DralavikSupportLayer(silent: true);
+                CheckSettings.CheckDoc4DralavikSupportLayer(OnlyInfo: true);
 
                 GlobalFunctions.LogAndPrint(e.Document.Name + " created");
 
@@ -140,7 +140,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
 
             try
             {
-                CheckSettings.CheckDoc4DralavikSupportLayer(silent: true);
+                CheckSettings.CheckDoc4DralavikSupportLayer(OnlyInfo: true);
             }
             catch (Exception ex)
             {

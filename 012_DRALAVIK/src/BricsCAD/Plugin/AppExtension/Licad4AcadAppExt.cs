@@ -26,7 +26,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
     {
         public Licad4AcadAppExt() : base() { }
 
-        private DocumentEventManager DocEventMgr;
+        private static DocumentEventManager DocEventMgr;
 
         /// <summary>
         /// Called by the host once when the assembly loads; a failure is reported and then
@@ -79,7 +79,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
                 // First access creates the singleton, which hooks every drawing already open.
                 DocEventMgr = DocumentEventManager.Instance;
 
-                CheckSettings.CheckAll(silent: true);
+                CheckSettings.CheckAll(OnlyInfo: true);
 
                 // Started last and not awaited, so Initialize returns while the catalogue may
                 // still be loading.
@@ -127,9 +127,8 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
             var ActualType = MethodInfo.GetCurrentMethod().DeclaringType.FullName;
             GlobalFunctions.LogAndPrint(ActualType + "." + ActualMethod + " started");
 
-            // The return value is discarded; event handling is detached whether or not saving
-            // succeeded.
-            _ = Settings.Instance.SaveUserSettings();
+            // Event handling is detached after the settings are saved.
+            Settings.Instance.SaveUserSettings();
 
             // disable event capturing
             DocEventMgr?.DisableEventHandling();

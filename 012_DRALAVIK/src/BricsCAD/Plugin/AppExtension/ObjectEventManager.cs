@@ -101,7 +101,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
                         if (data != null)
                         {
                             var hanM = XData.GetSupportValue(data, DxfCode.ExtendedDataAsciiString, "Hangermark")?.ToString() ?? string.Empty;
-                            var supGenBy = XData.GetSupportValue(data, DxfCode.ExtendedDataAsciiString, reservedWord: "SupGenBy")?.ToString() ?? string.Empty;
+                            var supGenBy = XData.GetSupportValue(data, DxfCode.ExtendedDataAsciiString, key: "SupGenBy")?.ToString() ?? string.Empty;
                             // Only objects with a non-empty hanger mark and SupGenBy exactly
                             // "LICAD_OLE" (case-sensitive) are recorded; a missing value counts as
                             // empty.
