@@ -8,7 +8,7 @@ namespace DRALAVIK.MicroStation.AddIn {
     /// Provides support for extending MicroStation design files with custom data and behavior.
     /// Defines a taskID required to run the AddIn in MicroStation. 
     /// </summary>
-    [Bentley.MstnPlatformNET.AddInAttribute(MdlTaskID = "LISEGAADDIN")]
+    [Bentley.MstnPlatformNET.AddInAttribute(MdlTaskID = "LISEGAADDIN", KeyinTree = "DRALAVIK.MicroStation.AddIn.commands.xml")]
     public class AddIn : Bentley.MstnPlatformNET.AddIn {
         #region Attributes
 
@@ -32,6 +32,7 @@ namespace DRALAVIK.MicroStation.AddIn {
             
             // Loads (and parses) the static plugin-settings.
             PluginSettings.Instance.Initialize();
+            DRALAVIK.MicroStation.Painter.Settings.Init(PluginSettings.Instance);
 
             // Loads the DRALAVIK single-part catalog asynchronously, so the MicroStation user can work immediately
             // and has not to wait until the comfort functions of this plugin could be used. 

@@ -38,7 +38,7 @@ namespace DRALAVIK.MicroStation.AddIn
         private DPoint3d ConPoint = DPoint3d.Zero;
         private DPoint3d ConPoint2 = DPoint3d.Zero;
         private DPoint3d TrapezePoint = DPoint3d.Zero;
-        private readonly double PipeDiameter;
+        private double PipeDiameter;
 
         private CreateLicadTool()
             : base(0, 0)
@@ -178,10 +178,13 @@ namespace DRALAVIK.MicroStation.AddIn
                     {
                         var SupportOrientation = DVector3d.UnitX;
                         var ConPointNormal = DVector3d.UnitX;
-                        var ConPoint2 = DPoint3d.Zero;
+                        // The second rod sits opposite the connection point, mirrored through the
+                        // pipe centre in plan, at the height of the second click.
+                        var ConPoint2 = new DPoint3d(2 * PipeCenter.X - ConPoint.X, 2 * PipeCenter.Y - ConPoint.Y, TrapezePoint.Z);
                         var ConPoint2Normal = DVector3d.UnitX;
                         double Trapeze2Zoffset = 0;
-                        double Width = 0;
+                        // Twice the plan distance from the pipe centre to the connection point.
+                        double Width = 2 * DistanceXYInMM(PipeCenter, ConPoint);
                         const string PipeKind = "H";
                         var sHangerMarkNo = $"Test_{new Random().Next(10000, 99999)}" ;
                         RunLicad(null, sHangerMarkNo, ConfigNo, PipeCenter, SupportOrientation, ConPoint, ConPointNormal, ConPoint2, ConPoint2Normal, PipeDiameter, Trapeze2Zoffset, Width, PipeKind);
@@ -195,9 +198,14 @@ namespace DRALAVIK.MicroStation.AddIn
             return false;
         }
 
+        private static double DistanceXYInMM(DPoint3d a, DPoint3d b)
+        {
+            var d = a - b;
+            return global::UnitConverter.Uors2mm(Math.Sqrt(d.X * d.X + d.Y * d.Y));
+        }
+
         /// <summary>
-        /// Only the first and third clicks store a point here; the second click only advances
-        /// State.
+        /// The clicks are the pipe centre, the trapeze point and the connection point.
         /// </summary>
         private bool OnDataButtonConfig5(DgnButtonEvent ev)
         {
@@ -207,6 +215,9 @@ namespace DRALAVIK.MicroStation.AddIn
             {
                 case 1:
                     PipeCenter = ev.Point;
+                    break;
+                case 2:
+                    TrapezePoint = ev.Point;
                     break;
                 case 3:
                     ConPoint = ev.Point;
@@ -218,8 +229,10 @@ namespace DRALAVIK.MicroStation.AddIn
                         // is 4.
                         var ConComDist = DPoint3d.Zero;
                         var ConPoint2Normal = DVector3d.UnitX;
-                        double Trapeze2Zoffset = 0;
-                        double Width = 0;
+                        // The trapeze lies as far below or above the pipe centre as the trapeze
+                        // point, and is twice its plan distance wide.
+                        double Trapeze2Zoffset = global::UnitConverter.Uors2mm(Math.Abs(PipeCenter.Z - TrapezePoint.Z));
+                        double Width = 2 * DistanceXYInMM(PipeCenter, TrapezePoint);
                         const string PipeKind = "H";
                         var sHangerMarkNo = $"Test_{new Random().Next(10000, 99999)}" ;
                         RunLicad(null, sHangerMarkNo, ConfigNo, PipeCenter, SupportOrientation, ConPoint, ConPointNormal, ConComDist, ConPoint2Normal, PipeDiameter, Trapeze2Zoffset, Width, PipeKind);
@@ -263,9 +276,9 @@ namespace DRALAVIK.MicroStation.AddIn
         private List<Element> DrawConfigSketch1(DPoint3d Point1, DPoint3d Point2)
         {
             var model = Session.Instance.GetActiveDgnModel();
-            // PipeDiameter is readonly and not set in the constructor, so it stays 0 here and the
-            // sketch uses 300 mm, a radius of 150 mm.
-            var PipeRadius = UnitConverter.mm2Uors(Math.Abs(PipeDiameter) <= 10 ? 300 : PipeDiameter) / 2;
+            // A PipeDiameter of 10 mm or less, 0 when the key-in gave none, draws 300 mm, a radius of
+            // 150 mm.
+            var PipeRadius = global::UnitConverter.mm2Uors(Math.Abs(PipeDiameter) <= 10 ? 300 : PipeDiameter) / 2;
             // With rows (0,0,1), (0,1,0) and (-1,0,0), the circle lies in the YZ plane, as a
             // cross-section of a pipe running along X. This matches the other sketches, which are
             // all drawn at X = 0.
@@ -296,7 +309,7 @@ namespace DRALAVIK.MicroStation.AddIn
 
             var returnList = new List<Element>();
             DgnModel dgnModel = Session.Instance.GetActiveDgnModel();
-            var uorsFactor = UnitConverter.Millimeter2Uors;
+            var uorsFactor = global::UnitConverter.Millimeter2Uors;
             for (int i = 0; i < pointList.Count; i++)
             {
                 // Scale from millimetres to UORs first, then add TopConPoint, which is already in
@@ -341,7 +354,7 @@ namespace DRALAVIK.MicroStation.AddIn
             var P6 = P1;
             P6.Y *= -1;
             // Same order as in Federstütze: scale to UORs, then move to PipeCenter.
-            var uorsFactor = UnitConverter.Millimeter2Uors;
+            var uorsFactor = global::UnitConverter.Millimeter2Uors;
             var ArcRadius = PipeRadius * uorsFactor;
             P1 *= uorsFactor;
             P2 *= uorsFactor;
@@ -384,7 +397,7 @@ namespace DRALAVIK.MicroStation.AddIn
                 case 1:
                     Point1 = ev.Point;
                     Point2 = Point1;
-                    Point2.Z += UnitConverter.mm2Uors(1500);
+                    Point2.Z += global::UnitConverter.mm2Uors(1500);
                     break;
                 case 2:
                     Point1 = PipeCenter;
@@ -406,7 +419,7 @@ namespace DRALAVIK.MicroStation.AddIn
             elemList.AddRange(Rohrlager(Point1, 300, 200, 400));
             // Places the Federstütze top 600 mm below the pipe centre. With these sizes its box
             // spans 750 to 1200 mm below the centre.
-            elemList.AddRange(Federstütze(new DPoint3d(Point1.X, Point1.Y, Point1.Z - UnitConverter.mm2Uors(600)), 300, 450, 100, 600));
+            elemList.AddRange(Federstütze(new DPoint3d(Point1.X, Point1.Y, Point1.Z - global::UnitConverter.mm2Uors(600)), 300, 450, 100, 600));
             return elemList;
         }
 
@@ -419,7 +432,7 @@ namespace DRALAVIK.MicroStation.AddIn
                 case 1:
                     Point1 = ev.Point;
                     Point2 = Point1;
-                    Point2.Z += UnitConverter.mm2Uors(1500);
+                    Point2.Z += global::UnitConverter.mm2Uors(1500);
                     break;
                 case 2:
                     Point1 = PipeCenter;
@@ -438,7 +451,7 @@ namespace DRALAVIK.MicroStation.AddIn
         {
             var model = Session.Instance.GetActiveDgnModel();
             var rmat = IsTopCenter ? DMatrix3d.Identity : DMatrix3d.Rotation(0, Angle.FromDegrees(180));
-            var uorsFactor = UnitConverter.Millimeter2Uors;
+            var uorsFactor = global::UnitConverter.Millimeter2Uors;
             // The last point repeats the first, so the loop also draws the closing edge.
             var pointList = new List<DPoint3d>() {
                                       (DPoint3d)(rmat * (uorsFactor * new DVector3d(  0, -Width / 2,       0 ))),
@@ -464,7 +477,7 @@ namespace DRALAVIK.MicroStation.AddIn
         {
             var model = Session.Instance.GetActiveDgnModel();
             var rmat = DMatrix3d.Identity;
-            var uorsFactor = UnitConverter.Millimeter2Uors;
+            var uorsFactor = global::UnitConverter.Millimeter2Uors;
             var pointList = new List<DPoint3d>() {
                                       (DPoint3d)(rmat * (uorsFactor * new DVector3d(0,  -Width / 2 ,                    0 ))),
                                       (DPoint3d)(rmat * (uorsFactor * new DVector3d(0,  -Width / 2 ,          -Height / 2))),
@@ -485,7 +498,7 @@ namespace DRALAVIK.MicroStation.AddIn
         private List<Element> DrawConfigSketch4Hori(DPoint3d Point1, DPoint3d Point2, DPoint3d Point3)
         {
             var model = Session.Instance.GetActiveDgnModel();
-            var uorsFactor = UnitConverter.Millimeter2Uors;
+            var uorsFactor = global::UnitConverter.Millimeter2Uors;
             //Dimensions...
             var D = 1200;
             var roeDia = 300;
@@ -509,7 +522,7 @@ namespace DRALAVIK.MicroStation.AddIn
         {
             var model = Session.Instance.GetActiveDgnModel();
             var retVal = new List<Element>();
-            var uorsFactor = UnitConverter.Millimeter2Uors;
+            var uorsFactor = global::UnitConverter.Millimeter2Uors;
             var D = 1200;
             var B = 300;
             const int L = 1500;
@@ -537,13 +550,13 @@ namespace DRALAVIK.MicroStation.AddIn
             {
                 case 1:
                     Point1 = ev.Point;
-                    Point2 = new DPoint3d(Point1.X, Point1.Y - 500, UnitConverter.mm2Uors(1500));
-                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, UnitConverter.mm2Uors(1500));
+                    Point2 = new DPoint3d(Point1.X, Point1.Y - 500, global::UnitConverter.mm2Uors(1500));
+                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, global::UnitConverter.mm2Uors(1500));
                     break;
                 case 2:
                     Point1 = PipeCenter;
                     Point2 = ev.Point;
-                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, UnitConverter.mm2Uors(1500));
+                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, global::UnitConverter.mm2Uors(1500));
                     break;
                 default:
                     Point1 = DPoint3d.Zero;
@@ -573,13 +586,13 @@ namespace DRALAVIK.MicroStation.AddIn
             {
                 case 1:
                     Point1 = ev.Point;
-                    Point2 = new DPoint3d(Point1.X, Point1.Y - 500, UnitConverter.mm2Uors(1500));
-                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, UnitConverter.mm2Uors(1500));
+                    Point2 = new DPoint3d(Point1.X, Point1.Y - 500, global::UnitConverter.mm2Uors(1500));
+                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, global::UnitConverter.mm2Uors(1500));
                     break;
                 case 2:
                     Point1 = PipeCenter;
                     Point2 = ev.Point;
-                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, UnitConverter.mm2Uors(1500));
+                    Point3 = new DPoint3d(Point1.X, Point1.Y + 500, global::UnitConverter.mm2Uors(1500));
                     break;
             }
             return DrawConfigSketch5(Point1, Point2, Point3, IsHorizontal);
@@ -637,27 +650,33 @@ namespace DRALAVIK.MicroStation.AddIn
         }
 
         /// <summary>
-        /// Restart reinstalls the tool with the same config.
+        /// Restart reinstalls the tool with the same config and pipe diameter.
         /// </summary>
         protected override void OnRestartTool()
         {
-            InstallNewInstance(ConfigNo);
+            InstallNewInstance(ConfigNo, PipeDiameter);
         }
 
-        public static void InstallNewInstance(int ConfigNo = 0)
+        public static void InstallNewInstance(int ConfigNo = 0, double PipeDiameter = 0)
         {
-            using var createLicadTool = new CreateLicadTool();
+            var createLicadTool = new CreateLicadTool();
             createLicadTool.ConfigNo = ConfigNo;
+            createLicadTool.PipeDiameter = PipeDiameter;
             createLicadTool.InstallTool();
         }
 
+        /// <summary>
+        /// The key-in text is the config number, optionally followed by the pipe diameter in mm.
+        /// </summary>
         public static new void StartRunCommand(string unparsed = "")
         {
+            var args = (unparsed ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             // A failed parse leaves 0, and anything outside 1 to 5 becomes 1. For example, "4"
             // gives 4, while "" and "7" both give 1.
-            int.TryParse(unparsed, out var configNum);
+            int.TryParse(args.Length > 0 ? args[0] : "", out var configNum);
             configNum = configNum >= 1 && configNum <= 5 ? configNum : 1;
-            InstallNewInstance(configNum);
+            double.TryParse(args.Length > 1 ? args[1] : "", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var pipeDiameter);
+            InstallNewInstance(configNum, pipeDiameter);
         }
 
         /// <summary>
@@ -724,7 +743,7 @@ namespace DRALAVIK.MicroStation.AddIn
             string minor = uvex.UnknownMinorVersion.HasValue ? uvex.UnknownMinorVersion.Value.ToString() : "?";
             string hint = String.IsNullOrEmpty(uvex.Hint) ? string.Empty : " (" + uvex.Hint + ")";
             var msg = new StringBuilder();
-            msg.AppendLine(string.Format("Your DRALAVIK plugin for AutoCAD has the version number {0}.{1}", pluginVersion.Major, pluginVersion.Minor));
+            msg.AppendLine(string.Format("Your DRALAVIK plugin for MicroStation has the version number {0}.{1}", pluginVersion.Major, pluginVersion.Minor));
             msg.AppendLine("and the LICAD" + hint + " OLE-server has the version " + major + "." + minor + ".");
             msg.AppendLine();
             msg.AppendLine("This LICAD version is not supported by the current plugin.");

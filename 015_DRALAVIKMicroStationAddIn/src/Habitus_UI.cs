@@ -5,8 +5,6 @@ using System.IO;
 
 namespace DRALAVIK.MicroStation.AddIn
 {
-    using DRALAVIK.Licad;
-
     /// <summary>
     /// User settings read and written by XmlSerializer. The property initialisers provide the
     /// defaults for any element missing from the file.
@@ -40,14 +38,17 @@ namespace DRALAVIK.MicroStation.AddIn
         public Boolean LoggingEnabled { get; set; }
         public Boolean SuppressEInvalidExceptions { get; set; }
         public Boolean ReOpenPlacePartDialog { get; set; }
+
+        /// <summary>
+        /// Draws parts in the colours the catalogue names (see ClsLicad4MSdotNetGlobalXmlConfig).
+        /// </summary>
+        public Boolean UseColorsFromCatalog { get; set; } = true;
     }
 }
 
 
 namespace DRALAVIK.MicroStation.AddIn
 {
-    using DRALAVIK.Licad;
-
     [XmlRoot("GlobalConfiguration")]
     public class ClsLicad4MSdotNetGlobalXmlConfig
     {

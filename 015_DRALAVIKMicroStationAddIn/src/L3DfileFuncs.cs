@@ -34,7 +34,7 @@ namespace DRALAVIK.MicroStation.AddIn
             string CADsubVer = uvex.UnknownMinorVersion.HasValue ? uvex.UnknownMinorVersion.Value.ToString() : "?";
             var versionHint = (String.IsNullOrEmpty(uvex.Hint)) ? string.Empty : (" (" + uvex.Hint + ")");
             StringBuilder sb = new StringBuilder();
-            sb.AppendLine("Your DRALAVIK plugin for AutoCAD has the version number " + assemblyVersion.Major + "."+ assemblyVersion.Minor);
+            sb.AppendLine("Your DRALAVIK plugin for MicroStation has the version number " + assemblyVersion.Major + "."+ assemblyVersion.Minor);
             sb.AppendLine("and the selected L3D file \"" + fileinfo.Name + "\" was build by LICAD" + versionHint + " version " + CADver + "." + CADsubVer + ".");
             sb.AppendLine();
             sb.AppendLine("This file version is not supported by the current plugin.");
@@ -205,7 +205,7 @@ namespace DRALAVIK.MicroStation.AddIn
                 if (sb.Length > 0)
                 {
                     showedErrorMessage = true;
-                    string msg = string.Format(Properties.Resources.L3D_import_with_errors, FinishedMessage(sum));
+                    string msg = Properties.Resources.L3D_import_with_errors + ": " + FinishedMessage(sum);
                     // show detination "errors" or "warnings". the othe informations nor shown in message center.
                     var message = new NotifyMessageDetails(OutputMessagePriority.Error, msg, sb.ToString(), (NotifyTextAttributes)128, OutputMessageAlert.Dialog);
                     NotificationManager.OutputMessage(message);

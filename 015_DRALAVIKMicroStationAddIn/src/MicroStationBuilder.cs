@@ -1,5 +1,4 @@
 using DRALAVIK.MicroStation.AddIn.Extensions;
-using DRALAVIK.Support.Classes.GeometryUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +7,6 @@ using Bentley.DgnPlatformNET;
 using Bentley.DgnPlatformNET.Elements;
 using Bentley.GeometryNET;
 using Bentley.MstnPlatformNET;
-using Solid = DRALAVIK.Support.OLE.Solid;
 using ArcSegment = Dravarix.Habitus.Geometry.Curves.ArcSegment;
 using PositionWithFillet = Dravarix.Habitus.Geometry.Curves.PositionWithFillet;
 using Arc = Dravarix.Habitus.Geometry.Arc;
@@ -102,7 +100,7 @@ namespace DRALAVIK.MicroStation.AddIn
             // millimetres to drawing units is appended after the world placement, so it applies to
             // translations too. For example, a part 10 mm along X ends up at 10 ×
             // Millimeter2UorsVector.X units.
-            transform.Scale(UnitConverter.Millimeter2UorsVector);
+            transform.Scale(global::UnitConverter.Millimeter2UorsVector);
 
             if (graphic != null)
                 graphic.ApplyTransform(new TransformInfo(transform.ToDTransform3d()));
@@ -491,10 +489,10 @@ namespace DRALAVIK.MicroStation.AddIn
 
             SolidPrimitive swept = SolidPrimitive.CreateDgnRotationalSweep(new DgnRotationalSweepDetail(curveVector, DRa, swAngle, true));
             var graphic = DraftingElementSchema.ToElement(activeModel, swept, null);
-            // Unlike Pyramid and Extrusion, the move comes before the orientation transform, so
-            // data.Origin is rotated together with the solid.
-            graphic.Move(data.Origin);
+            // As in Pyramid and Extrusion, the orientation comes before the move, so data.Origin
+            // is not rotated.
             graphic.TransformBy(data.Orientation);
+            graphic.Move(data.Origin);
 
             return NewSolid(MethodBase.GetCurrentMethod().Name, graphic);
         }

@@ -1,4 +1,3 @@
-using DRALAVIK.Logging;
 using DRALAVIK.Products.Model;
 using DRALAVIK.Products.Views;
 using System;
@@ -117,7 +116,7 @@ namespace DRALAVIK.MicroStation.AddIn
 			cell.AddToModel();
 
 			// Add LiCAD Item Type Attributes
-			DralavikItemTypeLibrary.AttachPartDataToPartCell(cell, cellName);
+			DralavikItemTypeLibrary.AttachPartDataToPartCell(cell, _SelectedPart.DralavikPart.Caption);
 
 			// End tool
 			ExitTool();

@@ -56,7 +56,7 @@ namespace DRALAVIK.MicroStation.AddIn
 			var info=model.GetModelInfo();
 			// Coordinates are given in millimetres and scaled to UORs. The five points give four
 			// lines: three sides of a 100 mm square and half of the fourth.
-			double scale = UnitConverter.Millimeter2Uors;
+			double scale = global::UnitConverter.Millimeter2Uors;
 
 			var points = new List<DPoint3d>();
 

@@ -1,4 +1,3 @@
-using Antlr4.Runtime;
 using Dravarix.Habitus.Geometry;
 using Dravarix.Habitus.Geometry.Curves;
 using Dravarix.Habitus.Model.Primitives;

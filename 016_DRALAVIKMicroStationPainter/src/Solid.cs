@@ -132,7 +132,7 @@ namespace DRALAVIK.MicroStation.Painter {
                 Console.WriteLine(String.Format("{0}.{1}({2}) Exception: {3}", this, MethodBase.GetCurrentMethod().Name, solid, e1));
                 throw;
             }
-            if (!Element.IsValid) {
+            if (Element != null && !Element.IsValid) {
                 throw new Exception("Solid.Unite: resulting element is not valid!");
             }
             return this;

@@ -181,9 +181,7 @@ namespace DRALAVIK.MicroStation.Painter
             if (Settings.Instance.HangerMarkVisible) {
                 try {
                     string hangerMark = SupportName;
-                    if (String.IsNullOrEmpty(hangerMark)) {
-                        return;
-                    }
+                    if (!String.IsNullOrEmpty(hangerMark)) {
                     Level hangerMarkLevel = FindLevel(Settings.Instance.HangermarkLevel);
                     Bentley.Interop.MicroStationDGN.Point3d textOrigin = Origin.ToPoint3d();
                     Matrix3d rotation = ComApp.Matrix3dIdentity();
@@ -198,6 +196,7 @@ namespace DRALAVIK.MicroStation.Painter
                     // A half turn about the X axis through the origin.
                     text.Rotate(ref textOrigin, Math.PI, 0, 0);
                     elements.Add(text);
+                    }
                 } catch (Exception ex) {
                     // A failure here drops only the mark; the cross and the support are still
                     // built.

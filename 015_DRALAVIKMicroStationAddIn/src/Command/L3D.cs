@@ -1,6 +1,5 @@
 using Bentley.Interop.MicroStationDGN;
 using Bentley.MicroStation.InteropServices;
-using DRALAVIK.Support.Common;
 using System;
 using System.Text;
 

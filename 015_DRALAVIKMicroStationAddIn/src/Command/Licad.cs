@@ -1150,6 +1150,12 @@ namespace DRALAVIK.MicroStation.AddIn.Command
                 ActiveTool.Set(args[1]);
             }
 
+            // The optional third argument is the pipe diameter in mm.
+            if (3 <= args.Length && double.TryParse(args[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var pipeDiameter))
+            {
+                ActiveTool.PipeDiameter = pipeDiameter;
+            }
+
             BentleyInteropClasses.ComApp.CommandState.StartPrimitive(ActiveTool, false);
             BentleyInteropClasses.ComApp.CommandState.StartDynamics();
         }
@@ -1350,7 +1356,7 @@ namespace DRALAVIK.MicroStation.AddIn.Command
                 : " (" + uvex.Hint + ")";
 
             StringBuilder str = new StringBuilder();
-            str.AppendLine(string.Format("Your DRALAVIK plugin for MicroStation V8i has the version number {0}.{1}",
+            str.AppendLine(string.Format("Your DRALAVIK plugin for MicroStation has the version number {0}.{1}",
                 v.Major, v.Minor));
             str.AppendLine("and the LICAD" + hint + " OLE server has version " + major + "." + minor + ".");
             str.AppendLine();

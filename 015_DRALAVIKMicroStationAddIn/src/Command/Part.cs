@@ -55,7 +55,7 @@ namespace DRALAVIK.MicroStation.AddIn.Command
         
         
         // construction of the part being displayed
-        private Solid CurrentSolid
+        private DRALAVIK.MicroStation.Painter.Solid CurrentSolid
         {
             get;
             set;

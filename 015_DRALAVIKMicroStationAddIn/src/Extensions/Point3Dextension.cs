@@ -30,7 +30,7 @@ namespace DRALAVIK.MicroStation.AddIn.Extensions
         {
             // Each axis is converted from UORs to millimetres separately, and the result leaves
             // the Bentley types for Point.
-            return new Point(UnitConverter.Uors2mm(Dpoint3D.X), UnitConverter.Uors2mm(Dpoint3D.Y), UnitConverter.Uors2mm(Dpoint3D.Z));
+            return new Point(global::UnitConverter.Uors2mm(Dpoint3D.X), global::UnitConverter.Uors2mm(Dpoint3D.Y), global::UnitConverter.Uors2mm(Dpoint3D.Z));
         }
     }
 }
