@@ -736,7 +736,7 @@ namespace DRALAVIK.MicroStation.AddIn
 
         private static void LicadOle_UnKnownVersionException(Versions.UnKnownVersionException uvex)
         {
-            Version pluginVersion = Assembly.GetCallingAssembly().GetName().Version;
+            System.Version pluginVersion = Assembly.GetCallingAssembly().GetName().Version;
             // A missing part of the server version is shown as "?", so a known major with an
             // unknown minor reads as the major followed by ".?".
             string major = uvex.UnknownMajorVersion.HasValue ? uvex.UnknownMajorVersion.Value.ToString() : "?";

@@ -220,11 +220,13 @@ namespace Bentley.DgnPlatformNET
         ConstructionModify = 1
     }
 
-    /// <summary>Draws elements temporarily; the stand-in records them.</summary>
+    /// <summary>Draws elements temporarily; the stand-in records the elements of the views' last frame.</summary>
     public class RedrawElems
     {
         internal Viewport Viewport;
-        internal readonly List<Element> Drawn = new List<Element>();
+        internal static readonly List<Element> Drawn = new List<Element>();
+
+        public RedrawElems() { Drawn.Clear(); }
 
         public void SetDynamicsViewsFromActiveViewSet(Viewport viewport) { Viewport = viewport; }
         public DgnDrawMode DrawMode { get; set; }
@@ -275,9 +277,11 @@ namespace Bentley.DgnPlatformNET
 
         protected virtual void Dispose(bool disposing) { }
 
+        /// <summary>A disposed tool is no longer installed.</summary>
         public void Dispose()
         {
             Dispose(true);
+            if (Active == this) Active = null;
         }
     }
 
