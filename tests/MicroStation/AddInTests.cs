@@ -23,7 +23,7 @@ namespace DRALAVIK.Tests.MicroStationAddIn
         /// <summary>The key-in table the add-in attribute names.</summary>
         private static XDocument KeyinTree()
         {
-            var attribute = AddIn.GetTypes().Select(t => t.GetCustomAttribute<AddInAttribute>()).Single(a => a != null);
+            var attribute = typeof(global::DRALAVIK.MicroStation.AddIn.AddIn).GetCustomAttribute<AddInAttribute>();
             Assert.Equal("LISEGAADDIN", attribute.MdlTaskID);
             using (var stream = AddIn.GetManifestResourceStream(attribute.KeyinTree))
                 return XDocument.Load(stream);
