@@ -145,6 +145,12 @@ namespace DRALAVIK.S3D.Content.Support.Symbols.Geometry
 
             BeforeModification();
             Solids.Add(solid);
+
+            // Only the top-level painter hands its solids to the builder
+            if (!(this is Sub))
+            {
+                Builder.InsertPart(solid, Depth);
+            }
         }
 
         protected virtual void AddUnion(IEnumerable<Solid> solids)
@@ -166,9 +172,7 @@ namespace DRALAVIK.S3D.Content.Support.Symbols.Geometry
                 return;
             }
 
-            // Each union re-inserts every solid collected so far, not just the new ones, so a
-            // painter that closes two subs sends the first sub's solids to the builder twice.
-            foreach (Solid solid in Solids.ToList())
+            foreach (Solid solid in solids)
             {
                 Builder.InsertPart(solid, Depth);
             }

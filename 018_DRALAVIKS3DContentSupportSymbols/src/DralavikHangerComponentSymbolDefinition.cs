@@ -17,6 +17,7 @@ using DRALAVIK.S3D.Content.Support.Symbols.Geometry;
 using Dravarix.Habitus.Geometry;
 using System.Windows.Media.Media3D;
 using System.Runtime.CompilerServices;
+using Vector = Ingr.SP3D.Common.Middle.Vector;
 
 
 namespace DRALAVIK.S3D.Content.Support.Symbols
@@ -69,7 +70,7 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
 
 
         #region Definitions
-        private readonly List<string> IgnoreList = new List<string>() { "InvertE", "BLOCK_POS", "BLOCK_NEG" };
+        private readonly List<string> IgnoreList = new List<string>() { "INVERTE", "BLOCK_POS", "BLOCK_NEG" };
         private readonly Guid MyGuid;
         private IDralavikType _LiType;
         protected int mOutputCounter = 2;
@@ -106,8 +107,7 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
             return OriginPositions.Top;
         }
         /// <summary>
-        /// "InvertE" normalises to "INVERTE", which is not in IgnoreList, so it is not filtered out
-        /// here. Only BLOCK_POS and BLOCK_NEG match after normalisation.
+        /// Captions are compared upper case with spaces as underscores, so "InvertE" matches "INVERTE".
         /// </summary>
         protected IEnumerable<IParameter> DravarixPartType_FilteredParameters => from p in DravarixCatalogPartType.Parameters where !IgnoreList.Contains(p.Caption.Replace(" ", "_").ToUpper()) select p;
 
@@ -536,7 +536,8 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
         public enum OriginPositions
         {
             Top,
-            Bottom
+            Bottom,
+            DB = Bottom
         }
     }
 }

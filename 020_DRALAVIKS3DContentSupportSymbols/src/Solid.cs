@@ -46,7 +46,7 @@ public class Solid
     /// <summary>
     /// The constructor keeps the geometry data object as given, which may be null.
     /// </summary>
-    public Solid(string type, string name, Geometry3d graphic, object GeometryData)
+    public Solid(string type, string name, Geometry3d graphic = null, object GeometryData = null)
     {
         this.Type    = type;
         this.Name    = name;

@@ -1,7 +1,6 @@
 using Ingr.SP3D.Common.Middle;
 using Ingr.SP3D.Support.Middle;
 using DRALAVIK.LICAD;
-using DRALAVIK.S3D.Catalog;
 using DRALAVIK.S3D.Content.Support.Symbols;
 using DRALAVIK.S3D.Plugin.Views;
 using DRALAVIK.Support.Classes;
@@ -18,6 +17,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Vector = Ingr.SP3D.Common.Middle.Vector;
 
 namespace DRALAVIK.S3D.Plugin
 {
@@ -112,7 +112,8 @@ namespace DRALAVIK.S3D.Plugin
                 result = _genericHelper.GetDataByRule(ProRuleName
                                                      , _selectedSupport
                                                      , out temperature);
-                if (result)
+                // The rule gives 0 when it finds no temperature; the route temperature is kept then.
+                if (result && temperature != 0)
                 {
                   Logger.Mylog($@"------- GetDataByRule(double) return value = {result} and Temp = {temperature} ---------"
                                , 1);
@@ -500,7 +501,7 @@ namespace DRALAVIK.S3D.Plugin
         try
         {
           support = this.Support;
-          sPath   = CatalogsInfo.S3dCatalogPath(ref support);
+          sPath   = CatalogsInfo.S3dCatalogPath(in support);
         }
         catch (Exception ex)
         {
@@ -511,7 +512,7 @@ namespace DRALAVIK.S3D.Plugin
         try
         {
           support = this.Support;
-          sDBName = CatalogsInfo.S3dPartNumber(ref support
+          sDBName = CatalogsInfo.S3dPartNumber(in support
                                                , oActualPart);
         }
         catch (Exception ex)
@@ -563,9 +564,10 @@ namespace DRALAVIK.S3D.Plugin
                                  , $"DRALAVIK_plugin_{startTime:yyyy_MM_dd-HH_mm_ss}.log");
 
       LogInfos?.Add(($"{startTime:yyyy_MM_dd-HH_mm_ss-fff} - method ComputePositions - Start"));
-      // Support is cleared before the build, so a failed or cancelled build leaves NumberParts at
-      // 0 and getPart returning -1 instead of showing the previous support.
+      // Support and part list are cleared before the build, so a failed or cancelled build leaves
+      // NumberParts at 0 and getPart returning -1 instead of showing the previous support.
       Support = null;
+      TmpPartList = null;
       Logger.Mylog(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + "." + System.Reflection.MethodBase.GetCurrentMethod().Name + " called !!!!!!!! "
                    , 100);
       
@@ -821,9 +823,6 @@ namespace DRALAVIK.S3D.Plugin
       lif.Write("Pipe", "Pipe_X", Pipe.Center.X.ToString("F1", EnUsCulture));
       lif.Write("Pipe", "Pipe_Y", Pipe.Center.Y.ToString("F1", EnUsCulture));
       lif.Write("Pipe", "Pipe_Z", Pipe.Center.Z.ToString("F1", EnUsCulture));
-      // Save runs before the steel section is written. The later Writes and the Config entry
-      // therefore reach the file only if IniFile writes each entry through.
-      lif.Save();
 
       // Structural - Connection Point
       List<ConPoint> BuildConPoint = new List<ConPoint>();
@@ -860,6 +859,8 @@ namespace DRALAVIK.S3D.Plugin
       int config = 13;
 
       lif.Write("Licad specific data", "Config", config.ToString());
+      // IniFile writes to a temporary copy; Save brings all entries to the file.
+      lif.Save();
     }
 
     // ---------------------------------------------------------------------

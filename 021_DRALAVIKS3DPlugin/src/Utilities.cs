@@ -39,8 +39,7 @@ namespace DRALAVIK.S3D.Plugin
 
             /// <summary>
             /// Each setter casts with "as", so a value of the wrong boxed type is stored as null
-            /// rather than throwing. For example, passing the int 1 to a double property stores
-            /// null.
+            /// rather than throwing. A double property converts any number, so the int 1 stores 1.0.
             /// </summary>
             private static void SetPropertyValueBoolean(PropertyValueBoolean propertyValueBoolean, object value)
             {
@@ -71,7 +70,7 @@ namespace DRALAVIK.S3D.Plugin
             }
             private static void SetPropertyValueDouble(PropertyValueDouble propertyValueDouble, object value)
             {
-                propertyValueDouble.PropValue = value as double?;
+                propertyValueDouble.PropValue = value == null ? null : (double?)Convert.ToDouble(value);
             }
             private static void SetPropertyValueDateTime(PropertyValueDateTime propertyValueDateTime, object value)
             {

@@ -1,22 +1,12 @@
 using System;
-using Dralavik.V3;
-using Dralavik.V3.Catalog;
-using Dralavik.V3.Catalog.Res;
 using Dravarix.Habitus.Geometry;
 using Dravarix.Habitus.Model;
-using DRALAVIK.S3D.Content.Support.Parts;
-using DRALAVIK.S3D.Content.Support.Helper;
-using DRALAVIK.S3D.Context.Common;
 using Dravarix.Constructor.Constants;
 using Dravarix.Core.Message;
 using Dravarix.Dralavik.Constructor.Geometry;
 using Dravarix.Dralavik.Constructor.Runtime;
-using DRALAVIK.S3D.Contents.Support.Data;
-using DRALAVIK.S3D.Context.Enviroment;
 using Dravarix.Habitus.Geobuilder;
-using DRALAVIK.S3D.Geometry.Builder.Generics;
 using Dravarix.Habitus.Geobuilder.FreeForm;
-using SUPPORT=Dralavik.V3;
 
 namespace DRALAVIK.S3D.Content.Support.Symbols.Data
 {
