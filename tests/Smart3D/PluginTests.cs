@@ -39,8 +39,8 @@ namespace DRALAVIK.Tests.Smart3D
             "$*         partslist end",
         };
 
-        /// <summary>Answers the next file dialog of Windows Forms with the file, or cancels it when the file is null.</summary>
-        internal static void AnswerFileDialog(string file)
+        /// <summary>Answers the next dialog of Windows Forms: types the file name, if any, and presses the button.</summary>
+        internal static void AnswerDialog(string button, string file = null)
         {
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
@@ -54,7 +54,7 @@ namespace DRALAVIK.Tests.Smart3D
                     Label label = controls.OfType<Label>().First(l => l.Text == "File name:");
                     controls.OfType<ComboBox>().OrderBy(c => Math.Abs(c.Top - label.Top)).First().Text = file;
                 }
-                controls.OfType<Button>().First(b => b.Text == (file != null ? "Open" : "Cancel")).PerformClick();
+                controls.OfType<Button>().First(b => b.Text == button).PerformClick();
             };
             timer.Start();
         }
@@ -84,10 +84,10 @@ namespace DRALAVIK.Tests.Smart3D
             File.WriteAllLines(file, L3d);
             PluginSettings.Instance.CurrentPluginMode = PluginSettings.PluginModes.L3dImport;
             PluginSettings.Instance.UseTemperatureRules = false;
-            var plugin = new HangerProg();
+            var plugin = new DRALAVIK.S3D.Plugin.HangerProg();
             HgrParameters parameters = PipeSupport();
 
-            AnswerFileDialog(file);
+            AnswerDialog("Open", file);
             Assert.Equal(0, plugin.ComputePositions(ref parameters));
             Assert.Equal(1, plugin.NumberParts);
             Assert.Equal("DRW-0001", parameters.SupportAttributes["LI_LicadDrwNo"]);
@@ -108,9 +108,23 @@ namespace DRALAVIK.Tests.Smart3D
             Assert.Equal((1.0, 0.0, 0.11), (Value(parameters.PartOccurence, "PLUGIN"), Value(parameters.PartOccurence, "ORI"), Value(parameters.PartOccurence, "E")));
             Assert.Equal("Pipe clamp", ((PropertyValueString)parameters.PartOccurence.GetPropertyValue("IJOAHgrLSV3_Plugin", "LiPartDescription")).PropValue);
 
-            AnswerFileDialog(null);
+            AnswerDialog("Cancel");
             Assert.Equal(-1, plugin.ComputePositions(ref parameters));
             Assert.Equal(0, plugin.NumberParts);
+        }
+    
+        [Fact]
+        public void EditConfiguration_SavesTheSettingsOnOK_AndRestoresThemOnCancel()
+        {
+            var plugin = new DRALAVIK.S3D.Plugin.HangerProg();
+            PluginSettings.Instance.L3dFilePath = dir;
+            AnswerDialog("OK");
+            Assert.Equal(0, plugin.EditConfiguration());
+
+            PluginSettings.Instance.L3dFilePath = Path.Combine(dir, "other");
+            AnswerDialog("Cancel");
+            plugin.EditConfiguration();
+            Assert.Equal(dir, PluginSettings.Instance.L3dFilePath);
         }
     }
 }
