@@ -71,6 +71,18 @@ namespace DRALAVIK.Tests.MicroStationAddIn
         }
 
         [Fact]
+        public void LoadingTheAddInGivesThePainterItsSettings()
+        {
+            new global::DRALAVIK.MicroStation.AddIn.AddIn(IntPtr.Zero);
+
+            var settings = global::DRALAVIK.MicroStation.Painter.Settings.Instance;
+            Assert.Same(global::DRALAVIK.MicroStation.AddIn.PluginSettings.Instance, settings);
+            var red = settings.GetColor("RedCoat");
+            Assert.Equal((139, 0, 0), (red.Item1, red.Item2, red.Item3));
+            Assert.Equal("1", settings.SupportLevel);
+        }
+
+        [Fact]
         public void LitypeDrawsTheTestPathInUors()
         {
             var model = Session.Instance.GetActiveDgnModel();
