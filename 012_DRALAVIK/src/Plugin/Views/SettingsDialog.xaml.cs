@@ -1,3 +1,4 @@
+using DRALAVIK.Support.OLE.WPF.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -105,12 +106,12 @@ namespace DRALAVIK.Plugin.Views
                 Document doc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
                 using (var DA = BricsCAD.Plugin.DatabaseAccess.Create(doc, true))
                 {
-                    LayerTable LayerTable4Layer = (LayerTable)DA.GetObject(DA.Database.LayerTableId);
+                    LayerTable LayerTable4Layer = (LayerTable)DA.GetObject(DA.Database.LayerTableId, OpenMode.ForRead);
 
                     // The same layer names, in table order, fill both lists.
                     foreach (ObjectId id in LayerTable4Layer)
                     {
-                        LayerTableRecord ltr = (LayerTableRecord)DA.GetObject(id);
+                        LayerTableRecord ltr = (LayerTableRecord)DA.GetObject(id, OpenMode.ForRead);
                         LayerSupport.Add(ltr.Name);
                         LayerHangermark.Add(ltr.Name);
                     }
