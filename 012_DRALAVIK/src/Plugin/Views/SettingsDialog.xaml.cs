@@ -12,7 +12,6 @@ using Exception = System.Exception;
 using DRALAVIK.AutoCAD.Plugin.Properties;
 using DRALAVIK.Plugin.Utilities;
 using Autodesk.AutoCAD.DatabaseServices;
-using DRALAVIK.Support.OLE.WPF.Model;
 using BricsCAD = DRALAVIK.AutoCAD;
 using Bricscad = Autodesk.AutoCAD;
 #else
