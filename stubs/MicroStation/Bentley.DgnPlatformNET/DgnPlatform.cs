@@ -349,7 +349,7 @@ namespace DgnPlatformNET
     {
         public FunctionAttribute(string keyin) { Keyin = keyin; }
 
-        public string Keyin { get; }
+        internal string Keyin { get; }
         public string DisplayName { get; set; }
         public string LocalizeID { get; set; }
         public int MinArgs { get; set; }
