@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DRALAVIK.S3D.Plugin;
+using System.Globalization;
+using Ingr.SP3D.Common.Client.Services;
 using Ingr.SP3D.Common.Middle;
+using Ingr.SP3D.Route.Middle;
 using Ingr.SP3D.Support.Client;
 using Ingr.SP3D.Support.Middle;
 using Xunit;
@@ -125,6 +128,39 @@ namespace DRALAVIK.Tests.Smart3D
             AnswerDialog("Cancel");
             plugin.EditConfiguration();
             Assert.Equal(dir, PluginSettings.Instance.L3dFilePath);
+        }
+    
+        /// <summary>The pipe temperature (°C) the plug-in logs for the host's parameters.</summary>
+        static double LoggedTemperature(HgrParameters parameters)
+        {
+            int before = ClientServiceProvider.ErrHandler.Lines.Count;
+            AnswerDialog("Cancel");
+            new DRALAVIK.S3D.Plugin.HangerProg().ComputePositions(ref parameters);
+            string line = ClientServiceProvider.ErrHandler.Lines.Skip(before).Last(l => l.Contains(" Temperature="));
+            return double.Parse(line.Substring(line.IndexOf(" Temperature=") + 13), CultureInfo.CurrentCulture);
+        }
+
+        [Fact]
+        public void TemperatureRule_OfTheSelectedSupport_ReplacesTheRouteTemperature_UnlessItFindsNone()
+        {
+            PluginSettings.Instance.CurrentPluginMode = PluginSettings.PluginModes.L3dImport;
+            PluginSettings.Instance.UseTemperatureRules = true;
+            Ingr.SP3D.Support.Middle.GenericHelper.CatalogRules["DralavikPluginTemperatureSelectionRule"] = "DRALAVIK.SP3D.Content.Support.Rules,DRALAVIK.SP3D.Content.Support.Rules.GetTemperature";
+            var run = new PipeRun();
+            ClientServiceProvider.SelectSet.SelectedObjects.Clear();
+            ClientServiceProvider.SelectSet.SelectedObjects.Add(RulesTests.SupportOn(run));
+            try
+            {
+                Assert.Equal(120.0, LoggedTemperature(PipeSupport()), 6);
+
+                run.SetPropertyValue(new PropertyValueDouble("IJProcessDataInfo", "DesignMaxTemp", 473.15));
+                Assert.Equal(200.0, LoggedTemperature(PipeSupport()), 6);
+            }
+            finally
+            {
+                PluginSettings.Instance.UseTemperatureRules = false;
+                ClientServiceProvider.SelectSet.SelectedObjects.Clear();
+            }
         }
     }
 }
