@@ -95,7 +95,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                     if (projectInfo == null && prjInfo != null)
                     {
                         // tell configuration system about the current project
-                        var PC = Configuration.Instance.CurrentDrawingSettings.ProjectConfiguration ?? new ProjectConfiguration();
+                        var PC = Configuration.Instance.CurrentDrawingSettings.ProjectConfiguration ?? new ProjectConfiguration(-1, new System.Collections.Generic.List<ProjectInfo>());
                         PC.CurrentProject = prjInfo;
                         // The configuration is assigned back to the settings property, not only
                         // changed in place, so that the setter runs.

@@ -1,0 +1,93 @@
+extern alias bricscadplugin;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Bricscad.ApplicationServices;
+using DRALAVIK.Support.OLE.Project;
+using Teigha.DatabaseServices;
+using Teigha.Geometry;
+using Xunit;
+using Plugin = bricscadplugin::DRALAVIK.BricsCAD.Plugin;
+
+namespace DRALAVIK.Tests.BricsCAD
+{
+    /// <summary>
+    /// The plug-in's start (user settings with a WPF message box) and its dialogs cannot run under Mono; these tests
+    /// drive the steps beneath them against the drawing the BricsCAD stand-in opens at start.
+    /// </summary>
+    public class BricsCadPluginTests
+    {
+        private static Document Doc => Application.DocumentManager.MdiActiveDocument;
+
+        [Fact]
+        public void Erasing_a_support_made_by_LICAD_records_its_hanger_mark_for_LICAD()
+        {
+            var db = Doc.Database;
+            var events = new Plugin.AppExtension.ObjectEventManager(db);
+            ObjectId licadSupport, importedSupport;
+            using (var dba = Plugin.DatabaseAccess.Create(Doc, false))
+            {
+                licadSupport = AddSupport(dba, "H-1", "LICAD_OLE");
+                importedSupport = AddSupport(dba, "H-2", "DRALAVIK.BricsCAD.Plugin");
+            }
+
+            using (var dba = Plugin.DatabaseAccess.Create(Doc, false))
+            {
+                dba.GetObject(licadSupport, OpenMode.ForWrite).Erase();
+                dba.GetObject(importedSupport, OpenMode.ForWrite).Erase();
+            }
+            events.DisableEventHandling();
+
+            var recorded = Assert.Single(events.DeletedSupports);
+            Assert.Equal(licadSupport, recorded.Key);
+            Assert.Equal("H-1", recorded.Value);
+        }
+
+        private static ObjectId AddSupport(Plugin.DatabaseAccess dba, string hangerMark, string generatedBy)
+        {
+            var bt = (BlockTable)dba.GetObject(dba.Database.BlockTableId, OpenMode.ForWrite);
+            var btr = new BlockTableRecord { Name = "Support_" + hangerMark };
+            var btrId = bt.Add(btr);
+            var reference = new BlockReference(Point3d.Origin, btrId);
+            dba.AppendEntityToModelSpace(reference);
+            dba.AddNewlyCreatedDBObject(reference, true);
+            var support = new DRALAVIK.Support.Classes.Support { HangerMarkNo = hangerMark };
+            Assert.True(Plugin.XData.AddSupportData(reference, dba, Plugin.XData.AppName_Support, support, generatedBy));
+            return reference.ObjectId;
+        }
+
+        [Fact]
+        public void Project_configuration_is_kept_in_the_drawing()
+        {
+            var items = new List<ProjectInfo> { new ProjectInfo(Kind.Local, 0) { Name = "Plant A" }, new ProjectInfo(Kind.Local, 1) { Name = "Plant B" } };
+
+            new Plugin.DrawingSettings(Doc).ProjectConfiguration = new ProjectConfiguration(1, items);
+            var read = new Plugin.DrawingSettings(Doc).ProjectConfiguration;
+
+            Assert.Equal(1, read.CurrentEntryID);
+            Assert.Equal(new[] { "Plant A", "Plant B" }, read.Items.Select(i => i.Name));
+            Assert.Equal("Plant B", read.CurrentProject.Name);
+        }
+
+        [Theory]
+        [InlineData(UnitsValue.Millimeters, 1.0)]
+        [InlineData(UnitsValue.Meters, 0.001)]
+        [InlineData(UnitsValue.Microns, 1000.0)]
+        [InlineData(UnitsValue.Nanometers, 1000000.0)]
+        public void Millimetres_are_scaled_to_the_drawing_units(UnitsValue units, double factor)
+        {
+            using var db = new Database(true, true) { Insunits = units };
+            var useMeasurement = bricscadplugin::UnitConverter.UseMeasurement;
+            bricscadplugin::UnitConverter.UseMeasurement = false;   // scale by INSUNITS
+            try
+            {
+                Assert.Equal(factor, bricscadplugin::UnitConverter.MM2AcadUnits(db), 9);
+            }
+            finally
+            {
+                bricscadplugin::UnitConverter.UseMeasurement = useMeasurement;
+            }
+        }
+    }
+}
