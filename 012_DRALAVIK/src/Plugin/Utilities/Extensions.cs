@@ -4,8 +4,12 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Windows;
+#if AUTOCAD
+using DRALAVIK.AutoCAD.Painter;
+#else
 using Bricscad.ApplicationServices;
 using DRALAVIK.BricsCAD.Painter;
+#endif
 using DRALAVIK.Products.Views;
 
 namespace DRALAVIK.Plugin.Utilities
