@@ -8,7 +8,7 @@ using DRALAVIK.Support.OLE.Project;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
 using Xunit;
-using Plugin = bricscadplugin::DRALAVIK.BricsCAD.Plugin;
+using BcPlugin = bricscadplugin::DRALAVIK.BricsCAD.Plugin;
 
 namespace DRALAVIK.Tests.BricsCAD
 {
@@ -24,15 +24,15 @@ namespace DRALAVIK.Tests.BricsCAD
         public void Erasing_a_support_made_by_LICAD_records_its_hanger_mark_for_LICAD()
         {
             var db = Doc.Database;
-            var events = new Plugin.AppExtension.ObjectEventManager(db);
+            var events = new BcPlugin.AppExtension.ObjectEventManager(db);
             ObjectId licadSupport, importedSupport;
-            using (var dba = Plugin.DatabaseAccess.Create(Doc, false))
+            using (var dba = BcPlugin.DatabaseAccess.Create(Doc, false))
             {
                 licadSupport = AddSupport(dba, "H-1", "LICAD_OLE");
                 importedSupport = AddSupport(dba, "H-2", "DRALAVIK.BricsCAD.Plugin");
             }
 
-            using (var dba = Plugin.DatabaseAccess.Create(Doc, false))
+            using (var dba = BcPlugin.DatabaseAccess.Create(Doc, false))
             {
                 dba.GetObject(licadSupport, OpenMode.ForWrite).Erase();
                 dba.GetObject(importedSupport, OpenMode.ForWrite).Erase();
@@ -44,7 +44,7 @@ namespace DRALAVIK.Tests.BricsCAD
             Assert.Equal("H-1", recorded.Value);
         }
 
-        private static ObjectId AddSupport(Plugin.DatabaseAccess dba, string hangerMark, string generatedBy)
+        private static ObjectId AddSupport(BcPlugin.DatabaseAccess dba, string hangerMark, string generatedBy)
         {
             var bt = (BlockTable)dba.GetObject(dba.Database.BlockTableId, OpenMode.ForWrite);
             var btr = new BlockTableRecord { Name = "Support_" + hangerMark };
@@ -53,7 +53,7 @@ namespace DRALAVIK.Tests.BricsCAD
             dba.AppendEntityToModelSpace(reference);
             dba.AddNewlyCreatedDBObject(reference, true);
             var support = new DRALAVIK.Support.Classes.Support { HangerMarkNo = hangerMark };
-            Assert.True(Plugin.XData.AddSupportData(reference, dba, Plugin.XData.AppName_Support, support, generatedBy));
+            Assert.True(BcPlugin.XData.AddSupportData(reference, dba, BcPlugin.XData.AppName_Support, support, generatedBy));
             return reference.ObjectId;
         }
 
@@ -62,8 +62,8 @@ namespace DRALAVIK.Tests.BricsCAD
         {
             var items = new List<ProjectInfo> { new ProjectInfo(Kind.Local, 0) { Name = "Plant A" }, new ProjectInfo(Kind.Local, 1) { Name = "Plant B" } };
 
-            new Plugin.DrawingSettings(Doc).ProjectConfiguration = new ProjectConfiguration(1, items);
-            var read = new Plugin.DrawingSettings(Doc).ProjectConfiguration;
+            new BcPlugin.DrawingSettings(Doc).ProjectConfiguration = new ProjectConfiguration(1, items);
+            var read = new BcPlugin.DrawingSettings(Doc).ProjectConfiguration;
 
             Assert.Equal(1, read.CurrentEntryID);
             Assert.Equal(new[] { "Plant A", "Plant B" }, read.Items.Select(i => i.Name));
