@@ -18,8 +18,8 @@ using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 namespace DRALAVIK.Tests.AutoCAD
 {
     /// <summary>
-    /// The AutoCAD plug-in as the host runs it: a drawing of a Plant 3D project open, the plug-in's
-    /// user settings in a temporary folder, the command line read from and written to strings.
+    /// The AutoCAD plug-in as the host runs it: a drawing of a Plant 3D project open,
+    /// the command line read from and written to strings.
     /// </summary>
     public class AutoCADPluginTests : IDisposable
     {
@@ -32,8 +32,6 @@ namespace DRALAVIK.Tests.AutoCAD
         public AutoCADPluginTests()
         {
             Directory.CreateDirectory(folder);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-            Environment.SetEnvironmentVariable("APPDATA", Path.Combine(folder, "config"));
             var project = new PlantProject(folder);
             project.ProjectParts["Piping"] = new PipingProject();
             PlantApplication.CurrentProject = project;
