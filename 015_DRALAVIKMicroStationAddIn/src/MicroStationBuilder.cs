@@ -485,7 +485,7 @@ namespace DRALAVIK.MicroStation.AddIn
             // This profile is revolved around the X axis, whereas Torus revolves around Y.
             DRay3d DRa = DRay3d.FromOriginAndDirection(DPoint3d.Zero, DVector3d.UnitX);
 
-            Angle swAngle = Angle.FromRadians(data.Angle);
+            Angle swAngle = Angle.FromDegrees(data.Angle);
 
             SolidPrimitive swept = SolidPrimitive.CreateDgnRotationalSweep(new DgnRotationalSweepDetail(curveVector, DRa, swAngle, true));
             var graphic = DraftingElementSchema.ToElement(activeModel, swept, null);

@@ -267,9 +267,7 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
                     // A missing property or a value that is not a double lands in the empty catch,
                     // and no E is added.
                     var dE = ((PropertyValueDouble)S3dCatalogPart.GetPropertyValue(CatalogPartLiIntfName, "E")).PropValue.GetValueOrDefault() * 1000;
-                    // This caption is "E dimension", not "E", so a later search for "E" will not
-                    // find this entry.
-                    pars.Add(new DravarixParameter(dE, null, null, ParameterType.Length, "E dimension"));
+                    pars.Add(new DravarixParameter(dE, null, null, ParameterType.Length, "E"));
                 }
                 catch (Exception) { }
             }
