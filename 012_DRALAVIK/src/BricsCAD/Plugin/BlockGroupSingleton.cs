@@ -98,7 +98,7 @@ namespace DRALAVIK.BricsCAD.Plugin
 
                 foreach (Tuple<Entity, ConstructionPart> p in parts)
                 {
-                    using (Entity aPart = BlockGroupUtils.MakePartBlock(dba, p))
+                    using (Entity aPart = p.Item2 == null ? (Entity)p.Item1.Clone() : BlockGroupUtils.MakePartBlock(dba, p))
                     {
                         if (aPart != null)
                         {

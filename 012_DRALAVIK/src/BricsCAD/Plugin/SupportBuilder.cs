@@ -216,9 +216,8 @@ namespace DRALAVIK.BricsCAD.Plugin
                         var entity = AddTextToSupport(support);
                         if(entity != null)
                         {
-                            // The hanger mark is paired with the part of the first painted solid,
-                            // so Parts must hold at least one entry here.
-                            SupportBuilder.Parts.Add(new Tuple<Entity, ConstructionPart>(entity, SupportBuilder.Parts[0].Item2));
+                            // The hanger mark belongs to no part: it goes into the support block as it is.
+                            SupportBuilder.Parts.Add(new Tuple<Entity, ConstructionPart>(entity, null));
                         }
 
                         // Supports built from LICAD over OLE are marked "LICAD_OLE", so erasing one removes it from LICAD too.
