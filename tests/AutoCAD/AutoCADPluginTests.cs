@@ -123,6 +123,20 @@ namespace DRALAVIK.Tests.AutoCAD
             Assert.Equal(new[] { new KeyValuePair<ObjectId, string>(supportId, "H1") }, events.DeletedSupports);
         }
 
+        [Fact]
+        public void AnExistingPartBlockMatchesOnlyTheSamePartData()
+        {
+            using var dba = DatabaseAccess.Create(doc, false);
+            var blocks = (BlockTable)dba.GetObject(doc.Database.BlockTableId, OpenMode.ForWrite);
+            var block = new BlockTableRecord { Name = "451220" };
+            blocks.Add(block);
+            dba.AddNewlyCreatedDBObject(block, true);
+            block.AddDralavikPartInfo(dba, new PartInfo("451220") { E = 100, L = 250, Index = 1 });
+
+            Assert.True(block.HasSameDralavikPartInfo(dba, XData.CreateXData(dba, new PartInfo("451220") { E = 100, L = 250, Index = 1 })));
+            Assert.False(block.HasSameDralavikPartInfo(dba, XData.CreateXData(dba, new PartInfo("451220") { E = 100, L = 300, Index = 1 })));
+        }
+
         /// <summary>2-D settings that put the part lines on their own layer.</summary>
         class PartLayer : AcPainter.ISettings2D
         {
