@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Bricscad.ApplicationServices;
+using DRALAVIK.BricsCAD.Painter;
+using DRALAVIK.BricsCAD.Painter.Interface2D;
 using DRALAVIK.Support.OLE.Project;
 using Teigha.DatabaseServices;
 using Teigha.Geometry;
@@ -55,6 +57,45 @@ namespace DRALAVIK.Tests.BricsCAD
             var support = new DRALAVIK.Support.Classes.Support { HangerMarkNo = hangerMark };
             Assert.True(BcPlugin.XData.AddSupportData(reference, dba, BcPlugin.XData.AppName_Support, support, generatedBy));
             return reference.ObjectId;
+        }
+
+        /// <summary>2-D settings as the plug-in's settings file gives them, with parts on their own layer.</summary>
+        private sealed class PartLayerSettings : ISettings2D
+        {
+            public bool UseLayer => true;
+            public LineColor PartColor => LineColor.White;
+            public LineType PartLineType => LineType.Solid;
+            public string PartLayerName => "DRALAVIK_2D_Parts";
+            public bool PartUseActualLayer => false;
+            public LineColor CenterLineColor => LineColor.White;
+            public LineType CenterLineLineType => LineType.Solid;
+            public string CenterlineLayerName => string.Empty;
+            public bool CenterlineUseActualLayer => true;
+            public LineColor HelpLineColor => LineColor.White;
+            public LineType HelpLineLineType => LineType.Solid;
+            public string HelplineLayerName => string.Empty;
+            public bool HelplineUseActualLayer => true;
+        }
+
+        [Fact]
+        public void Front_view_of_a_part_is_its_outline_on_the_part_layer_which_is_created_in_the_drawing()
+        {
+            var drawing = Doc;   // the host has its drawing open before the plug-in draws
+            Settings2D.Init(new PartLayerSettings());
+            using var box = new Solid3d();
+            box.CreateBox(10, 20, 30);
+            var lines = new List<Entity>();
+
+            using (var flat = new Flat2D())
+                flat.MakeFlat(box, Flat2D.Projection.Front, in lines);
+
+            // the front view looks along +Y: model X stays X and model Z becomes Y
+            var points = lines.OfType<Line>().SelectMany(l => new[] { l.StartPoint, l.EndPoint }).ToList();
+            Assert.Equal(10, points.Max(p => p.X) - points.Min(p => p.X), 6);
+            Assert.Equal(30, points.Max(p => p.Y) - points.Min(p => p.Y), 6);
+            Assert.All(lines, l => Assert.Equal("DRALAVIK_2D_Parts", l.Layer));
+            using (var dba = BcPlugin.DatabaseAccess.Create(drawing, true))
+                Assert.True(((LayerTable)dba.GetObject(dba.Database.LayerTableId, OpenMode.ForRead)).Has("DRALAVIK_2D_Parts"));
         }
 
         [Fact]
