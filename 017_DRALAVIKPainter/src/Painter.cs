@@ -198,12 +198,12 @@ namespace DRALAVIK.Painter
                         Result(Solids.Take(1));
                         break;
                     default:
-                        // All accumulated Solids are emitted again on each call, because Solids is
-                        // not cleared here; Reset clears it.
                         var notEmptySolids = Solids.Where(s => s.HasValue);
                         Result(notEmptySolids);
                         break;
                 }
+                // Emitted solids belong to the receiver now (it may unite and dispose them).
+                Solids.Clear();
             }
         }
 

@@ -56,13 +56,7 @@ namespace DRALAVIK.Painter
         /// <remarks>Mutate into another value</remarks>
         public Solid Unite(Solid solid)
         {
-            try
-            {
-                Element = Element?.Unite(solid.Element);
-            }
-            catch (Exception)
-            {
-            }
+            Element = Element == null ? solid.Element : solid.Element == null ? Element : Element.Unite(solid.Element);
             return this;
         }
         /// <remarks>Mutate into another value</remarks>
