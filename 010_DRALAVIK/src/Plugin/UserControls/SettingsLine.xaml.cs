@@ -45,26 +45,6 @@ namespace DRALAVIK.Plugin.UserControls
         public static readonly DependencyProperty SelectedLineTypeProperty =
             DependencyProperty.Register("SelectedLineType", typeof(LineType), typeof(SettingsLine), new PropertyMetadata(default(LineType), LineTypeChanged));
 
-        // Property wrappers of the dependency properties, so that the combo boxes in SettingsLine.xaml can bind them
-        // by name.
-        public LineColor SelectedColor
-        {
-            get { return (LineColor)GetValue(SelectedColorProperty); }
-            set { SetValue(SelectedColorProperty, value); }
-        }
-
-        public LineType SelectedLineType
-        {
-            get { return (LineType)GetValue(SelectedLineTypeProperty); }
-            set { SetValue(SelectedLineTypeProperty, value); }
-        }
-
-        public string DefinedLayer
-        {
-            get { return (string)GetValue(DefinedLayerProperty); }
-            set { SetValue(DefinedLayerProperty, value); }
-        }
-
         #endregion Dependency Properties
 
         #region Constructor

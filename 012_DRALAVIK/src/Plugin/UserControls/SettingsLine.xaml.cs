@@ -96,26 +96,6 @@ namespace DRALAVIK.Plugin.UserControls
             get { return (bool)GetValue(UseLayerProperty); }
             set { SetValue(UseLayerProperty, value); }
         }
-
-        // Property wrappers of the dependency properties, so that the combo boxes in SettingsLine.xaml can bind them
-        // by name.
-        public DRALAVIK.BricsCAD.Painter.Interface2D.LineColor SelectedColor
-        {
-            get { return (DRALAVIK.BricsCAD.Painter.Interface2D.LineColor)GetValue(SelectedColorProperty); }
-            set { SetValue(SelectedColorProperty, value); }
-        }
-
-        public DRALAVIK.BricsCAD.Painter.Interface2D.LineType SelectedLineType
-        {
-            get { return (DRALAVIK.BricsCAD.Painter.Interface2D.LineType)GetValue(SelectedLineTypeProperty); }
-            set { SetValue(SelectedLineTypeProperty, value); }
-        }
-
-        public string DefinedLayer
-        {
-            get { return (string)GetValue(DefinedLayerProperty); }
-            set { SetValue(DefinedLayerProperty, value); }
-        }
         #endregion
 
         #region Methods
