@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.ProcessPower.P3dProjectParts;
 using Autodesk.ProcessPower.PlantInstance;
 using DRALAVIK.AutoCAD.Painter;
@@ -11,6 +13,7 @@ using AcPainter = DRALAVIK.AutoCAD.Painter;
 using DRALAVIK.AutoCAD.Plugin;
 using DRALAVIK.AutoCAD.Plugin.AppExtension;
 using DRALAVIK.Support.OLE.Project;
+using Dravarix.Dralavik.Constructor;
 using Xunit;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
@@ -135,6 +138,28 @@ namespace DRALAVIK.Tests.AutoCAD
 
             Assert.True(block.HasSameDralavikPartInfo(dba, XData.CreateXData(dba, new PartInfo("451220") { E = 100, L = 250, Index = 1 })));
             Assert.False(block.HasSameDralavikPartInfo(dba, XData.CreateXData(dba, new PartInfo("451220") { E = 100, L = 300, Index = 1 })));
+        }
+
+        [Fact]
+        public void APartPlacedIn3DBecomesABlockCarryingItsPartData()
+        {
+            // The settings loader holds a WPF message box, which Mono cannot compile: the defaults it gives without a
+            // file (part as block on) are put in its place.
+            typeof(Settings).GetField("_XmlSettings", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Settings.Instance, new XmlPluginSettings());
+            // LIPART3D's last step: the solid of a catalogue part, placed, with its part data (no 2-D projection).
+            var part = Constructor.Types.SelectMany(t => t.Parts).Single(p => p.Caption == "364615");
+            var solid = new Solid3d();
+            solid.CreateBox(100, 50, 425);
+            using (var dba = DatabaseAccess.Create(doc, false))
+                BlockGroupUtils.AddEntityToModelSpace(dba, new[] { solid }, new Point3d(1, 2, 3), new PartInfo(part.Caption, part.Parameters));
+
+            using var tr = doc.Database.TransactionManager.StartTransaction();
+            var modelSpace = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+            var reference = Assert.IsType<BlockReference>(tr.GetObject(Assert.Single(modelSpace), OpenMode.ForRead));
+            var block = (BlockTableRecord)tr.GetObject(reference.BlockTableRecord, OpenMode.ForRead);
+            Assert.Equal("DRALAVIK_364615_E425", block.Name);
+            var attributes = block.Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<AttributeDefinition>().ToDictionary(a => a.Tag, a => a.TextString);
+            Assert.Equal(("PART", "364615", "425", ""), (attributes["BlockType"], attributes["PartNo"], attributes["E"], attributes["TwoD"]));
         }
 
         /// <summary>2-D settings that put the part lines on their own layer.</summary>

@@ -254,7 +254,7 @@ namespace DRALAVIK.BricsCAD.Plugin
             AddDouble2XdataArray(KEY_Wdim, info.Width);
             AddDouble2XdataArray(KEY_BlockPos, info.BlockPos);
             AddBool2XdataArray(KEY_UseExtension, info.UseExtension);
-            AddString2XdataArray(KEY_2D, info.TwoD);
+            AddString2XdataArray(KEY_2D, info.TwoD ?? string.Empty);
             AddShort2XdataArray(KEY_Index, info.Index);
         }
 
