@@ -2,6 +2,7 @@ extern alias bricscadplugin;
 
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Bricscad.ApplicationServices;
 using DRALAVIK.BricsCAD.Painter;
@@ -44,6 +45,31 @@ namespace DRALAVIK.Tests.BricsCAD
             var recorded = Assert.Single(events.DeletedSupports);
             Assert.Equal(licadSupport, recorded.Key);
             Assert.Equal("H-1", recorded.Value);
+        }
+
+        [Fact]
+        public void LICADmod_picks_a_support_by_the_data_the_plug_in_wrote()
+        {
+            ObjectId support;
+            using (var dba = BcPlugin.DatabaseAccess.Create(Doc, false))
+                support = AddSupport(dba, "H-3", "LICAD_OLE");
+            TextReader input = Console.In;
+            TextWriter output = Console.Out;
+            var commandLine = new StringWriter();
+            Console.SetIn(new StringReader(support.ToString().Trim('(', ')') + Environment.NewLine));   // the pick; then no pipe point
+            Console.SetOut(commandLine);
+            try
+            {
+                int configNo = -1;   // LICADmod
+                BcPlugin.LICAD.CreateSupport(ref configNo);
+            }
+            finally
+            {
+                Console.SetIn(input);
+                Console.SetOut(output);
+            }
+
+            Assert.Contains(DRALAVIK.BricsCAD.Plugin.Properties.Resources.DRALAVIKSupportSelectedOk, commandLine.ToString());
         }
 
         private static ObjectId AddSupport(BcPlugin.DatabaseAccess dba, string hangerMark, string generatedBy)

@@ -70,13 +70,13 @@ namespace Bricscad.EditorInput
 
     internal TypedValue[] Value { get; }
 
-    /// <summary>Type names (code 0) and application names of the extended data (code 1001) must match.</summary>
+    /// <summary>DXF names (code 0) and application names of the extended data (code 1001) must match.</summary>
     internal bool Accepts(DBObject o)
     {
       var xdata = o.XData?.AsArray() ?? new TypedValue[0];
       foreach (var tv in Value)
       {
-        if (tv.TypeCode == 0 && !string.Equals(o.GetType().Name, tv.Value as string, StringComparison.OrdinalIgnoreCase)) return false;
+        if (tv.TypeCode == 0 && !string.Equals(o.GetRXClass().DxfName, tv.Value as string, StringComparison.OrdinalIgnoreCase)) return false;
         if (tv.TypeCode == 1001 && !xdata.Any(x => x.TypeCode == 1001 && Equals(x.Value, tv.Value))) return false;
       }
       return true;

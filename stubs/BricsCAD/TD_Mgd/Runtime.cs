@@ -61,6 +61,10 @@ namespace Teigha.Runtime
 
     public string Name => Type.Name;
 
+    /// <summary>The name in DXF, which selection filters compare: INSERT for a block reference.</summary>
+    internal string DxfName => Type.Name switch { "BlockReference" => "INSERT", "DBPoint" => "POINT", "DBText" => "TEXT", "Solid3d" => "3DSOLID",
+      "AttributeDefinition" => "ATTDEF", "Polyline3d" => "POLYLINE", _ => Type.Name.ToUpperInvariant() };
+
     internal static RXClass Of(Type type)
     {
       lock (classes)

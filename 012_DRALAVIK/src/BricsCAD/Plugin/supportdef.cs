@@ -152,9 +152,9 @@ namespace DRALAVIK.BricsCAD.Plugin
             if (-1 == configNo && GlobalObjects.SelectedSupportOid.IsNull)
             {
                 GlobalObjects.SelectedPipeOid = ObjectId.Null; // Pipe isn't relevant in this case
-                // Filter restricts the pick to entities carrying xdata registered under this
-                // application name.
-                TypedValue[] tvs = new TypedValue[1] { new TypedValue((int)DxfCode.ExtendedDataRegAppName, "DRALAVIK_SUPPORT") };
+                // Filter restricts the pick to block references; the support data in their
+                // extension dictionary is read after the pick.
+                TypedValue[] tvs = new TypedValue[1] { new TypedValue((int)DxfCode.Start, "INSERT") };
                 SelectionFilter SSfilter = new SelectionFilter(tvs);
 
                 var srOptions = new PromptSelectionOptions
