@@ -18,6 +18,8 @@ namespace Dravarix.Dralavik.Constructor
             var pipe = support.Pipe;
             var z = support.zDirection == null || support.zDirection.Length == 0 ? new Vector3D(0, 0, 1) : ToVector3D(support.zDirection);
             var x = pipe?.Orientation?.xDir == null ? new Vector3D(1, 0, 0) : ToVector3D(pipe.Orientation.xDir);
+            if (Vector3D.CrossProduct(z, x).Length == 0)   // pipe along z: x along another world axis
+                x = Vector3D.CrossProduct(z, new Vector3D(1, 0, 0)).Length == 0 ? new Vector3D(0, 1, 0) : new Vector3D(1, 0, 0);
             var position = pipe == null ? new Point3D(0, 0, 0) : new Point3D(pipe.X, pipe.Y, pipe.Z);
             return new Anchor(position, Orientation.FromZAndAdjustedX(z, x));
         }

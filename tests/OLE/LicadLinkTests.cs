@@ -41,6 +41,23 @@ namespace DRALAVIK.Tests.OLE
         }
 
         [Fact]
+        public void ConnectionPointFromAVerticalNormalGetsAnOrthonormalRightHandedFrame()
+        {
+            // the normal the CAD plug-ins give every steel point
+            var input = new InputParameters("2020", "H1", "", 2, new Point(1000, 2000, 3000), new Vector(1, 0, 0),
+                new Point(1000, 2000, 2000), new Vector(0, 0, 1), null, null, 219.1, 0, 0, "H", null);
+
+            var orientation = XDocument.Parse(input.ToXml()).Root.Element("Connection1").Element("Orientation");
+            double[] Axis(string name) => new[] { "X", "Y", "Z" }.Select(c => (double)orientation.Element(name).Attribute(c)).ToArray();
+            double[] x = Axis("XAxis"), y = Axis("YAxis"), z = Axis("ZAxis");
+
+            Assert.Equal(new double[] { 0, 0, 1 }, x);   // the normal stays the x axis
+            Assert.Equal(1, y.Sum(c => c * c), 9);
+            Assert.Equal(0, x.Zip(y, (a, b) => a * b).Sum(), 9);
+            Assert.Equal(new[] { x[1] * y[2] - x[2] * y[1], x[2] * y[0] - x[0] * y[2], x[0] * y[1] - x[1] * y[0] }, z);   // z = x × y
+        }
+
+        [Fact]
         public void LicadAnswerBecomesSupportWithKindBottomConnectionAndDrawingNumber()
         {
             // what OleLicadV13_0.CreateSupport and Licad.Run make of LICAD's answer

@@ -467,6 +467,8 @@ namespace DRALAVIK.BricsCAD.Plugin
                         }
                         Info.ConPoint = jig_conpoint.TopCenterPoint;
                     }
+                    Info.ConPointNormal = Vector3d.ZAxis;
+                    Info.ConPoint2Normal = Vector3d.ZAxis;
 
                     // Store connection points in millimetres
                     double units2mm = UnitConverter.AcadUnits2MM(dba.Database);
