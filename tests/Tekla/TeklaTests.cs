@@ -118,5 +118,19 @@ namespace DRALAVIK.Tests.TeklaStructures
             Assert.Equal("B", DRALAVIK.TeklaStructures.RunLicad.Settings.CurrentProject.Name);
             Assert.Equal("B", ProjectInfo.Current.Name);
         }
+
+        [Fact]
+        public void RunLicadSettings_ReportNoProjectForAModelWithoutTheUserProperty()
+        {
+            var configuration = new ProjectConfiguration(2, new List<ProjectInfo> { new LocalProjectInfo(2) { Name = "B" } });
+            Assert.True(new Model().GetProjectInfo().SetUserProperty("Licad4TS.LICAD.10.Project", configuration.ToXml()));
+            DRALAVIK.TeklaStructures.RunLicad.Settings.Initialize();
+            Assert.True(new ModelHandler().Open(Directory.CreateDirectory(Path.Combine(modelFolder, "other")).FullName, false));
+
+            DRALAVIK.TeklaStructures.RunLicad.Settings.Initialize();
+
+            Assert.Null(DRALAVIK.TeklaStructures.RunLicad.Settings.CurrentProject);
+            Assert.Null(ProjectInfo.Current);
+        }
     }
 }

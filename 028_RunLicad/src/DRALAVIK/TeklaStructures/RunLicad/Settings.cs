@@ -29,10 +29,10 @@ namespace DRALAVIK.TeklaStructures.RunLicad
       public static void Initialize()
       {
          Tekla.Structures.Model.Model model = new();
-         // Without a model connection info stays null, so reading and writing the configuration
+         // Without a model connection info is null, so reading and writing the configuration
          // both do nothing.
-         if (model.GetConnectionStatus())
-            info = model.GetProjectInfo();
+         info = model.GetConnectionStatus() ? model.GetProjectInfo() : null;
+         ProjectConfiguration = null;
          ReadFromModel();
          ProjectInfo.Current = ProjectConfiguration?.CurrentProject;
       }
