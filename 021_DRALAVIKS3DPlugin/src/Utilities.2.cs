@@ -122,10 +122,8 @@ namespace DRALAVIK.S3D.Plugin
 
         private static string ExMsgFormat(System.Exception e)
         {
-            // TargetSite is null for an exception that was never thrown. This then throws, and
-            // Mylog(Exception) has no guard around it.
             return string.Format("An {0} Exception occured in Function {1}" + NL
-                + "Details:" + NL + "{2}", e.Message, e.TargetSite.Name, e.ToString());
+                + "Details:" + NL + "{2}", e.Message, e.TargetSite?.Name, e.ToString());
         }
 
         #endregion

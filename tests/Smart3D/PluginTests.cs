@@ -117,6 +117,13 @@ namespace DRALAVIK.Tests.Smart3D
         }
     
         [Fact]
+        public void LogAndPrint_LogsAnExceptionRaisedBeforeItIsThrown()
+        {
+            DRALAVIK.S3D.Plugin.HangerProg.LogAndPrint(new DllNotFoundException("LICAD.lif"));
+            Assert.Contains(ClientServiceProvider.ErrHandler.Lines, l => l.Contains("An LICAD.lif Exception occured"));
+        }
+
+        [Fact]
         public void EditConfiguration_SavesTheSettingsOnOK_AndRestoresThemOnCancel()
         {
             var plugin = new DRALAVIK.S3D.Plugin.HangerProg();
