@@ -34,7 +34,7 @@ public enum SupportAlignments {
     Horizontal,
     Vertical,
     none,
-    ClockwiseUp
+    ClockwiseUp = Vertical
 }
 
 

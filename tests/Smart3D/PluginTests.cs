@@ -117,6 +117,32 @@ namespace DRALAVIK.Tests.Smart3D
         }
     
         [Fact]
+        public void SpecialBehaviour_StandsADynamicSupportOnAVerticalPipeUpright()
+        {
+            // a dynamic support (record 205) with a vertical pipe clamp (45....) as its second part
+            var lines = L3d.Select(l => l.Replace("090: 5", "205: 5")).ToList();
+            lines.Insert(lines.Count - 1, "450311  0   0     0          110.0   219.1   0      0.0      0.0      0.0      0       2   450311        1   4.20    S235      Riser clamp             D219            0");
+            string file = Path.Combine(dir, "HM-002.l3d");
+            File.WriteAllLines(file, lines);
+            PluginSettings.Instance.CurrentPluginMode = PluginSettings.PluginModes.L3dImport;
+            PluginSettings.Instance.UseTemperatureRules = false;
+            var plugin = new DRALAVIK.S3D.Plugin.HangerProg();
+            HgrParameters parameters = PipeSupport();
+            parameters.Routes[0].Directions = new[] { new Vector(0, 0, 1), new Vector(1, 0, 0), new Vector(0, 1, 0) };
+
+            AnswerDialog("Open", file);
+            Assert.Equal(0, plugin.ComputePositions(ref parameters));
+            string name = null, path = null, dbName = null;
+            Position position = null;
+            Vector xDir = null, yDir = null;
+            Assert.Equal(0, plugin.getPart(1, ref name, ref path, ref dbName, ref position, ref xDir, ref yDir));
+            Assert.Equal(0, plugin.SpecialBehaviour(ref parameters));
+            Position origin = parameters.PartTransformationMatrix.Origin;
+            // upright along the pipe: the clamp 0.11 m below the rod top, 0.8 m above the pipe
+            Assert.Equal((1.0, 2.0, 3.69), (origin.X, origin.Y, Math.Round(origin.Z, 9)));
+        }
+
+        [Fact]
         public void LogAndPrint_LogsAnExceptionRaisedBeforeItIsThrown()
         {
             DRALAVIK.S3D.Plugin.HangerProg.LogAndPrint(new DllNotFoundException("LICAD.lif"));
