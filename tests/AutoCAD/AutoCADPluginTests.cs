@@ -65,6 +65,14 @@ namespace DRALAVIK.Tests.AutoCAD
         }
 
         [Fact]
+        public void CancellingTheL3DPathNamesTheCancelledCommand()
+        {
+            Editor.Input = new StringReader("");
+            new Commands().lise_L3DimportNoGui();
+            Assert.Contains("Command canceled:«-L3DIMP»", commandLine.ToString());
+        }
+
+        [Fact]
         public void ProjectConfigurationIsStoredInTheDrawing()
         {
             var config = new ProjectConfiguration { CurrentEntryID = 2, Items = new List<ProjectInfo> { new LocalProjectInfo(1) { Name = "A" }, new LocalProjectInfo(2) { Name = "B" } } };
