@@ -74,9 +74,9 @@ namespace DRALAVIK.TeklaStructures.Painter
                     {
                         op2.Class = "BlOpCl"; // Otherwise Tekla prints it twice
                         var boolean = new BooleanPart { Type = BooleanPart.BooleanTypeEnum.BOOLEAN_CUT };
-                        // Each later cut takes the previous cut as its father, so the cuts form a
-                        // chain on op1.
-                        boolean.Father = (ModelObject?)BooleanPart ?? op1;
+                        // Each cut takes op1 as its father, so every cut is applied to
+                        // op1 directly.
+                        boolean.Father = op1;
                         boolean.SetOperativePart(op2);
                         boolean.Insert();
                         BooleanPart = boolean;
