@@ -176,12 +176,26 @@ namespace DRALAVIK.AutoCAD.Painter {
         if (data.IsShpereSegment) {
           var solid = CreateSolid(System.Reflection.MethodBase.GetCurrentMethod().Name);
           var g3d = solid.Element as Graphic;
-          g3d.CreateSphere(data.Diameter / 2d);
+          var r = data.Diameter / 2d;
+          var sphereRadius = (r * r + data.Height * data.Height) / (2d * data.Height);
+          g3d.CreateSphere(sphereRadius);
           if (g3d.IsNull) {
             g3d.Dispose();
             return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "CreateSphere did not create volume");
           }
 
+          // The sphere top is placed at z=Height and clipped to the slab 0..Height, leaving the cap.
+          Transform.Move(g3d, Vector3d.ZAxis * (data.Height - sphereRadius));
+          using var cut = new Solid3d();
+          cut.CreateBox(2d * sphereRadius, 2d * sphereRadius, data.Height);
+          Transform.Move(cut, Vector3d.ZAxis * (data.Height / 2d));
+          g3d.BooleanOperation(BooleanOperationType.BoolIntersect, cut);
+          if (g3d.IsNull) {
+            g3d.Dispose();
+            return SkipPrimitive(System.Reflection.MethodBase.GetCurrentMethod().Name, "intersection of sphere returns null volume");
+          }
+
+          Transform.TransformBy(g3d, data.Orientation);
           Transform.Move(g3d, data.BottomCenter);
 
           return solid;
@@ -595,7 +609,7 @@ namespace DRALAVIK.AutoCAD.Painter {
         // Replaces a filleted corner with an arc between its neighbours; a radius of zero keeps
         // the plain corner point.
         var arc = ArcSegment.TryFromFillet(ref mid, ref leftToMid, ref rightToMid, radius);
-        objects.Add(arc);
+        objects.Add(arc != null ? (object)arc : mid);
       } else {
         objects.Add(mid);
       }
