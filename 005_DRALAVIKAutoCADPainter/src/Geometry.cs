@@ -130,9 +130,9 @@ namespace DRALAVIK.AutoCAD.Painter {
     /// <returns>A <see cref="double"/> with a <paramref name="decimalPlaces"/> decimal places.</returns>
     public static double Normalize(double num, int decimalPlaces) {
       // Truncates toward zero rather than rounding, e.g. 1.239 at 2 places gives 1.23 and -1.239
-      // gives -1.23. Large values times the factor can overflow the int cast.
-      int normalization = (int) Math.Pow(10, decimalPlaces);
-      double result = (int) (num * normalization);
+      // gives -1.23.
+      double normalization = Math.Pow(10, decimalPlaces);
+      double result = Math.Truncate(num * normalization);
       return result / normalization;
     }
 
@@ -143,10 +143,10 @@ namespace DRALAVIK.AutoCAD.Painter {
     /// <param name="decimalPlaces">The amount of decimal places that still should be present after cutting off the others.</param>
     /// <returns></returns>
     public static Point3d Normalize(Point3d point, int decimalPlaces) {
-      int normalization = (int) Math.Pow(10, decimalPlaces);
-      double x = (int) (point.X * normalization);
-      double y = (int) (point.Y * normalization);
-      double z = (int) (point.Z * normalization);
+      double normalization = Math.Pow(10, decimalPlaces);
+      double x = Math.Truncate(point.X * normalization);
+      double y = Math.Truncate(point.Y * normalization);
+      double z = Math.Truncate(point.Z * normalization);
       return new Point3d(x / normalization, y / normalization, z / normalization);
     }
 
@@ -216,9 +216,9 @@ namespace DRALAVIK.AutoCAD.Painter {
       using var p3 = new MPolygon();
       p3.AppendMPolygon(point3dCollection, 0, true);
 
-      // The normalised copy and p3 are built but never used; the region is created from the
-      // original vertices.
-      Region region = CreateRegionFrom_DBObjectCollectionX(vertices.Cast<Point3d>(), normalization);
+      // p3 is built but never used; the region is created from the
+      // normalised copy.
+      Region region = CreateRegionFrom_DBObjectCollection(point3dCollection);
       return region;
     }
 
@@ -227,7 +227,7 @@ namespace DRALAVIK.AutoCAD.Painter {
       try {
         // The direct cast is tried first; for other sequences ToList is used, and its result is
         // null when it is not a List of PositionWithFillet.
-        positions = (List<PositionWithFillet>) vertices;
+        positions = new List<PositionWithFillet>((List<PositionWithFillet>) vertices);
       } catch {
         positions = vertices.ToList() as List<PositionWithFillet>;
       }
