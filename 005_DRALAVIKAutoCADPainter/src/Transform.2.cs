@@ -93,10 +93,10 @@ namespace DRALAVIK.AutoCAD.Painter
         internal static Matrix3d ToMatrix3d(in this Matrix3D m)
         {
             double[] apMat = new double[]{
-                m.M11, m.M12, m.M13, m.M14,
-                m.M21, m.M22, m.M23, m.M24,
-                m.M31, m.M32, m.M33, m.M34,
-                m.OffsetX, m.OffsetY, m.OffsetZ,  m.M44
+                m.M11, m.M21, m.M31, m.OffsetX,
+                m.M12, m.M22, m.M32, m.OffsetY,
+                m.M13, m.M23, m.M33, m.OffsetZ,
+                m.M14, m.M24, m.M34, m.M44
             };
             Matrix3d ac3dMat = new Matrix3d( apMat );
             return ac3dMat;
