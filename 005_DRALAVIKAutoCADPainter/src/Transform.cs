@@ -186,9 +186,9 @@ namespace DRALAVIK.AutoCAD.Painter {
     /// </summary>
     public static void TransformBy(Entity geometry, Matrix3D transform) {
       Matrix3d matrix = new Matrix3d(new double[] {
-        transform.M11, transform.M12, transform.M13, transform.OffsetX,
-        transform.M21, transform.M22, transform.M23, transform.OffsetY,
-        transform.M31, transform.M32, transform.M33, transform.OffsetZ,
+        transform.M11, transform.M21, transform.M31, transform.OffsetX,
+        transform.M12, transform.M22, transform.M32, transform.OffsetY,
+        transform.M13, transform.M23, transform.M33, transform.OffsetZ,
         transform.M14, transform.M24, transform.M34, transform.M44
       });
 
