@@ -173,13 +173,26 @@ namespace DRALAVIK.AutoCAD3D.Plugin {
         return SkipPrimitive(MethodBase.GetCurrentMethod().Name, "no volume");
       }
 
-      // For a sphere segment a full sphere of the given diameter is created, centred on
-      // BottomCenter.
+      // For a sphere segment the cap of the given Height is cut from a sphere through the rim,
+      // standing on BottomCenter along Orientation.Z.
       if (data.IsShpereSegment)
       {
         Solid entity = NewSolid(MethodBase.GetCurrentMethod().Name);
 
-        entity.CreateSphere(data.Diameter / 2);
+        double radius = data.Diameter / 2;
+        double sphereRadius = (radius * radius + data.Height * data.Height) / (2 * data.Height);
+        entity.CreateSphere(sphereRadius);
+
+        // The sphere top is placed at z = Height and clipped to the slab 0..Height, leaving the cap.
+        Transform.Move(entity, 0, 0, data.Height - sphereRadius);
+        using (Solid3d cut = new Solid3d())
+        {
+          cut.CreateBox(2 * sphereRadius, 2 * sphereRadius, data.Height);
+          Transform.Move(cut, 0, 0, data.Height / 2);
+          entity.BooleanOperation(BooleanOperationType.BoolIntersect, cut);
+        }
+
+        Transform.TransformBy(entity, data.Orientation);
 
         Transform.Move(entity, data.BottomCenter);
 
@@ -549,10 +562,10 @@ namespace DRALAVIK.AutoCAD3D.Plugin {
       {
         var left_mid = left - mid;
         var right_mid = right - mid;
-        // The fillet arc is added without a null check; a failed fillet would give a null item
-        // that StartOf and EndOf then reject.
+        // A failed fillet gives null; the bare corner point is then added instead.
+        var corner = mid;
         var fillet = ArcSegment.TryFromFillet(ref mid, ref left_mid, ref right_mid, radius);
-        objects.Add(fillet);
+        objects.Add(fillet != null ? (object)fillet : corner);
       }
       else
       {
