@@ -276,6 +276,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
 						return;
 					case 1:
 						Builder.InsertPart(this.Solids[0]);
+						this.Solids.Clear();
 						return;
 					// The collected solids are united into one coloured part and each source solid
 					// is disposed after merging, so they must not be used after this call.
@@ -292,6 +293,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
 							solid.Dispose();
 						}
 						Builder.InsertPart(union);
+						this.Solids.Clear();
 						return;
 				}
 			}
