@@ -102,7 +102,14 @@ namespace DRALAVIK.AutoCAD3D.Plugin.AppExtension
         private async void LoadCatalogData()
         {
             // Touching Types only forces the catalog to load; the result is discarded.
-            await Task.Run(() => { Constructor.Types.FirstOrDefault(); });
+            try
+            {
+                await Task.Run(() => { Constructor.Types.FirstOrDefault(); });
+            }
+            catch (System.Exception ex)
+            {
+                GlobalFunctions.LogAndPrint( ex );
+            }
         }
 
 
