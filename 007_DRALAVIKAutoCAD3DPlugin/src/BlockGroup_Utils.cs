@@ -257,7 +257,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                             // Check for block with same name
                             foreach (ObjectId id in table)
                             {
-                                BlockTableRecord record = (BlockTableRecord) tr.GetObject(id, OpenMode.ForRead);
+                                BlockTableRecord record = (BlockTableRecord) tr.GetObject(id, OpenMode.ForRead, true);
                                 if (record.Name.Equals(blockName))
                                 {
                                     // After a first match, later records with the same name
@@ -269,17 +269,18 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                                         continue;
                                     }
 
+                                    blockId = id;
                                     if (!id.IsErased)
                                     {
-                                        blockId = record.ObjectId;
                                         break;
                                     }
                                 }
                             }
 
-                            // This checks the id chosen by the loop. If an erased record was
-                            // chosen, a new definition with origin at Point3d.Origin replaces it.
-                            if (blockId.IsErased)
+                            // This checks the id chosen by the loop. If an erased record or none
+                            // (the table iterates live records only) was chosen, a new definition
+                            // with origin at Point3d.Origin replaces it.
+                            if (blockId.IsNull || blockId.IsErased)
                             {
                                 using (BlockTableRecord record = new BlockTableRecord())
                                 {
@@ -783,6 +784,10 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                 if (dialogResult == MessageBoxResult.Yes)
                 {
                     DeleteBlock(blockName);
+                    if (BlockExists(blockName))
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
