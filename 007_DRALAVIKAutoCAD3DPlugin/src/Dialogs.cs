@@ -60,8 +60,8 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                 };
             }
             
-            // IsLoaded stays true after Hide, so a hidden window gets Focus instead of Show.
-            if(InsertWindowInstance.IsLoaded)
+            // IsVisible is false after Hide, so a hidden window is shown again instead of focused.
+            if(InsertWindowInstance.IsVisible)
             {
                 InsertWindowInstance.Focus();
             }
@@ -109,7 +109,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                 };
             }
 
-            if(ExportWindowInstance.IsLoaded)
+            if(ExportWindowInstance.IsVisible)
             {
                 ExportWindowInstance.Focus();
             }
