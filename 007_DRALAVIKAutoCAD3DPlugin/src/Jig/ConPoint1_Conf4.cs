@@ -236,7 +236,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                     Double depth = Math.Abs(tmpLocalPoint.Y);
                     
                     // The point is refused only when both the depth and the height are out of
-                    // range; if one is in range, only that value is taken.
+                    // range; if one is out of range, it is clamped to its nearest limit.
                     if (!(m_Min_YOffset <= depth && depth <= m_Max_YOffset))
                     {
                         if (!(m_Min_ZOffset <= tmpLocalPoint.Z && tmpLocalPoint.Z <= m_Max_ZOffset))
@@ -244,6 +244,10 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                             return SamplerStatus.NoChange;
                         }
                     }
+
+                    depth = Math.Min(Math.Max(depth, m_Min_YOffset), m_Max_YOffset);
+                    tmpLocalPoint = new Point3d(tmpLocalPoint.X, tmpLocalPoint.Y < 0 ? -depth : depth,
+                        Math.Min(Math.Max(tmpLocalPoint.Z, m_Min_ZOffset), m_Max_ZOffset));
 
                     if (m_Min_YOffset <= depth && depth <= m_Max_YOffset)
                     {
