@@ -12,6 +12,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
     {
         protected internal JigPromptPointOptions jigOpt;
         private Point3d lastpt = Point3d.Origin;
+        private Point3d m_samplerPt = Point3d.Origin;
         private double m_max_z;
         private double m_min_z;
         private double m_PipeDiameter;
@@ -172,9 +173,9 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                 SamplerCallCounter++;
                 GlobalFunctions.LogAndPrint(
                                             $"{nameof(ConPointBottomCenter)}.{nameof(Sampler)}: call counter = {SamplerCallCounter}");
-                // curpt is copied before AcquirePoint so that any change to lastpt in between can
-                // be detected.
-                Point3d curpt = lastpt;
+                // curpt holds the point acquired on the previous call, so that a change in the
+                // acquired point can be detected.
+                Point3d curpt = m_samplerPt;
 
                 PromptPointResult res = prompts.AcquirePoint(jigOpt);
 
@@ -192,6 +193,8 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                 // Deal with cursor input
                 if (res.Status == PromptStatus.OK)
                 {
+                    m_samplerPt = res.Value;
+                    lastpt = res.Value;
                     // Movements under 0.001 drawing units count as no change, which avoids redraws
                     // for jitter.
                     if ((curpt - lastpt).Length < 0.001)
