@@ -13,6 +13,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
     {
         protected internal JigPromptPointOptions jigOpt;
         private Point3d lastpt = Point3d.Origin;
+        private Point3d? m_SampledPt;
         private double m_Max_Z;
         private double m_Min_Z;
         private double m_PipeDiameter;
@@ -184,11 +185,13 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                 // Deal with cursor input
                 if (res.Status == PromptStatus.OK)
                 {
+                    curpt = res.Value;
                     // Movements under 0.001 units are treated as no change.
-                    if ((curpt - lastpt).Length < 0.001)
+                    if (m_SampledPt.HasValue && (curpt - m_SampledPt.Value).Length < 0.001)
                     {
                         return SamplerStatus.NoChange;
                     }
+                    m_SampledPt = curpt;
 
                     //====================================================================================
                     // Do some checks and complete wishconnectionpt values:
