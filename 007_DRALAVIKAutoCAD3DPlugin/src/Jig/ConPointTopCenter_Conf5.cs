@@ -138,6 +138,8 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                     lastpt = res.Value;
 
                     Point3d pt;
+                    Point3d pipePt;
+                    Matrix3d ucsMatrix;
                     try
                     {
                         ObjectId Viewport_VPId = m_ed.ActiveViewportId;
@@ -148,17 +150,18 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                         {
                             // Maps world coordinates into the active viewport UCS so the check
                             // uses the height the user sees in that UCS.
-                            Matrix3d ucsMatrix = Matrix3d.AlignCoordinateSystem(Point3d.Origin,
+                            ucsMatrix = Matrix3d.AlignCoordinateSystem(Point3d.Origin,
                                                                                 Vector3d.XAxis,
                                                                                 Vector3d.YAxis,
                                                                                 Vector3d.ZAxis, Viewport_Record.Ucs.Origin,
                                                                                 Viewport_Record.Ucs.Xaxis,
                                                                                 Viewport_Record.Ucs.Yaxis,
-                                                                                Viewport_Record.Ucs.Zaxis);
+                                                                                Viewport_Record.Ucs.Zaxis).Inverse();
                             pt = lastpt.TransformBy(ucsMatrix);
+                            pipePt = m_PipeCenterPoint.TransformBy(ucsMatrix);
 
                             //CHECK (for Z dir):
-                            double _dist = pt.Z - m_PipeCenterPoint.Z;
+                            double _dist = pt.Z - pipePt.Z;
                             if ((m_Min_Z > _dist) || (_dist > m_Max_Z))
                                 return SamplerStatus.NoChange;
                         }
@@ -171,11 +174,11 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
 
                     #endregion
 
-                    TopCenterPoint = new Point3d(m_PipeCenterPoint.X, m_PipeCenterPoint.Y,
-                                                 pt.Z);
+                    TopCenterPoint = new Point3d(pipePt.X, pipePt.Y,
+                                                 pt.Z).TransformBy(ucsMatrix.Inverse());
                     // Length is the height from pipe centre to the connection point, using the UCS
                     // Z.
-                    m_SupportEdim = (TopCenterPoint.Z - m_PipeCenterPoint.Z);
+                    m_SupportEdim = (pt.Z - pipePt.Z);
 
                     return SamplerStatus.OK;
                 }
