@@ -46,11 +46,11 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
             {
                 m_JigMessage = Properties.Resources.SelectTrapezePoint2;
             }
-            // No keywords are added, so the X/Y branch in Sampler is reached only if keywords are
-            // added elsewhere.
             this.jigOpt = new JigPromptPointOptions();
             this.jigOpt.Message = Environment.NewLine + m_JigMessage;
             this.jigOpt.UserInputControls = UserInputControls.Accept3dCoordinates;
+            this.jigOpt.Keywords.Add("X");
+            this.jigOpt.Keywords.Add("Y");
             m_PipeDiameter = _PipeDiameter;
             m_PipeKind = PipeKind;
             m_RotMat = RotMat;
@@ -167,8 +167,8 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
             {
                 SamplerCallCounter++;
                 GlobalFunctions.LogAndPrint(string.Format("TrapezeEdgePoint_Conf5.Sampler: call counter = {0}", SamplerCallCounter));
-                // lastpt was already updated by the point monitor, so this copy and lastpt give
-                // the movement test below.
+                // This copy and the acquired point, stored in lastpt below, give the movement
+                // test below.
                 Point3d lastpt2 = lastpt; // Keep a copy before we try to get the mouse position again
 
                 PromptPointResult pr = prompts.AcquirePoint(jigOpt); //get the new mouse position
@@ -188,6 +188,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                 }
                 if (pr.Status == PromptStatus.OK)
                 {
+                    lastpt = pr.Value;
                     //check if the mouse has moved
                     Vector3d delta = lastpt - lastpt2;
                     // Movement below 0.001 drawing units leaves the preview unchanged.
@@ -218,6 +219,12 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                     if (m_Min_YOffset > offset || offset > m_Max_YOffset)
                         if (m_Min_ZOffset > tmppt.Z || tmppt.Z > m_Max_ZOffset)
                             return SamplerStatus.NoChange;
+
+                    // One value out of range is clamped to its nearest limit, so the edge point
+                    // agrees with the width and offset.
+                    offset = Math.Min(Math.Max(offset, m_Min_YOffset), m_Max_YOffset);
+                    tmppt = new Point3d(tmppt.X, tmppt.Y < 0 ? -offset : offset,
+                        Math.Min(Math.Max(tmppt.Z, m_Min_ZOffset), m_Max_ZOffset));
 
                     //Point3d is in def. boundary
                     if (m_Min_YOffset <= offset && offset <= m_Max_YOffset)
