@@ -98,12 +98,12 @@ namespace DRALAVIK.AutoCAD3D.Plugin
         #region Convert to AutoCad point or vector
         static internal AutoCad.Matrix3d ToMatrix3d(this Matrix3D m)
         {
-            // Copies the 16 elements in WPF storage order, with OffsetX, OffsetY and OffsetZ as
-            // the first three values of the fourth row.
-            double[] d = { m.M11, m.M12, m.M13, m.M14,
-                         m.M21, m.M22, m.M23, m.M24,
-                         m.M31, m.M32, m.M33, m.M34,
-                         m.OffsetX, m.OffsetY, m.OffsetZ, m.M44 };
+            // Copies the 16 elements transposed from WPF storage order, with OffsetX, OffsetY and
+            // OffsetZ as the last values of the first three rows.
+            double[] d = { m.M11, m.M21, m.M31, m.OffsetX,
+                         m.M12, m.M22, m.M32, m.OffsetY,
+                         m.M13, m.M23, m.M33, m.OffsetZ,
+                         m.M14, m.M24, m.M34, m.M44 };
             return new AutoCad.Matrix3d(d);
         }
 
