@@ -110,7 +110,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
             {
                 xDataArray.Add(new TypedValue(1000, Key));   //1000=DXF code for a string
                 // Read back as a 16-bit integer 1 or 0, not as a bool.
-                xDataArray.Add(new TypedValue(1070, value == true ? 1 : 0)); //1070 = DXF code for 16Bit Integer (in dieser Funktion den Bool als True/False bzw 1/0 abgelegt)
+                xDataArray.Add(new TypedValue(1070, (short)(value == true ? 1 : 0))); //1070 = DXF code for 16Bit Integer (in dieser Funktion den Bool als True/False bzw 1/0 abgelegt)
             }
         }
 
@@ -128,7 +128,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
             if (value != null)
             {
                 xDataArray.Add(new TypedValue(1000, Key));   //1000=DXF code for a string
-                xDataArray.Add(new TypedValue(1070, value)); //1070 = DXF code for 16Bit Integer
+                xDataArray.Add(new TypedValue(1070, (short)value.Value)); //1070 = DXF code for 16Bit Integer
             }
         }
 
