@@ -43,7 +43,7 @@ namespace DRALAVIK.AutoCAD.Plugin
         }
 
         /// <summary>
-        /// The extents are used as given in WCS. Unlike ZoomToEntity, no UCS transform is applied.
+        /// The extents are given in WCS. Like ZoomToEntity, they are converted to the current UCS before zooming.
         /// </summary>
         public static void ZoomTo(this Extents3d extents)
         {
@@ -63,6 +63,9 @@ namespace DRALAVIK.AutoCAD.Plugin
             // Extents3d is a struct, so the expansion changes only this local copy.
             extents.ExpandBy(expant1);
             extents.ExpandBy(expant2);
+
+            // Convert the extents to the current UCS.
+            extents.TransformBy(ed.CurrentUserCoordinateSystem.Inverse());
             ZoomWin3(ed, extents.MinPoint, extents.MaxPoint);
         }
 
