@@ -147,8 +147,7 @@ internal class Analyzer
     {
         TextBlock entry = new() { Text = hanger, Tag = oid };
         // Each entry stores its ObjectId in Tag; clicking it opens a new database access and zooms
-        // to that object in the currently active document, which may not be the document that was
-        // scanned.
+        // to that object when the drawing it belongs to is the currently active document.
         entry.MouseUp+= (o, e)=>
         {
             if (o is TextBlock tb)
@@ -156,6 +155,7 @@ internal class Analyzer
                 {
                     ObjectId curOid = (ObjectId)tb.Tag;
                     Document doc = Application.DocumentManager.MdiActiveDocument;
+                    if (doc == null || curOid.Database != doc.Database) return;
                     using DatabaseAccess dba = DatabaseAccess.Create(doc, true);
                     Entity entity = (Entity)dba.GetObject(curOid);
                     entity.ZoomTo();
