@@ -51,6 +51,7 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
             string _methodName = MethodBase.GetCurrentMethod().Name;
             GlobalFunctions.LogAndPrint(ToString() + "." + _methodName + " started");
             GlobalFunctions.LogAndPrint(e.GlobalCommandName + " was canceled");
+            if (e.GlobalCommandName.ToUpperInvariant() != "ERASE" && e.GlobalCommandName.ToUpperInvariant() != "MOVE") return;
             DisableCmdExitEventHandling();
         }
 
@@ -59,6 +60,7 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
             string _methodName = MethodBase.GetCurrentMethod().Name;
             GlobalFunctions.LogAndPrint(ToString() + "." + _methodName + " started");
             GlobalFunctions.LogAndPrint(e.GlobalCommandName + " ended");
+            if (e.GlobalCommandName.ToUpperInvariant() != "ERASE" && e.GlobalCommandName.ToUpperInvariant() != "MOVE") return;
             // The manager is created when ERASE or MOVE starts, so a null here means the exit
             // handlers fired without that start.
             if (ObjEventMgr == null) throw new Exception(Properties.Resources.ObjectEventManagerIsnTAssigned);
@@ -134,6 +136,7 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
             string _methodName = MethodBase.GetCurrentMethod().Name;
             GlobalFunctions.LogAndPrint(ToString() + "." + _methodName + " started");
             GlobalFunctions.LogAndPrint(e.GlobalCommandName + " failed");
+            if (e.GlobalCommandName.ToUpperInvariant() != "ERASE" && e.GlobalCommandName.ToUpperInvariant() != "MOVE") return;
             DisableCmdExitEventHandling();
         }
 
