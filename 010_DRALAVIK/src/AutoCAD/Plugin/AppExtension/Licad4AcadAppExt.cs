@@ -93,15 +93,22 @@ namespace DRALAVIK.AutoCAD.Plugin.AppExtension
 
         /// <summary>
         /// Async void: exceptions from the background load are not seen by InitializeInternal's
-        /// catch.
+        /// catch, so they are logged here.
         /// </summary>
         private async void LoadCatalogData()
         {
-            await System.Threading.Tasks.Task.Run(() =>
+            try
             {
-                // Enumerating the first item is enough to trigger the load of the catalog types.
-                _ = Constructor.Types.FirstOrDefault();
-            });
+                await System.Threading.Tasks.Task.Run(() =>
+                {
+                    // Enumerating the first item is enough to trigger the load of the catalog types.
+                    _ = Constructor.Types.FirstOrDefault();
+                });
+            }
+            catch (Exception ex)
+            {
+                GlobalFunctions.LogAndPrint(ex);
+            }
         }
 
         public void Terminate()
