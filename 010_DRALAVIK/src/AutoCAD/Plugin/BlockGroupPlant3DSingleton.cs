@@ -328,7 +328,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                 using (Autodesk.ProcessPower.PnP3dObjects.Support support =
                     (Autodesk.ProcessPower.PnP3dObjects.Support)dba.GetObject(
                         supportOId,
-                        OpenMode.ForRead))
+                        OpenMode.ForWrite))
                 {
                     // Add the new port if it is valid
                     if (!support.AddPort(port))
