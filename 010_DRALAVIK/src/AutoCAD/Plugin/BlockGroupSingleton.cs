@@ -78,7 +78,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                                     Origin = Point3d.Origin
                                 };
                    var buttonId = ObjectId.Null;
-                var btab = (BlockTable) dba.GetObject(dba.Database.BlockTableId, OpenMode.ForRead);
+                var btab = (BlockTable) dba.GetObject(dba.Database.BlockTableId, OpenMode.ForWrite);
                 if (btab.Has(blockName))
                 using (var bExisting = (BlockTableRecord) dba.GetObject(btab[blockName], OpenMode.ForRead, true, true))
                 {
@@ -287,6 +287,7 @@ namespace DRALAVIK.AutoCAD.Plugin
                 // lost as well.
                 dba.Abort();
                 GlobalFunctions.ShowExceptionMessage(ex);
+                throw;
             }
         }
 
@@ -324,7 +325,14 @@ namespace DRALAVIK.AutoCAD.Plugin
                                               MethodBase.GetCurrentMethod().Name, MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (answer == MessageBoxResult.Yes)
                 {
-                    DeleteBlock(dba, blockName);
+                    try
+                    {
+                        DeleteBlock(dba, blockName);
+                    }
+                    catch (Exception)
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
