@@ -516,10 +516,10 @@ namespace DRALAVIK.AutoCAD.Plugin
                             // rebuilds the definition below.
                             foreach (ObjectId btrId in blkTbl)
                             {
-                                var btr = (SymbolTableRecord)dba.GetObject(btrId, OpenMode.ForRead);
+                                var btr = (SymbolTableRecord)dba.GetObject(btrId, OpenMode.ForRead, true, true);
                                 if (btr.Name.Equals(blkName))
                                 {
-                                    if (blkDefId.IsNull == false)
+                                    if (btrId.IsErased)
                                     {
                                         blkDefId = btrId;
                                     }
@@ -623,10 +623,10 @@ namespace DRALAVIK.AutoCAD.Plugin
                         oid = ObjectId.Null;
                         foreach (ObjectId id in bt)
                         {
-                            SymbolTableRecord btr = dba.GetObject(id, OpenMode.ForRead) as SymbolTableRecord;
+                            SymbolTableRecord btr = dba.GetObject(id, OpenMode.ForRead, true, true) as SymbolTableRecord;
                             if (btr.Name.Equals(blkName))
                             {
-                                if (oid.IsNull == false)
+                                if (id.IsErased)
                                 {
                                     oid = id;
                                 }
@@ -840,6 +840,7 @@ namespace DRALAVIK.AutoCAD.Plugin
             {
                 dba.Abort();
                 GlobalFunctions.ShowExceptionMessage(ex);
+                throw;
             }
         }
 
@@ -1122,7 +1123,7 @@ namespace DRALAVIK.AutoCAD.Plugin
         }
         /// <summary>
         /// Returns true when the support's block is absent or has been deleted, and false if it
-        /// belongs to something else or the user declines overwriting.
+        /// belongs to something else, the user declines overwriting or the delete fails.
         /// </summary>
         internal static bool DeleteDralavikBlock(DatabaseAccess dba, Support.Interface.ISupport support)
         {
@@ -1151,7 +1152,14 @@ namespace DRALAVIK.AutoCAD.Plugin
                                                                      );
                     if (dialogresult == System.Windows.MessageBoxResult.Yes)
                     {
-                        DeleteBlock(dba, TheBlockName);
+                        try
+                        {
+                            DeleteBlock(dba, TheBlockName);
+                        }
+                        catch (System.Exception)
+                        {
+                            return false;
+                        }
                     }
                     else
                     {
