@@ -21,6 +21,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
         private double m_PipeDiameter;
 
         private Point3d lastpt = Point3d.Origin;
+        private Point3d m_SampledPt = Point3d.Origin;
         private double m_Min_YOffset;
         private double m_Max_YOffset;
         private double m_Min_ZOffset;
@@ -196,7 +197,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                 SamplerCallCounter++;
                 GlobalFunctions.LogAndPrint(string.Format("ConPoint1_Conf4.Sampler: call counter = {0}", SamplerCallCounter));
 
-                lastpt = nextCenterPoint;
+                nextCenterPoint = m_SampledPt;
 
                 var result = prompts.AcquirePoint(jigOpt);
 
@@ -213,9 +214,11 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
 
                 if (result.Status == PromptStatus.OK)
                 {
+                    lastpt = result.Value;
                     // Moves below 0.001 units are treated as no change, which saves a redraw.
                     if ((nextCenterPoint - lastpt).Length < 0.001)
                         return SamplerStatus.NoChange;
+                    m_SampledPt = lastpt;
 
                     Point3d tmpPt1 = Point3d.Origin;
                     try
@@ -239,15 +242,17 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                     }
 
                     // A pick is rejected only when both Y and Z are outside their limits; if one
-                    // axis is in range, that axis is still taken.
+                    // axis is out of range, it is clamped to its nearest limit.
                     var lYoffset = Math.Abs(tmpPt1.Y);
                     if ((lYoffset < m_Min_YOffset || m_Max_YOffset < lYoffset)
                         && (tmpPt1.Z < m_Min_ZOffset || m_Max_ZOffset < tmpPt1.Z))
                         return SamplerStatus.NoChange;
 
-                    // The width is updated only when Y is within its limits and otherwise keeps
-                    // its last accepted value. It is twice the signed local Y, so Y = -150 gives
-                    // -300.
+                    lYoffset = Math.Min(Math.Max(lYoffset, m_Min_YOffset), m_Max_YOffset);
+                    tmpPt1 = new Point3d(tmpPt1.X, tmpPt1.Y < 0 ? -lYoffset : lYoffset,
+                        Math.Min(Math.Max(tmpPt1.Z, m_Min_ZOffset), m_Max_ZOffset));
+
+                    // The width is twice the signed local Y, so Y = -150 gives -300.
                     if (m_Min_YOffset <= lYoffset && lYoffset <= m_Max_YOffset)
                         m_width = tmpPt1.Y * 2;
 
