@@ -19,6 +19,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
         private double m_PipeDiameter;
 
         private Point3d lastpt = Point3d.Origin;
+        private Point3d? m_PrevSampledPt;
         private Point3d m_ConPt1;
 
         private double m_Min_ZOffset;
@@ -176,13 +177,10 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
 
         protected override SamplerStatus Sampler(JigPrompts prompts)
         {
-            var nextCenterPoint = Point3d.Origin;
             try
             {
                 SamplerCallCounter++;
                 GlobalFunctions.LogAndPrint(string.Format("ConPoint2_Conf4.Sampler: call counter = {0}", SamplerCallCounter));
-
-                nextCenterPoint = lastpt; //Das ist noetig, die Method Pointsampler wird mehrfach von Autocad gestartet. Durch das lastpt werden damit die letzten erfolgreichen Koordinaten in nextCenterPoint geschrieben
 
                 var result = prompts.AcquirePoint(jigOpt);
 
@@ -199,7 +197,9 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
 
                 if (result.Status == PromptStatus.OK)
                 {
-                    if ((nextCenterPoint - lastpt).Length < 0.001) return SamplerStatus.NoChange;
+                    if (m_PrevSampledPt.HasValue && (result.Value - m_PrevSampledPt.Value).Length < 0.001) return SamplerStatus.NoChange;
+                    m_PrevSampledPt = result.Value;
+                    lastpt = result.Value;
 
                     Point3d tmpPt1;
                     Point3d LaufPt;
