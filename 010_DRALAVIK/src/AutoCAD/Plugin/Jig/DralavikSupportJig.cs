@@ -69,6 +69,13 @@ public class DralavikSupportJig : EntityJig
             // for a vertical pipe this cross product is zero.
             Vector3d m_SupportOri = (m_Pipe.EndPoint - m_Pipe.StartPoint).GetNormal();
             Vector3d m_PipeNormal = Vector3d.ZAxis.CrossProduct(m_SupportOri);
+            Vector3d m_SupportUp = Vector3d.ZAxis;
+            if(m_PipeNormal.IsZeroLength())
+            {
+                // Vertical pipe: any axis perpendicular to the run serves as Y, Z completes the frame.
+                m_PipeNormal = m_SupportOri.GetPerpendicularVector().GetNormal();
+                m_SupportUp  = m_SupportOri.CrossProduct(m_PipeNormal).GetNormal();
+            }
             // Maps the support's own orientation frame onto the pipe frame, both anchored at
             // Position, so only rotation happens here.
             TransformationMatrix = Matrix3d.AlignCoordinateSystem(Position,
@@ -78,7 +85,7 @@ public class DralavikSupportJig : EntityJig
                                                                   Position,
                                                                   m_SupportOri,
                                                                   m_PipeNormal,
-                                                                  Vector3d.ZAxis);
+                                                                  m_SupportUp);
             (Entity as Solid3d)!.TransformBy(TransformationMatrix);
         }
     }
