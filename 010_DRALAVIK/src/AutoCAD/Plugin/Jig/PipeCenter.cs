@@ -255,9 +255,9 @@ public class PipeCenter : Template
                 }
                 if(stat == PromptStatus.OK)
                 {
-                    // Configuration 1 is rejected on a vertical kind; the status is turned into
+                    // Configurations 1 to 3 are rejected on a vertical kind; the status is turned into
                     // Keyword so the loop prompts again.
-                    if(m_ConfigNo == 1 && m_PipeKind == "V")
+                    if(m_ConfigNo < 4 && m_PipeKind == "V")
                     {
                         m_ed.WriteMessage(string.Format(Resources.VerticalPipeSupportWithConfigNoX0NotPossib,
                                                         m_ConfigNo.ToString()) + Environment.NewLine);
