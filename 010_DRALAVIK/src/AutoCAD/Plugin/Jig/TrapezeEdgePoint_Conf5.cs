@@ -26,6 +26,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
 
         private int SamplerCallCounter = 0;
         private Point3d lastpt = Point3d.Origin;
+        private Point3d m_SampledPt = Point3d.Origin;
 
         #endregion Fields
 
@@ -42,8 +43,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
             m_Min_ZOffset = Min_ZOffset * m_scaleFactor_MM2AcadUnits;
             m_Max_ZOffset = Max_ZOffset * m_scaleFactor_MM2AcadUnits;
 
-            // Only configuration 4 gets the building-connection prompt text, and no keywords are
-            // added in this jig.
+            // Only configuration 4 gets the building-connection prompt text.
             if (ConfigNo == 4)
                 m_JigMessage = Resources.SelectFirstBuildingConnectionPointOrientat2;
             else
@@ -54,6 +54,8 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                 Message = Environment.NewLine + m_JigMessage,
                 UserInputControls = UserInputControls.Accept3dCoordinates
             };
+            jigOpt.Keywords.Add("X");
+            jigOpt.Keywords.Add("Y");
 
             m_PipeDiameter = _PipeDiameter;
 
@@ -182,7 +184,7 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                 SamplerCallCounter++;
                 GlobalFunctions.LogAndPrint(string.Format("TrapezeEdgePoint_Conf5.Sampler: call counter = {0}", SamplerCallCounter));
 
-                var nextCenterPoint = lastpt;
+                var nextCenterPoint = m_SampledPt;
 
                 var result = prompts.AcquirePoint(jigOpt);
 
@@ -200,8 +202,11 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
                 if (result.Status == PromptStatus.OK)
                 {
                     // Cursor moves shorter than 0.001 units are treated as no change.
-                    if ((nextCenterPoint - lastpt).Length < 0.001)
+                    if ((nextCenterPoint - result.Value).Length < 0.001)
                         return SamplerStatus.NoChange;
+
+                    m_SampledPt = result.Value;
+                    lastpt = result.Value;
 
                     Point3d tmpPt1;
                     try
@@ -221,10 +226,14 @@ namespace DRALAVIK.AutoCAD.Plugin.Jig
 
                     var lYoffset = Math.Abs(tmpPt1.Y);
                     // A point is discarded only when both Y and Z are out of range; if one axis is
-                    // valid, it is still applied.
+                    // out of range, it is clamped to its nearest limit.
                     if ((m_Min_YOffset > lYoffset || lYoffset > m_Max_YOffset)
                         && (m_Min_ZOffset > tmpPt1.Z || tmpPt1.Z > m_Max_ZOffset))
                         return SamplerStatus.NoChange;
+
+                    lYoffset = Math.Min(Math.Max(lYoffset, m_Min_YOffset), m_Max_YOffset);
+                    tmpPt1 = new Point3d(tmpPt1.X, tmpPt1.Y < 0 ? -lYoffset : lYoffset,
+                        Math.Min(Math.Max(tmpPt1.Z, m_Min_ZOffset), m_Max_ZOffset));
 
                     // The width uses the absolute offset here, so it is never negative; for
                     // example, Y = -250 gives 500.
