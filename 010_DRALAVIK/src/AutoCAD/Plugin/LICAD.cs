@@ -52,6 +52,7 @@ public class LICAD
       GlobalFunctions.LogAndPrint(ex);
     }
 
+    var built = false;
     try
     {
       DRALAVIK.Support.Classes.Point Con2Point = null;
@@ -80,6 +81,7 @@ public class LICAD
       factory.Log += GlobalFunctions.LogAndPrint;
       factory.Exception += LicadOle_ExceptionHandler;
       factory.NewSupport += SupportBuilder.BuildFromOLE;
+      factory.NewSupport += support => built = true;
       // Handlers must be attached before Build, because new supports, hints and exceptions arrive
       // as events raised while Build runs.
       factory.Build();
@@ -115,7 +117,7 @@ public class LICAD
     Application.MainWindow.Visible = true;
 
     // The old support is removed only after the new one has been built.
-    if (OldSupOid != ObjectId.Null)
+    if (OldSupOid != ObjectId.Null && built)
     {
       // Remove former DRALAVIK support if any
       try
