@@ -226,12 +226,12 @@ public class PartBuilder
     // export window, finish before the export blocks.
     Dispatcher currentDispatcher = ExportWindow.Dispatcher;
     currentDispatcher.Invoke(DispatcherPriority.Background, new Action(delegate { }));
+    Database workingDatabase = HostApplicationServices.WorkingDatabase;
     try
     {
       // The part is drawn into a new in-memory drawing; it is made the working database so that
       // the entities created while painting belong to it.
       Database = new Database(true, true);
-      Database workingDatabase = HostApplicationServices.WorkingDatabase;
       HostApplicationServices.WorkingDatabase = Database;
 
       PartInfo currentPartInfo = DrawPart(selectedPart, parameters);
@@ -256,6 +256,7 @@ public class PartBuilder
     }
     finally
     {
+      HostApplicationServices.WorkingDatabase = workingDatabase;
       Database.Dispose();
       Database = null;
     }
