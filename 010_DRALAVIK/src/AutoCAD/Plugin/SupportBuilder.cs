@@ -127,14 +127,13 @@ namespace DRALAVIK.AutoCAD.Plugin
                     {
                         Point3d pipePoint = new Point3d(support.Pipe.X, support.Pipe.Y, support.Pipe.Z);
                         // Interactive placement only happens when the pipe point is exactly the
-                        // origin.
-                        if (pipePoint == Point3d.Origin)
+                        // origin and at least one solid was painted to drag.
+                        if (pipePoint == Point3d.Origin && Parts.Count > 0)
                         {
                             // The Point3d.Origin indicates that the pipe has no route. 
                             // In this case we need the oportunity to let the user find the main pipe interactively
                             using var entityTemp = (Solid3d)Parts.First().Item1.Clone();
-                            // Each clone is positioned in construction space before the union;
-                            // Parts.First throws if no part produced a solid.
+                            // Each clone is positioned in construction space before the union.
                             AdjustPartAsEntity(entityTemp, Parts.First().Item2);
                             foreach (var part in Parts.Skip(1))
                             {
@@ -194,9 +193,9 @@ namespace DRALAVIK.AutoCAD.Plugin
                     }
 
                     Entity SupportText = AddTextToSupport(support);
-                    // The label is tagged with the first part's definition; Parts[0] assumes at
-                    // least one solid was painted.
-                    if (SupportText != null)
+                    // The label is tagged with the first part's definition, so it is only added
+                    // when at least one solid was painted.
+                    if (SupportText != null && Parts.Count > 0)
                         Parts.Add(new Tuple<Entity, HabitusModel.Catalogs.ConstructionPart>(SupportText, Parts[0].Item2));
 
                     // Create the block and add supports entities:
