@@ -110,14 +110,14 @@ internal static class Transform
     internal static Matrix3d ToMatrix3d(this Matrix3D m)
     {
         // WPF keeps translation in the bottom row (OffsetX, OffsetY, OffsetZ) because it
-        // multiplies row vectors. The array is copied in the same order, so the translation lands
-        // in the last row, not the last column.
+        // multiplies row vectors. The array is copied transposed, so the translation lands
+        // in the last column, not the last row.
         double[] md = new double[]
         {
-            m.M11, m.M12, m.M13, m.M14,
-            m.M21, m.M22, m.M23, m.M24,
-            m.M31, m.M32, m.M33, m.M34,
-            m.OffsetX, m.OffsetY, m.OffsetZ, m.M44
+            m.M11, m.M21, m.M31, m.OffsetX,
+            m.M12, m.M22, m.M32, m.OffsetY,
+            m.M13, m.M23, m.M33, m.OffsetZ,
+            m.M14, m.M24, m.M34, m.M44
         };
         Matrix3d result = new(md);
         return result;
