@@ -487,7 +487,6 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                             // only when it sits directly after that tag. A point that comes later
                             // in the list is ignored.
                             ConPt = (Point3d)xDataParam.Value;
-                            ConPt = scaleFactor * ConPt;
                           }
                           if (iConPt2 == -1 && xDataParam.TypeCode == (int)DxfCode.ExtendedDataAsciiString && xDataParam.Value.ToString().Equals("ConPt2"))
                           {
@@ -496,7 +495,6 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                           if ((iConPt2 + 1) == dxfcodeCount && xDataParam.TypeCode == 1010)
                           {
                             ConPt2 = (Point3d)xDataParam.Value;
-                            ConPt2 = scaleFactor * ConPt2;
                           }
 
                           //determine Height
@@ -510,11 +508,11 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                           }
                         }
                         // With no ConPt1 but a PipeCenter and a Height value, the connection point
-                        // is placed Height units straight above the pipe center. This PipeCenterPt
-                        // is not multiplied by scaleFactor, unlike ConPt1 and ConPt2 above.
+                        // is placed Height units straight above the pipe center. The support data
+                        // holds every point and Height in millimetres, so none is scaled.
                         if ((!double.IsNaN(convPt2Z)) && (iConPt1 == -1 && iPipeCenter != -1))
                         {
-                          // ConPt built here is in drawing units. The -1 branch returns before the
+                          // ConPt built here is in millimetres, as the -1 branch returns before the
                           // conversion to millimetres further down.
                           ConPt = PipeCenterPt + new Vector3d(0.0, 0.0, convPt2Z);
                         }
@@ -532,7 +530,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                     ConPtNormal = Vector3d.ZAxis;
                     ConPt2Normal = Vector3d.ZAxis;
                     Width = 0.0 * scaleFactor;
-                    // Both points are already scaled here, so this offset is in millimetres. If
+                    // Both points are read in millimetres, so this offset is in millimetres. If
                     // ConPt2 was never found it is Origin, and the offset is just ConPt.Z.
                     Trapeze2Zoffset = ConPt.Z - ConPt2.Z; //not included in the PSType_Top
                     return (0);
@@ -966,7 +964,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
         ucsTableRecord.YAxis = Vector3d.ZAxis;
 
         ObjectId vpID = acDoc.Editor.ActiveViewportId;
-        ViewportTableRecord vptr = acTrans.GetObject(vpID, OpenMode.ForRead) as ViewportTableRecord;
+        ViewportTableRecord vptr = acTrans.GetObject(vpID, OpenMode.ForWrite) as ViewportTableRecord;
 
         vptr.IconAtOrigin = true;
         vptr.IconEnabled = true;
