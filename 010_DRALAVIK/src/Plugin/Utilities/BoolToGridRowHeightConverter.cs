@@ -30,10 +30,12 @@ namespace DRALAVIK.Plugin.Utilities
                         break;
                     default:
                         // TryParse uses the current culture, so "1,5" and "1.5" parse differently
-                        // by locale; on failure heightValue is reset to 0 but the type stays Star,
-                        // giving 0*.
-                        if (double.TryParse(stringParameter, out heightValue))
+                        // by locale; on failure the 1* default is kept.
+                        if (double.TryParse(stringParameter, out double parsedHeight))
+                        {
+                            heightValue = parsedHeight;
                             type = GridUnitType.Pixel;
+                        }
                         break;
                 }
             }
