@@ -234,6 +234,7 @@ namespace DRALAVIK.BricsCAD.Painter
                     case 1:
                         // Group with one child may be added as is
                         Builder.InsertPart(Solids[0]);
+                        Solids.Clear();
                         break;
                     default:
                         {
@@ -248,12 +249,14 @@ namespace DRALAVIK.BricsCAD.Painter
                             Name += " Skipped: " + disposeName;
                             // Unite disposes each right-hand operand, so after this only the first
                             // solid in the list survives and carries the result. If every solid is
-                            // empty, Aggregate throws on the empty list.
+                            // empty, nothing is inserted.
+                            if (SolidsUnion.Count == 0) { Solids.Clear(); break; }
                             var parts = SolidsUnion.Aggregate((s1, s2) => s1.Unite(s2));
                             var solid = Enumerable.Repeat(parts, 1).First();
                             solid.Name = Name;
                             solid.Type = Type;
                             Builder.InsertPart(solid);
+                            Solids.Clear();
                             // This group contains multiple children that should be merged in one single solid
                             break;
                         }
