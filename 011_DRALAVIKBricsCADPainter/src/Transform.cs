@@ -126,14 +126,14 @@ namespace DRALAVIK.BricsCAD.Painter
 
     internal static TeighaMatrixmd ToMatrix3d(this TransformationMatrix m)
     {
-      // The sixteen values are copied in the row order Media3D lists them, OffsetX to OffsetZ
-      // standing in for M41 to M43.
+      // The sixteen values are copied transposed from the order Media3D lists them, OffsetX to OffsetZ
+      // standing in for M41 to M43 and ending up in the translation column.
       double[] coefs = new double[]
       {
-        m.M11, m.M12, m.M13, m.M14,
-        m.M21, m.M22, m.M23, m.M24,
-        m.M31, m.M32, m.M33, m.M34,
-        m.OffsetX, m.OffsetY, m.OffsetZ, m.M44
+        m.M11, m.M21, m.M31, m.OffsetX,
+        m.M12, m.M22, m.M32, m.OffsetY,
+        m.M13, m.M23, m.M33, m.OffsetZ,
+        m.M14, m.M24, m.M34, m.M44
       };
       TeighaMatrixmd tm = new TeighaMatrixmd(coefs);
       return tm;
