@@ -114,12 +114,19 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
         /// </summary>
         private async void LoadCatalogData()
         {
-            await Task.Run(() =>
+            try
             {
-                // Reading the first entry forces Types to be loaded on a pool thread; the value
-                // itself is not used.
-                var result = Dravarix.Dralavik.Constructor.Constructor.Types.FirstOrDefault();
-            });
+                await Task.Run(() =>
+                {
+                    // Reading the first entry forces Types to be loaded on a pool thread; the value
+                    // itself is not used.
+                    var result = Dravarix.Dralavik.Constructor.Constructor.Types.FirstOrDefault();
+                });
+            }
+            catch (System.Exception ex)
+            {
+                GlobalFunctions.LogAndPrint(ex);
+            }
         }
         public void Terminate()
         {
