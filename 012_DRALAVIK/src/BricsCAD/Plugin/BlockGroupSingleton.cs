@@ -88,6 +88,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                     }
                 }
 
+                blockTable.UpgradeOpen();
                 blockTable.Add(btr);
                 dba.AddNewlyCreatedDBObject(btr, true);
                 XData.AddSupportData(btr, dba, "DRALAVIK_SUPPORT", support, SupportGeneratedBy);
@@ -235,6 +236,7 @@ namespace DRALAVIK.BricsCAD.Plugin
             {
                 dba.Abort();
                 GlobalFunctions.ShowExceptionMessage(Exc);
+                throw;
             }
         }
 
@@ -268,7 +270,14 @@ namespace DRALAVIK.BricsCAD.Plugin
                         MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (res == MessageBoxResult.Yes)
                 {
-                    DeleteBlock(dba, existingBlockName);
+                    try
+                    {
+                        DeleteBlock(dba, existingBlockName);
+                    }
+                    catch (Exception)
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
