@@ -111,7 +111,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                 };
 
                 var MyBlockID = ObjectId.Null;
-                var bTable = (BlockTable)dba.GetObject(dba.Database.BlockTableId, OpenMode.ForRead);
+                var bTable = (BlockTable)dba.GetObject(dba.Database.BlockTableId, OpenMode.ForWrite);
 
                 if (bTable.Has(myBlockName))
                 {
@@ -268,9 +268,9 @@ namespace DRALAVIK.BricsCAD.Plugin
                             // exist. The first non-erased match ends the search.
                             foreach (ObjectId id in bTable)
                             {
-                                var symTableRecord = (SymbolTableRecord)dba.GetObject(id, OpenMode.ForRead);
+                                var symTableRecord = (SymbolTableRecord)dba.GetObject(id, OpenMode.ForRead, true);
                                 if (symTableRecord.Name.Equals(myBlockName))
-                                    if (!BlockId.IsNull)
+                                    if (BlockId.IsNull)
                                         BlockId = id;
                                     else if (!id.IsErased)
                                     {
@@ -378,9 +378,9 @@ namespace DRALAVIK.BricsCAD.Plugin
                         BlockId = ObjectId.Null;
                         foreach (ObjectId id in bTable)
                         {
-                            var symTableRecord = dba.GetObject(id, OpenMode.ForRead) as SymbolTableRecord;
+                            var symTableRecord = dba.GetObject(id, OpenMode.ForRead, true) as SymbolTableRecord;
                             if (symTableRecord.Name.Equals(myBlockName))
-                                if (!BlockId.IsNull)
+                                if (BlockId.IsNull)
                                     BlockId = id;
                                 else if (!id.IsErased)
                                 {
