@@ -115,17 +115,21 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
                     lastpt = dxfCode4.Value;
 
                     Point3d point3d1;
+                    Point3d pipePt;
+                    Matrix3d matrix3d;
                     try
                     {
                         ObjectId activeViewportId = m_ed.ActiveViewportId;
                         using (ViewportTableRecord viewportTableRecord = m_Dba.GetObject(activeViewportId, OpenMode.ForRead) as ViewportTableRecord)
                         {
-                            // Converts the acquired point into the active viewport UCS so the
-                            // height is measured against that UCS Z rather than world Z.
-                            Matrix3d matrix3d = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, viewportTableRecord.Ucs.Origin, viewportTableRecord.Ucs.Xaxis, viewportTableRecord.Ucs.Yaxis, viewportTableRecord.Ucs.Zaxis);
+                            // Converts the acquired point and the pipe centre into the active
+                            // viewport UCS so the height is measured against that UCS Z rather
+                            // than world Z.
+                            matrix3d = Matrix3d.AlignCoordinateSystem(viewportTableRecord.Ucs.Origin, viewportTableRecord.Ucs.Xaxis, viewportTableRecord.Ucs.Yaxis, viewportTableRecord.Ucs.Zaxis, Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis);
                             point3d1 = lastpt.TransformBy(matrix3d);
+                            pipePt = m_PipeCenterPoint.TransformBy(matrix3d);
 
-                            double dist = point3d1.Z - m_PipeCenterPoint.Z;
+                            double dist = point3d1.Z - pipePt.Z;
                             // The point must sit between m_Min_Z and m_Max_Z above the pipe
                             // centre, or the previous TopCenterPoint is kept.
                             if (!(m_Min_Z <= dist && dist <= m_Max_Z))
@@ -138,8 +142,9 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
                         return SamplerStatus.Cancel;
                     }
 
-                    TopCenterPoint = new Point3d(m_PipeCenterPoint.X, m_PipeCenterPoint.Y, point3d1.Z);
-                    m_SupportEdim = TopCenterPoint.Z - m_PipeCenterPoint.Z;
+                    // Built in the UCS above the pipe centre, then taken back to world.
+                    TopCenterPoint = new Point3d(pipePt.X, pipePt.Y, point3d1.Z).TransformBy(matrix3d.Inverse());
+                    m_SupportEdim = point3d1.Z - pipePt.Z;
                     return SamplerStatus.OK;
                 }
                 return SamplerStatus.NoChange;
