@@ -71,6 +71,8 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
       this.jigOpt = new JigPromptPointOptions();
       this.jigOpt.Message = System.Environment.NewLine + this.m_JigMessage;
       this.jigOpt.UserInputControls = UserInputControls.Accept3dCoordinates;
+      this.jigOpt.Keywords.Add("X");
+      this.jigOpt.Keywords.Add("Y");
       this.m_PipeDiameter = _PipeDiameter;
       this.m_PipeKind = PipeKind;
       this.m_RotMat = RotMat;
@@ -145,6 +147,7 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
     }
 
     private Point3d lastpt = Point3d.Origin;
+    private Point3d m_SampledPt = Point3d.Origin;
 
     protected void MyPointMonitorEventHandler(object sender, PointMonitorEventArgs e)
     {
@@ -152,8 +155,6 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
       if (!e.Context.PointComputed)
         return;
 
-      // lastpt is the only cursor position Sampler reads, so Sampler depends on this handler being
-      // attached.
       this.lastpt = e.Context.ComputedPoint;
 
       try
@@ -199,9 +200,8 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
       {
         this.SamplerCallCounter++;
         GlobalFunctions.LogAndPrint($"TrapezeEdgePoint_Conf5.Sampler: call counter = {this.SamplerCallCounter}");
-        // This is the position before acquisition. lastpt may be updated by the point monitor
-        // while AcquirePoint runs.
-        Point3d curPosition = this.lastpt;
+        // This is the position of the previous sample; lastpt takes the acquired point below.
+        Point3d curPosition = this.m_SampledPt;
         PromptPointResult result = prompts.AcquirePoint(this.jigOpt);
         if (result.Status == PromptStatus.Keyword)
         {
@@ -218,11 +218,13 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
         }
         if (result.Status == PromptStatus.OK)
         {
+          this.lastpt = result.Value;
           // Moves under 0.001 drawing units are ignored to avoid redrawing for the same position.
           if ((this.lastpt - curPosition).Length < 0.001)
           {
             return SamplerStatus.NoChange;
           }
+          this.m_SampledPt = this.lastpt;
           Point3d tmpPt1;
           Matrix3d mat;
           double tmpEdgPt;
@@ -244,13 +246,15 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
           tmpEdgPt = System.Math.Abs(tmpPt1.Y);
 
           // A pick is rejected only when both the half-width and the Z offset are out of range. If
-          // one is in range, only that value is updated and the other keeps its last accepted
-          // value.
+          // one is in range, the other is clamped to its nearest limit.
           if (!(this.m_Min_YOffset <= tmpEdgPt && tmpEdgPt <= this.m_Max_YOffset) &&
               !(this.m_Min_ZOffset <= tmpPt1.Z && tmpPt1.Z <= this.m_Max_ZOffset))
           {
             return SamplerStatus.NoChange;
           }
+          tmpEdgPt = System.Math.Min(System.Math.Max(tmpEdgPt, this.m_Min_YOffset), this.m_Max_YOffset);
+          tmpPt1 = new Point3d(tmpPt1.X, tmpPt1.Y < 0 ? -tmpEdgPt : tmpEdgPt,
+                               System.Math.Min(System.Math.Max(tmpPt1.Z, this.m_Min_ZOffset), this.m_Max_ZOffset));
           if (this.m_Min_YOffset <= tmpEdgPt && tmpEdgPt <= this.m_Max_YOffset)
           {
             this.m_width = tmpEdgPt * 2;
@@ -264,7 +268,7 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
             this.m_SupportEdim = this.m_Trapeze2zOffset + 500 * this.m_scaleFactor_MM2AcadUnits;
           }
           // X is dropped so the edge point lies in the plane through the pipe center across the
-          // support. The raw Y and Z are kept even when one of them was out of range.
+          // support.
           tmpPt1 = new Point3d(0D, tmpPt1.Y, tmpPt1.Z);
           // Transform the point from the support coordinate system back to world coordinates
           Matrix3d mat1 = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis,
