@@ -258,6 +258,8 @@ namespace DRALAVIK.BricsCAD.Plugin
             ExportWindow.Dispatcher.Invoke(DispatcherPriority.Background, 
                 new Action(delegate { })); // only process pending events
 
+            Teigha.DatabaseServices.Database oldDB = null;
+
             try
             {
                 // A new database with default content is created for each part. The solid
@@ -265,7 +267,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                 this.Database = new Teigha.DatabaseServices.Database(true, true);
 
                 // temporarily switch active working database
-                var oldDB = Teigha.DatabaseServices.HostApplicationServices.WorkingDatabase;
+                oldDB = Teigha.DatabaseServices.HostApplicationServices.WorkingDatabase;
                 // The solids are built against the working database, so it is switched for the
                 // duration of the drawing step.
                 Teigha.DatabaseServices.HostApplicationServices.WorkingDatabase = this.Database;
@@ -292,6 +294,10 @@ namespace DRALAVIK.BricsCAD.Plugin
             }
             finally
             {
+                // The working database is switched back before the export database is disposed.
+                if (oldDB != null)
+                    Teigha.DatabaseServices.HostApplicationServices.WorkingDatabase = oldDB;
+
                 // The export database is always disposed, even if saving fails.
                 this.Database.Dispose();
                 this.Database = null;
