@@ -113,9 +113,9 @@ namespace DRALAVIK.BricsCAD.Plugin
 		internal static Matrix3d ToMatrix3d(this Matrix3D m)
 		{
 			// Media3D keeps the translation in OffsetX/Y/Z in the bottom row, and the array is
-			// laid out in that same row order, so the translation ends up in the last row of the
-			// Teigha matrix rather than its last column.
-			var items = new[] { m.M11, m.M12, m.M13, m.M14, m.M21, m.M22, m.M23, m.M24, m.M31, m.M32, m.M33, m.M34, m.OffsetX, m.OffsetY, m.OffsetZ, m.M44 };
+			// laid out transposed, so the translation ends up in the last column of the
+			// Teigha matrix.
+			var items = new[] { m.M11, m.M21, m.M31, m.OffsetX, m.M12, m.M22, m.M32, m.OffsetY, m.M13, m.M23, m.M33, m.OffsetZ, m.M14, m.M24, m.M34, m.M44 };
 			var result = new Matrix3d(items);
 			return result;
 		}
