@@ -206,7 +206,7 @@ namespace DRALAVIK.BricsCAD.Plugin
             {
                 xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, Key));
                 // A bool is stored as a 16-bit integer: true becomes 1 and false becomes 0.
-                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, value.Value ? 1 : 0)); //1070
+                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, (short)(value.Value ? 1 : 0))); //1070
             }
         }
 
@@ -224,7 +224,7 @@ namespace DRALAVIK.BricsCAD.Plugin
             {
                 xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, Key));
                 // The int is stored with the 16-bit integer code 1070.
-                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, value.Value)); //1070
+                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, (short)value.Value)); //1070
             }
         }
 
