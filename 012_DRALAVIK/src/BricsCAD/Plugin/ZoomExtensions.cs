@@ -39,6 +39,9 @@ namespace DRALAVIK.BricsCAD.Plugin
             Bricscad.EditorInput.Editor ed = doc.Editor;
             extents.ExpandBy(expant1);
             extents.ExpandBy(expant2);
+            // Command-line points are read in the current UCS, so the world extents are moved into
+            // UCS first.
+            extents.TransformBy(ed.CurrentUserCoordinateSystem.Inverse());
             ZoomWin3(ed, extents.MinPoint, extents.MaxPoint);
         }
 
