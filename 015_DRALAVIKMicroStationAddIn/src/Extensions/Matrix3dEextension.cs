@@ -15,9 +15,9 @@ namespace DRALAVIK.MicroStation.AddIn.Extensions
         /// <returns>DMatrix3d element representing the given Matrix3D element</returns>
         internal static DMatrix3d ToMatrix3d(this Matrix3D m)
         {
-            // Only the upper-left 3x3 block is copied; OffsetX/Y/Z and M14, M24, M34 and M44 are
-            // dropped.
-            return new DMatrix3d(m.M11, m.M12, m.M13, m.M21, m.M22, m.M23, m.M31, m.M32, m.M33);
+            // Only the upper-left 3x3 block is copied, transposed since DMatrix3d multiplies column
+            // vectors; OffsetX/Y/Z and M14, M24, M34 and M44 are dropped.
+            return new DMatrix3d(m.M11, m.M21, m.M31, m.M12, m.M22, m.M32, m.M13, m.M23, m.M33);
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace DRALAVIK.MicroStation.AddIn.Extensions
         {
             // The WPF offsets, stored in the fourth row, become the translation column of the
             // DTransform3d; M14, M24, M34 and M44 are ignored.
-            return new DTransform3d(m.M11, m.M12, m.M13, m.OffsetX, m.M21, m.M22, m.M23, m.OffsetY, m.M31, m.M32, m.M33, m.OffsetZ);
+            return new DTransform3d(m.M11, m.M21, m.M31, m.OffsetX, m.M12, m.M22, m.M32, m.OffsetY, m.M13, m.M23, m.M33, m.OffsetZ);
         }
     }
 }
