@@ -26,6 +26,7 @@ namespace DRALAVIK.MicroStation.AddIn
 		#region Window and functions to prepare for element inserting
 		internal static SelectPart InsertPartWindow = new SelectPart();
 		static Solid PartToBePlaced = null;
+		Solid _partToBePlaced = null;
 		static CatalogItemInfo _SelectedPart = null;
 		/// <summary>
 		/// Position the preview element currently sits at. Frames and the final insert move the
@@ -52,6 +53,7 @@ namespace DRALAVIK.MicroStation.AddIn
 			// Every new instance starts from zero, so the first frame moves the element by the
 			// full cursor position.
 			oldPoint = DPoint3d.Zero;
+			_partToBePlaced = PartToBePlaced;
 		}
 
 		protected override void OnPostInstall()
@@ -73,7 +75,7 @@ namespace DRALAVIK.MicroStation.AddIn
 		/// <param name="point">Position the articles should be inserted to</param>
 		public void Insert(DPoint3d point)
 		{
-			var targetElementRef = PartToBePlaced?.element;
+			var targetElementRef = _partToBePlaced?.element;
 			if (targetElementRef == null)
 			{
 				GlobalFunctions.LogAndPrint("Element that should be placed is NULL - ABORT !!!!");
@@ -130,7 +132,7 @@ namespace DRALAVIK.MicroStation.AddIn
 		{
 			try
 			{
-				var movingElementRef = PartToBePlaced?.element;
+				var movingElementRef = _partToBePlaced?.element;
 
 				if (movingElementRef != null)
 				{
@@ -251,9 +253,11 @@ namespace DRALAVIK.MicroStation.AddIn
 		public static void StartPlaceCommand(string unparsed = "")
 		{
 			// Setup parameter dialog and show
+			InsertPartWindow.Selected -= InsertPartEventHandler;
 			InsertPartWindow.Selected += InsertPartEventHandler;
 			InsertPartWindow.Title = "DRALAVIK MicroStation Addon - Place part";
 			InsertPartWindow.Owner = Application.Current.MainWindow;
+			InsertPartWindow.Closing -= CancelEventHandler;
 			InsertPartWindow.Closing += CancelEventHandler;
 			InsertPartWindow.Show();
 
