@@ -71,6 +71,7 @@ namespace DRALAVIK.MicroStation.AddIn
 				}
 				catch (Exception ex)
 				{
+					SettingsDlg = null;
 					GlobalFunctions.ShowExceptionMessage(
 						"=========================================================================" + GlobalConsts.CRLF +
 						"MicroStation version information: MS CONNECT Upd13 " + GlobalConsts.CRLF + GlobalConsts.CRLF +
