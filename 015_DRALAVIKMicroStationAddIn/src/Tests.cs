@@ -107,6 +107,7 @@ namespace DRALAVIK.MicroStation.AddIn
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
