@@ -41,10 +41,9 @@ namespace DRALAVIK.MicroStation.AddIn.Utilities
 			{
 				try
 				{
-					// An unchecked button yields the value 0. Enum.Parse accepts the numeric
-					// string even when no member has that value. A non-enum target type falls back
-					// to UnsetValue.
-					retValue = Enum.Parse(targetType, "0");
+					// An unchecked button leaves the bound value untouched; the newly checked
+					// button sets it.
+					retValue = Binding.DoNothing;
 				}
 				catch (Exception)
 				{
