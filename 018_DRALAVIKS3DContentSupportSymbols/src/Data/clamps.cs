@@ -12,6 +12,7 @@ internal static partial class Clamps {
   /// doubled. The spaces padding the E values are harmless because ToInt trims them.
   /// </summary>
   private static readonly string xml = $@"
+<data>
   <Schellen_Typ36>
     <Daten_Typ_36>
       <Typ>0</Typ>
