@@ -75,12 +75,11 @@ namespace DRALAVIK.S3D
       string S3d_Path = CatalogItem?.SubPath(CatalogKind)?.Path ?? string.Empty;
       string retval = S3dRootPath + S3d_Path;
       // The result always ends in two backslash characters, the separator form the tool expects;
-      // one trailing backslash gets a second one and none gets two. A result shorter than two
-      // characters, such as when the catalog or kind is not configured and both parts are empty,
-      // makes Substring throw instead of returning a path.
-      if (retval.Substring(retval.Length - 2, 2) != "\\\\")
+      // one trailing backslash gets a second one and none gets two. An empty result, when nothing
+      // is configured for the catalog and kind, stays empty: no path is known.
+      if (retval.Length > 0 && !retval.EndsWith("\\\\", StringComparison.Ordinal))
       {
-        if (retval.Substring(retval.Length - 1, 1) == "\\")
+        if (retval.EndsWith("\\", StringComparison.Ordinal))
         {
           retval = retval + "\\";
         }
