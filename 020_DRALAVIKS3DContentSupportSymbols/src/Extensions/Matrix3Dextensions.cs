@@ -38,9 +38,9 @@ public class Matrix3Dextensions
             rotAxis = fromYAxis;
         }
 
-        // The dot product is not clamped, so rounding just above 1 gives NaN. For example, axes at
+        // The dot product is clamped, so rounding just above 1 does not give NaN. For example, axes at
         // 90 degrees give 1.5708 rad, which is 90 degrees.
-        var rot1Angle = Math.Acos(Vector3D.DotProduct(fromZAxis, toZAxis))
+        var rot1Angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, Vector3D.DotProduct(fromZAxis, toZAxis))))
                       * _180OverPI;
         var  quat1  = new Quaternion(rotAxis, rot1Angle);
         // X is rotated by the first rotation so the second angle is measured from its new
@@ -51,11 +51,11 @@ public class Matrix3Dextensions
         var normRotAxis = rotAxis.Normalized();
         if (normRotAxis.Equals(new Vector3D(0, 0, 0)))
         {
-            normRotAxis = fromYAxis;
+            normRotAxis = toZAxis;
         }
 
         var rot2Angle =
-            Math.Acos(Vector3D.DotProduct(newXAxis, toXAxis)) * _180OverPI;
+            Math.Acos(Math.Max(-1.0, Math.Min(1.0, Vector3D.DotProduct(newXAxis, toXAxis)))) * _180OverPI;
         // The multiplication applies quat1 first and the second rotation after it.
         var quatResult = new Quaternion(normRotAxis, rot2Angle) * quat1;
 
