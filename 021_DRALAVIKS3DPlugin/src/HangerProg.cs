@@ -1026,12 +1026,12 @@ namespace DRALAVIK.S3D.Plugin
         }
 
         Vector XDirOrg       = new Vector(XDir);
-        // A bitwise & is used here. Both sides are bool, so the result is the same as &&.
-        bool   XDirIsNullish = Math.Abs(XDir.X) < 0.00001 & Math.Abs(XDir.Y) < 0.00001;
+        // True when the wall normal is horizontal, so the wall is vertical.
+        bool   XDirIsNullish = Math.Abs(wallNormalOrg.Z) < 0.00001;
         bool   XDirIsGlobalZ = Math.Abs(XDir.Z) < 0.00001;
 
 
-        // When X is near global ±Z (a vertical X-direction in the wall), only the height is taken
+        // When the wall is vertical (horizontal normal), only the height is taken
         // from the pipe.
         if (XDirIsNullish)
         {
