@@ -14,10 +14,10 @@ namespace DRALAVIK.S3D.Plugin
         {
             if (xDir == null)
             {
-                // xDir and zDir are rebuilt from yDir, so the rows form a right-handed set: x = z
-                // × y would be a left-handed order, but z is replaced afterwards with y × x.
-                xDir = zDir.Cross(yDir);
-                zDir = yDir.Cross(xDir);
+                // xDir and zDir are rebuilt from yDir, so the rows form a right-handed set: x = y
+                // × z, and z is replaced afterwards with x × y.
+                xDir = yDir.Cross(zDir);
+                zDir = xDir.Cross(yDir);
             }
             else
             {
