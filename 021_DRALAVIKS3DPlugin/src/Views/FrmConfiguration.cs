@@ -331,7 +331,7 @@ namespace DRALAVIK.S3D.Plugin.Views
                     return;
                 }
 
-                Collection<string> oLisSuppPosAndFilenames = null;
+                Collection<string> oLisSuppPosAndFilenames = new Collection<string>();
 
                 int ProgressBarCounter = 0;
                 ToolStripProgressBar1.Minimum = 0;
