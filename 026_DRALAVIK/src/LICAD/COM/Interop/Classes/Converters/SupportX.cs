@@ -93,7 +93,7 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes.Converters
         /// <summary>
         /// a support pipe definition
         /// </summary>
-        Interfaces.IOlePipe Interfaces.IOleSupport.Pipe => new PipeX(base.Pipe);
+        Interfaces.IOlePipe Interfaces.IOleSupport.Pipe => base.Pipe == null ? null : new PipeX(base.Pipe);
 
         /// <summary>
         /// list of building connection points
