@@ -39,8 +39,8 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
 
         public IOleConnectionPoint Item(int Index)
         {
-            // Wrappers are cached per index for the life of this object. Delete and Clear do not
-            // touch this cache.
+            // Wrappers are cached per index until Delete or Clear is called, which empty
+            // this cache.
             if (!_Items.Keys.Contains(Index)) _Items.Add(Index, new OleConnectionPoint(GetPropertyValue(Index)));
 
             return _Items[Index];
@@ -83,11 +83,13 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
         public void Delete(int Index)
         {
             CallMethod(nameof(IOleConnectionPointCollection.Delete), new object[] { Index });
+            _Items.Clear();
         }
 
         public void Clear()
         {
             CallMethod(nameof(IOleConnectionPointCollection.Clear));
+            _Items.Clear();
         }
     }
 }
