@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security;
+using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 
 namespace DRALAVIK.LICAD.COM.Interop.Classes
@@ -310,14 +311,15 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
 
         /// <summary>
         /// Returns +1 when version1 is lower, -1 when higher, and 0 when equal over the common
-        /// parts. Every dot-separated part must parse as an integer, otherwise FormatException is
-        /// thrown. Example: ("10.3", "10.4") gives +1, and ("10.3", "10.3.1") gives 0 because only
+        /// parts. Only the first run of dot-separated digits in each string is compared, and text
+        /// around it is ignored; a string without digits throws FormatException. Example:
+        /// ("10.3", "10.4") gives +1, and ("10.3", "10.3.1") gives 0 because only
         /// two parts are compared.
         /// </summary>
         private int VersionCompare(string version1, string version2)
         {
-            var v1 = version1.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
-            var v2 = version2.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
+            var v1 = Regex.Match(version1, @"\d+(\.\d+)*").Value.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
+            var v2 = Regex.Match(version2, @"\d+(\.\d+)*").Value.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
 
             for (int v = 0, count = Math.Min(v1.Length,v2.Length); v < count; v++)
             {
