@@ -338,7 +338,8 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
 
 		/// <summary>
 		/// The second and third parameter names are swapped relative to the base signature. Values
-		/// bind by position, so LicadDrwNo here holds the customer drawing number.
+		/// bind by position, so LicadDrwNo here holds the customer drawing number and CustomerDrwNo,
+		/// which is sent, the LICAD drawing number.
 		/// </summary>
 		protected override IOleSupport GenerateSupport(string HangerMarkNo, string LicadDrwNo, string CustomerDrwNo, int ConfigurationNumber, IOleConnectionPointCollection BuildingConnectionPoints, double Trapeze2Zoffset, double Width, IOlePoint oSupportxDirection, IOlePipe Pipe)
 		{
@@ -351,7 +352,7 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
 
 				object[] A_func = new object[] {
 					HangerMarkNo,
-					LicadDrwNo,
+					CustomerDrwNo,
 					ConfigurationNumber,
 					BuildingConnectionPoints,
 					Pipe,
