@@ -11,6 +11,12 @@ namespace DRALAVIK.Support.OLE {
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   [Guid("00020400-0000-0000-C000-000000000046")]
   public interface IDispatchInfo {
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    int GetTypeInfoCount(out int count);
+
+    [MethodImpl(MethodImplOptions.PreserveSig)]
+    int GetTypeInfo(int typeInfoIndex, int lcid, out IntPtr typeInfo);
+
     /// <summary>
     /// PreserveSig returns the HRESULT as an int instead of throwing, so the caller must test it
     /// for failure.
