@@ -43,7 +43,9 @@ namespace DRALAVIK.TeklaStructures.Utilities
                             if( !isSaved ) {
                                 // Saving first keeps unsaved changes from being lost by the Close
                                 // below.
-                                modelHandler.Save("", "");
+                                if( !modelHandler.Save("", "") ) {
+                                    return false;
+                                }
                             }
                             // Closing and reopening the same path reloads the model, so the
                             // catalog can pick up the newly written profile files.
