@@ -109,7 +109,7 @@ namespace DRALAVIK.TeklaStructures.Utilities
             this.Width = s?.Width ?? 0;
             this.WidthDB = s?.WidthDB ?? 0;
             // Connection points are converted one by one in XML order.
-            this.BuildingConnectionPoints = s?.BuildingConnectionPoints.Select(bcp => (IConnectionPoint)new ConnectionPoint(bcp)).ToList() ?? new List<IConnectionPoint>();
+            this.BuildingConnectionPoints = s?.BuildingConnectionPoints?.Select(bcp => (IConnectionPoint)new ConnectionPoint(bcp)).ToList() ?? new List<IConnectionPoint>();
             this.CatalogKind = s?.CatalogKind ?? "";
             this.Catalog = s?.Catalog ?? "";
             this.ForceDeviation = s?.ForceDeviation ?? 0;
