@@ -94,7 +94,7 @@ namespace DRALAVIK.TeklaStructures.Utilities
                     {
                         ErrorMsgbox($"Tekla.Structures.DRALAVIK.Translator:\n\nNo translation will be performed, because Translator can't be intialized due to exception: \n\n{ex.ToString()}");
                     }
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 }
             }
             catch (Exception ex)
