@@ -208,14 +208,29 @@ namespace DRALAVIK.BricsCAD.Painter
                 {
                     var solidInfo = CreateSolid(GetCurrentMethod().Name);
                     var graphic = (Graphic)solidInfo.Element;
-                    // For a sphere segment, only a full sphere of the given diameter is placed
-                    // with its centre at BottomCenter, and Height is not used.
-                    graphic.CreateSphere(data.Diameter / 2);
+                    double r = data.Diameter / 2;
+                    double sphereRadius = (r * r + data.Height * data.Height) / (2 * data.Height);
+                    graphic.CreateSphere(sphereRadius);
                     if (graphic.IsNull)
                     {
                         graphic.Dispose();
                         return SkipPrimitive(GetCurrentMethod().Name, "CreateSphere did not create volume");
                     }
+                    // The sphere top is placed at z=Height and clipped to the slab 0..Height,
+                    // leaving the cap, which is then oriented and moved onto BottomCenter.
+                    Transform.Move(graphic, Vector3d.ZAxis * (data.Height - sphereRadius));
+                    using (var cut = new Solid3d())
+                    {
+                        cut.CreateBox(2 * sphereRadius, 2 * sphereRadius, data.Height);
+                        Transform.Move(cut, Vector3d.ZAxis * (data.Height / 2));
+                        graphic.BooleanOperation(BooleanOperationType.BoolIntersect, cut);
+                    }
+                    if (graphic.IsNull)
+                    {
+                        graphic.Dispose();
+                        return SkipPrimitive(GetCurrentMethod().Name, "intersection of sphere returns null volume");
+                    }
+                    Transform.TransformBy(graphic, data.Orientation);
                     Transform.Move(graphic, data.BottomCenter);
                     return solidInfo;
                 }
@@ -655,7 +670,7 @@ namespace DRALAVIK.BricsCAD.Painter
                 // away from it. When the radius is zero, the bare corner point stands in for the
                 // fillet.
                 var fillet = ArcSegment.TryFromFillet(ref mid, ref l, ref r, radius);
-                objects.Add(fillet);
+                objects.Add(fillet != null ? (object)fillet : mid);
             }
             else
             {
