@@ -147,14 +147,13 @@ namespace DRALAVIK.BricsCAD.Plugin
             var xRec = XData.CreateXData(dba, info);
             foreach (var blockID in bt)
             {
-                using (SymbolTableRecord symbol = (SymbolTableRecord)dba.GetObject(blockID, OpenMode.ForRead))
+                using (SymbolTableRecord symbol = (SymbolTableRecord)dba.GetObject(blockID, OpenMode.ForRead, true))
                 {
                     if (XData.HasSameDralavikPartInfo(symbol, dba, xRec))
                     {
-                        // retVal is still null on the first match, so this branch is skipped and
-                        // the first match that is not erased is returned; an erased match only
-                        // sets retVal when an earlier match already did.
-                        if (!retVal.IsNull)
+                        // The first match that is not erased is returned; without one, the first
+                        // erased match is, so that MakeBlock rebuilds that definition.
+                        if (retVal.IsNull && blockID.IsErased)
                         {
                             retVal = blockID;
                         }
