@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using DRALAVIK.LICAD.COM.Interop.Classes.Converters;
 using DRALAVIK.Support.Interface;
@@ -203,12 +204,13 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
 
         /// <summary>
         /// Same ordering as in the V10 wrapper: +1 when version1 is lower, -1 when higher, 0 when
-        /// equal over the common parts.
+        /// equal over the common parts. Only the first run of dot-separated digits in each string
+        /// is compared, so a prefixed server answer such as "V 10.2" is read as 10.2.
         /// </summary>
         private static int VersionCompare(string version1, string version2)
         {
-            var v1 = version1.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
-            var v2 = version2.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
+            var v1 = Regex.Match(version1, @"\d+(\.\d+)*").Value.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
+            var v2 = Regex.Match(version2, @"\d+(\.\d+)*").Value.Split('.').Select(v => Convert.ToInt32(v)).ToArray();
 
             for (int v = 0, count = Math.Min(v1.Length, v2.Length); v < count; v++)
             {
