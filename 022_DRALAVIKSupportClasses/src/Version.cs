@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace DRALAVIK.Support.Classes
 {
@@ -40,7 +41,8 @@ namespace DRALAVIK.Support.Classes
 
         public Version(string version)
         {
-            var v= version?.Split('.').Select(s => Convert.ToInt32(s)).ToArray()??Array.Empty<int>();
+            // Only the first run of dot-separated digits counts, so the server's "V 10.2" gives 10.2.
+            var v= (version == null ? null : Regex.Match(version, @"\d+(\.\d+)*").Value)?.Split('.').Select(s => Convert.ToInt32(s)).ToArray()??Array.Empty<int>();
             major = v.Length > 0 ? v[0] : 0;
             minor = 1 < v.Length ? v[1] : 0;
             build = 3 < v.Length ? v[3] : 0;
