@@ -84,6 +84,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.AppExtension
             string methodeName = MethodBase.GetCurrentMethod().Name;
             GlobalFunctions.LogAndPrint( ToString() + "." + methodeName + " started" );
             GlobalFunctions.LogAndPrint( e.GlobalCommandName + " was canceled" );
+            if(!e.GlobalCommandName.ToUpper().Equals( "ERASE" )) return;
             // A cancelled ERASE must not delete register entries, so the collected objects are
             // dropped with the manager.
             DisableCmdExitEventHandling();
@@ -94,6 +95,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.AppExtension
             string methodeName = MethodBase.GetCurrentMethod().Name;
             GlobalFunctions.LogAndPrint( ToString() + "." + methodeName + " started" );
             GlobalFunctions.LogAndPrint( e.GlobalCommandName + " ended" );
+            if(!e.GlobalCommandName.ToUpper().Equals( "ERASE" )) return;
             // The end handler is attached only together with the manager, so a null here means the
             // pairing was broken.
             if(_ObjEventMgr == null)
@@ -110,8 +112,6 @@ namespace DRALAVIK.AutoCAD3D.Plugin.AppExtension
 
             try
             {
-                // CommandEnded may report a command other than ERASE, which leaves the collected
-                // list unused.
                 if(e.GlobalCommandName.ToUpper().Equals( "ERASE" ))
                 {
                     foreach (KeyValuePair<ObjectId, string> hm in ListToProcess)
@@ -133,6 +133,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.AppExtension
             string methodeName = MethodBase.GetCurrentMethod().Name;
             GlobalFunctions.LogAndPrint( ToString() + "." + methodeName + " started" );
             GlobalFunctions.LogAndPrint( e.GlobalCommandName + " failed" );
+            if(!e.GlobalCommandName.ToUpper().Equals( "ERASE" )) return;
             // A failed ERASE is treated like a cancel, and nothing is removed from the register.
             DisableCmdExitEventHandling();
         }
