@@ -37,6 +37,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin {
             } catch (Exception ex) {
                 GlobalFunctions.LogAndPrint(ex);
             }
+            bool built = false;
             try {
                 Support.Classes.Point connection2Point = null;
                 Support.Classes.Vector connection2Normal = null;
@@ -62,6 +63,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin {
                 ((IFactory)licad).Log += GlobalFunctions.LogAndPrint;
                 ((IFactory)licad).Exception += GlobalFunctions.LogAndPrint;
                 ((IFactory)licad).NewSupport += SupportBuilder.BuildFromOLE;
+                ((IFactory)licad).NewSupport += support => built = true;
 
                 ((IFactory)licad).Build();
 
@@ -88,7 +90,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin {
 
             Application.MainWindow.Visible = true;
             // Support wurde oben bereits ersetzt: löscht alte Referenz
-            if (OldSupOid != ObjectId.Null) {
+            if (OldSupOid != ObjectId.Null && built) {
                 try {
                     using (Transaction Tr = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction()) {
                         using (Application.DocumentManager.MdiActiveDocument.LockDocument()) {
