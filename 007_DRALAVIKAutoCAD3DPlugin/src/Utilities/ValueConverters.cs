@@ -31,22 +31,15 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Utilities
             string parameterString = parameter as string;
             bool boolValue = (bool)value;
 
-            // An unchecked button, or a missing parameter, maps to the value 0. Enum.Parse accepts
-            // numeric strings, so "0" works even without a member of that name.
+            // An unchecked button, or a missing parameter, leaves the bound value untouched; the
+            // newly checked button sets it.
             if (parameterString != null && boolValue == true)
             {
                 return Enum.Parse(targetType, parameterString);
             }
             else
             {
-                try
-                {
-                    return Enum.Parse(targetType, "0");
-                }
-                catch (Exception)
-                {
-                    return DependencyProperty.UnsetValue;
-                }
+                return Binding.DoNothing;
             }
         }
     }
@@ -74,10 +67,11 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Utilities
                         unitType = GridUnitType.Star;
                         break;
                     default:
-                        // A failed TryParse sets l to 0, so unreadable text such as "abc" gives 0*
-                        // rather than 1*. Parsing uses the current culture.
-                        if (double.TryParse(param, out l))
+                        // Unreadable text such as "abc" keeps the 1* default. Parsing uses the
+                        // current culture.
+                        if (double.TryParse(param, out double parsed))
                         {
+                            l = parsed;
                             unitType = GridUnitType.Pixel;
                         }
                         break;
