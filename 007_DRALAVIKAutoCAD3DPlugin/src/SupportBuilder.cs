@@ -94,12 +94,11 @@ namespace DRALAVIK.AutoCAD3D.Plugin
 
                     if (fromL3D
                         && PluginSettings.Instance.L3DImportInteractive
-                        && new Point3d(support.Pipe.X, support.Pipe.Y, support.Pipe.Z) == Point3d.Origin)
+                        && new Point3d(support.Pipe.X, support.Pipe.Y, support.Pipe.Z) == Point3d.Origin
+                        && Parts.Count > 0)
                     {
-                        //- make a pass only if part origin is on point 0,0,0
+                        //- make a pass only if part origin is on point 0,0,0 and a solid was painted to drag
                         Solid3d solid = (Solid3d)Parts.First().Item1.Clone();
-                        // At least one part must have produced a solid; First throws on an empty
-                        // list.
                         AdjustPartAsEntity(solid, Parts.First().Item2);
                         foreach (var tuple in Parts.Skip(1))
                         {
@@ -139,9 +138,9 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                     }
 
                     Entity text = AddTextToSupport(support);
-                    // The text is grouped with the first part's definition, so Parts must not be
-                    // empty here.
-                    if (text != null)
+                    // The text is grouped with the first part's definition, so it is only added
+                    // when at least one solid was painted.
+                    if (text != null && Parts.Count > 0)
                         Parts.Add(new Tuple<Entity,ConstructionPart>(text, Parts[0].Item2));
 
                     Extents3d extents = Model.BlockGroup_Utils.AddEntitiesAsSupport(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database, group, Parts, Assembly.GetExecutingAssembly().GetName().Name);
