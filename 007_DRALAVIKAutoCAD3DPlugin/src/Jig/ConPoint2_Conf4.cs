@@ -23,6 +23,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
         /// this same field.
         /// </summary>
         private new Point3d lastpt = Point3d.Origin;
+        private Point3d? m_PrevSampledPt;
         private int SamplerCallCounter = 0;
 
         /// <summary>
@@ -172,17 +173,10 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
         /// <returns></returns>
         protected override SamplerStatus Sampler(JigPrompts prompts)
         {
-            // Set before the try so it has a value on every path.
-            Point3d lastpt2 = Point3d.Origin;  // Inizilialize because we can't exit the Try{} with out it..
-
             try
             {
                 SamplerCallCounter++;
                 GlobalFunctions.LogAndPrint(string.Format("ConPoint2_Conf4.Sampler: call counter = {0}", SamplerCallCounter));
-                // The monitor has already written the new cursor position to lastpt, so this copy
-                // and lastpt are compared below to detect movement.
-                lastpt2 = lastpt; // Keep a copy before we try to get the mouse position again
-
                 PromptPointResult pr = prompts.AcquirePoint(jigOpt); //get the new mouse position
 
                 // Check for keywords
@@ -200,14 +194,15 @@ namespace DRALAVIK.AutoCAD3D.Plugin.Jig
                 }
                 else if (pr.Status == PromptStatus.OK)
                 {
-                    //check if the mouse has moved
-                    Vector3d delta = lastpt - lastpt2;
+                    //check if the mouse has moved since the last sampled point
                     // Under 0.001 drawing units of movement the preview is not redrawn.
-                    if ((delta).Length < 0.001)
+                    if (m_PrevSampledPt.HasValue && (pr.Value - m_PrevSampledPt.Value).Length < 0.001)
                     {
                         return SamplerStatus.NoChange;
                     }
                     //End if
+                    m_PrevSampledPt = pr.Value;
+                    lastpt = pr.Value;
 
                     Point3d tmppt;
                     Point3d tmppt1;
