@@ -181,7 +181,7 @@ namespace DRALAVIK.AutoCAD.Plugin
             if (value != null)
             {
                 xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, Key));
-                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, value.Value ? 1 : 0));
+                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, (short)(value.Value ? 1 : 0)));
             }
         }
 
@@ -199,7 +199,7 @@ namespace DRALAVIK.AutoCAD.Plugin
             if (value != null)
             {
                 xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, Key));
-                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, value.Value));
+                xDataArray.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, (short)value.Value));
             }
         }
 
