@@ -163,11 +163,11 @@ namespace DRALAVIK.AutoCAD.Plugin
             var xData = XData.CreateXData(dba, info);
             foreach (ObjectId objectId in bt)
             {
-                using (SymbolTableRecord symbolTableRecord = (SymbolTableRecord)dba.GetObject(objectId, OpenMode.ForRead))
+                using (SymbolTableRecord symbolTableRecord = (SymbolTableRecord)dba.GetObject(objectId, OpenMode.ForRead, true))
                 {
                     if (XData.HasSameDralavikPartInfo(symbolTableRecord, dba, xData))
                     {
-                        if (!objhand.IsNull)
+                        if (objhand.IsNull && objectId.IsErased)
                         {
                             objhand = objectId;
                         }
