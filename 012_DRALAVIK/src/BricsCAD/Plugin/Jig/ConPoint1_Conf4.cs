@@ -139,17 +139,16 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
         private int SamplerCallCounter = 0;
 
         private Point3d lastpt = Point3d.Origin;
+        private Point3d m_SampledPt = Point3d.Origin;
         protected override SamplerStatus Sampler(JigPrompts prompts)
         {
-            // lastpt is set by the point monitor, not by Sampler, so FirstPoint and lastpt here
-            // are the same value.
-            Point3d FirstPoint = lastpt;
+            // FirstPoint is the point of the previous sample; lastpt takes the acquired point
+            // below.
+            Point3d FirstPoint = m_SampledPt;
             try
             {
                 ++SamplerCallCounter;
                 GlobalFunctions.LogAndPrint(string.Format("ConPoint1_Conf4.Sampler: call counter = {0}", SamplerCallCounter));
-
-                lastpt = FirstPoint;
 
                 PromptPointResult pr = prompts.AcquirePoint(jigOpt);
                 if (pr.Status == PromptStatus.Keyword)
@@ -166,9 +165,11 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
                 }
                 if (pr.Status == PromptStatus.OK)
                 {
+                    lastpt = pr.Value;
                     // Moves of less than 0.001 drawing units are treated as no movement.
                     if ((lastpt - FirstPoint).Length < 0.001)
                         return SamplerStatus.NoChange;
+                    m_SampledPt = lastpt;
 
                     Point3d ptLocal;
                     double temp;
@@ -191,12 +192,14 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
 
                     temp = Math.Abs(ptLocal.Y);
                     // The point is rejected only when both Y and Z fall outside their bands; if
-                    // either is inside, that value is taken and the other keeps its last valid
-                    // value.
+                    // either is inside, the other is clamped to its nearest limit.
                     if ((temp < m_Min_YOffset) || (m_Max_YOffset < temp))
                     {
                         if ((ptLocal.Z < m_Min_ZOffset) || (m_Max_ZOffset < ptLocal.Z)) return SamplerStatus.NoChange;
                     }
+                    temp = Math.Min(Math.Max(temp, m_Min_YOffset), m_Max_YOffset);
+                    ptLocal = new Point3d(ptLocal.X, ptLocal.Y < 0 ? -temp : temp,
+                        Math.Min(Math.Max(ptLocal.Z, m_Min_ZOffset), m_Max_ZOffset));
                     if ((m_Min_YOffset <= temp) && (temp <= m_Max_YOffset))
                     {
                         // The sign of Y is kept, so the width can be negative when the point is on
