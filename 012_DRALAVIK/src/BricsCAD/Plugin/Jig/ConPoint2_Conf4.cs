@@ -132,15 +132,13 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
         private int SamplerCallCounter = 0;
 
         private Point3d lastpt = Point3d.Origin;
+        private Point3d? m_PrevSampledPt;
         protected override SamplerStatus Sampler(JigPrompts prompts)
         {
-            Point3d FirstPoint = Point3d.Origin;
             try
             {
                 ++SamplerCallCounter;
                 GlobalFunctions.LogAndPrint(string.Format("ConPoint2_Conf4.Sampler: call counter = {0}", SamplerCallCounter));
-
-                FirstPoint = lastpt;
 
                 PromptPointResult pr = prompts.AcquirePoint(jigOpt);
                 if (pr.Status == PromptStatus.Keyword)
@@ -157,8 +155,10 @@ namespace DRALAVIK.BricsCAD.Plugin.Jig
                 }
                 if (pr.Status == PromptStatus.OK)
                 {
-                    if ((lastpt - FirstPoint).Length < 0.001)
+                    if (m_PrevSampledPt.HasValue && (pr.Value - m_PrevSampledPt.Value).Length < 0.001)
                         return SamplerStatus.NoChange;
+                    m_PrevSampledPt = pr.Value;
+                    lastpt = pr.Value;
 
                     Point3d ptLocal;
                     Point3d ptConPt1;
