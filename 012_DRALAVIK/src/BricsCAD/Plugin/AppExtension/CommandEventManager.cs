@@ -71,6 +71,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
             GlobalFunctions.LogAndPrint(this.ToString() + "." + ActualMethod + " started");
 
             GlobalFunctions.LogAndPrint(e.GlobalCommandName + " was canceled");
+            if (e.GlobalCommandName.ToUpperInvariant() != "ERASE" && e.GlobalCommandName.ToUpperInvariant() != "MOVE") return;
             // disable command exit event handling for all commands
             this.DisableCmdExitEventHandling();
         }
@@ -80,6 +81,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
             GlobalFunctions.LogAndPrint(this.ToString() + "." + ActualMethod + " started");
 
             GlobalFunctions.LogAndPrint(e.GlobalCommandName + " ended");
+            if (e.GlobalCommandName.ToUpperInvariant() != "ERASE" && e.GlobalCommandName.ToUpperInvariant() != "MOVE") return;
 
 
             // The Ended handler is only subscribed together with a new ObjectEventManager, so a
@@ -169,6 +171,7 @@ namespace DRALAVIK.BricsCAD.Plugin.AppExtension
             GlobalFunctions.LogAndPrint(this.ToString() + "." + ActualMethod + " started");
 
             GlobalFunctions.LogAndPrint(e.GlobalCommandName + " failed");
+            if (e.GlobalCommandName.ToUpperInvariant() != "ERASE" && e.GlobalCommandName.ToUpperInvariant() != "MOVE") return;
             // disable command exit event handling for all commands
             this.DisableCmdExitEventHandling();
         }
