@@ -49,6 +49,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                 GlobalFunctions.LogAndPrint(ex);
             }
 
+            var built = false;
             try
             {
                 Point Con2Center = null;
@@ -79,6 +80,7 @@ namespace DRALAVIK.BricsCAD.Plugin
                 factory.Log += GlobalFunctions.LogAndPrint;
                 factory.Exception += LicadOle_ExceptionHandler;
                 factory.NewSupport += SupportBuilder.BuildFromOLE;
+                factory.NewSupport += support => built = true;
 
                 // Supports are created through the NewSupport callback while this call runs, so
                 // they exist before the old block is erased below.
@@ -119,9 +121,9 @@ namespace DRALAVIK.BricsCAD.Plugin
             // the old support throws and is only logged.
             BricscadApplication.MainWindow.Visible = true;
 
-            // The old support is erased only after a successful build, so a failed OLE call never
-            // leaves the drawing without a support.
-            if (OldSupOid != Teigha.DatabaseServices.ObjectId.Null)
+            // The old support is erased only after a new support was built, so a failed OLE call
+            // never leaves the drawing without a support.
+            if (OldSupOid != Teigha.DatabaseServices.ObjectId.Null && built)
             {
                 try
                 {
