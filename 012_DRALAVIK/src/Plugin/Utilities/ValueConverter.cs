@@ -32,13 +32,13 @@ namespace DRALAVIK.Plugin.Utilities
             bool useValue = (bool)value;
             string parameterString = parameter as string;
 
-            // Unchecking, or a missing parameter, writes the enum value numbered zero. A target
-            // type that is not an enum ends in the catch.
+            // Unchecking, or a missing parameter, leaves the bound value untouched; the newly
+            // checked button sets it.
             if (parameterString == null || !useValue)
             {
                 try
                 {
-                    return Enum.Parse(targetType, "0");
+                    return Binding.DoNothing;
                 }
                 catch (Exception)
                 {
@@ -119,8 +119,11 @@ namespace DRALAVIK.Plugin.Utilities
                         unit = GridUnitType.Star;
                         break;
                     default:
-                        if (Double.TryParse(stringParameter, out value2))
+                        if (Double.TryParse(stringParameter, out double parsedHeight))
+                        {
+                            value2 = parsedHeight;
                             unit = GridUnitType.Pixel;
+                        }
                         break;
                 }
             }
