@@ -130,9 +130,10 @@ namespace DRALAVIK.BricsCAD.Plugin
                         {
                             var point = new Point3d(support.Pipe.X, support.Pipe.Y, support.Pipe.Z);
 
-                            // The drag is offered only when the pipe point is exactly the origin.
-                            // Any other position is used as given.
-                            if(point == Point3d.Origin)
+                            // The drag is offered only when the pipe point is exactly the origin
+                            // and at least one solid was painted to drag. Any other position is
+                            // used as given.
+                            if(point == Point3d.Origin && SupportBuilder.Parts.Count > 0)
                             {
                                 using Solid3d pipeInnerCylinder = (Solid3d)SupportBuilder.Parts.First().Item1.Clone();
 
