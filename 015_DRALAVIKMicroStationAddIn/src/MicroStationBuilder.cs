@@ -361,7 +361,7 @@ namespace DRALAVIK.MicroStation.AddIn
                 var arm1 = left - mid;
                 var arm2 = right - mid;
                 var fillet = ArcSegment.TryFromFillet(ref mid, ref arm1, ref arm2, radius);
-                objects.Add(fillet);
+                objects.Add(fillet != null ? (object)fillet : mid);
             }
             else
             {
