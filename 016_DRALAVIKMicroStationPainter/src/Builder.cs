@@ -431,7 +431,7 @@ namespace DRALAVIK.MicroStation.Painter
                 var u = left - mid;
                 var v = right - mid;
                 var arc = ArcSegment.TryFromFillet(ref mid, ref u, ref v, radius);
-                objects.Add(arc);
+                objects.Add(arc != null ? (object)arc : mid);
             }
             else
             {
