@@ -521,7 +521,7 @@ namespace DRALAVIK.S3D.Content.Support.Symbols.Geometry
                 // radius keeps the corner point as it is.
                 var fillet = ArcSegment.TryFromFillet(mid, fromRelative, toRelative, radius);
 
-                objects.Add(fillet);
+                objects.Add(fillet != null ? (object)fillet : mid);
             }
             else
             {
