@@ -161,8 +161,7 @@ namespace DRALAVIK.MicroStation.AddIn
             // Sub painters only collect solids. Only the root painter inserts into the model.
             if (this is Sub) return;
 
-            // Counts everything in Solids, not just this batch. Solids that were already present
-            // are inserted again as part of the new part unless Reset was called.
+            // Counts everything in Solids, not just this batch; they are cleared once inserted.
             var index = Solids.Count;
 
             switch (index)
@@ -184,6 +183,7 @@ namespace DRALAVIK.MicroStation.AddIn
                     }
                     break;
             }
+            Solids.Clear();
         }
 
         protected void ApplyColor(Solid solid)
