@@ -333,6 +333,7 @@ namespace DRALAVIK.MicroStation.Painter
           this.Builder.InsertPart(realSolids);
           break;
       }
+      this.Solids.Clear();
     }
 
     protected void ApplyColor(Solid solid)
