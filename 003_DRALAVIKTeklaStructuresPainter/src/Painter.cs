@@ -167,8 +167,8 @@ namespace DRALAVIK.TeklaStructures.Painter
         }
 
         /// <summary>
-        /// Solids accumulates until Reset, so each call passes the whole list, not just the new
-        /// solids. Only a top-level painter inserts anything. With exactly one solid, that solid is
+        /// Each call passes the whole list, not just the new solids. Only a top-level painter
+        /// inserts anything, and it clears the list afterwards. With exactly one solid, that solid is
         /// passed whatever its identifier. With more, only solids whose model object has a valid
         /// identifier are passed.
         /// </summary>
@@ -197,6 +197,7 @@ namespace DRALAVIK.TeklaStructures.Painter
                             Builder.InsertPart(parts);
                             break;
                     }
+                    Solids.Clear();
                 }
             }
         }
