@@ -170,6 +170,19 @@ namespace DRALAVIK.Tests.AutoCAD
             Assert.Equal(("PART", "364615", "425", ""), (attributes["BlockType"], attributes["PartNo"], attributes["E"], attributes["TwoD"]));
         }
 
+        [Fact]
+        public void TheTrapezeTopPointUnderARaisedUcsKeepsThePickedHeight()
+        {
+            using var dba = DatabaseAccess.Create(doc, false);
+            ((ViewportTableRecord)dba.GetObject(doc.Editor.ActiveViewportId, OpenMode.ForWrite)).Ucs =
+                new CoordinateSystem3d(new Point3d(0, 0, 1000), Vector3d.XAxis, Vector3d.YAxis);
+            Editor.Input = new StringReader("300,0,500");
+            var jig = new DRALAVIK.AutoCAD.Plugin.Jig.ConPointTopCenter_Conf5(5, "H", doc, doc.Editor, dba, new Point3d(10, 20, 0), Vector3d.XAxis, 100, Matrix3d.Identity, 100, 600, 100, 10000);
+
+            Assert.True(jig.StartJig());
+            Assert.Equal(new Point3d(10, 20, 500), jig.TopCenterPoint);
+        }
+
         /// <summary>2-D settings that put the part lines on their own layer.</summary>
         class PartLayer : AcPainter.ISettings2D
         {
