@@ -183,6 +183,44 @@ namespace DRALAVIK.Tests.AutoCAD
             Assert.Equal(new Point3d(10, 20, 500), jig.TopCenterPoint);
         }
 
+        [Fact]
+        public void AVerticalPipeCenterAcceptsOnlyConfigurationsFourAndFive()
+        {
+            // Free placement with configuration 2: the user switches to a vertical pipe, picks a point (refused),
+            // then takes configuration 4 and picks again.
+            Editor.Input = new StringReader("Vertical\n100,0,0\n4\n100,0,0\n");
+            using var dba = DatabaseAccess.Create(doc, false);
+            var jig = new DRALAVIK.AutoCAD.Plugin.Jig.PipeCenter(2, doc, doc.Editor, dba, ObjectId.Null);
+
+            Assert.Equal(0, jig.StartJig());
+            Assert.Equal(4, jig.ConfigNo);
+        }
+
+        [Fact]
+        public void ASupportDraggedOntoAVerticalPipeKeepsItsShape()
+        {
+            ObjectId pipeId;
+            using (var dba = DatabaseAccess.Create(doc, false))
+            {
+                var pipe = new Autodesk.ProcessPower.PnP3dObjects.Pipe { StartPoint = new Point3d(0, 0, 0), EndPoint = new Point3d(0, 0, 1000) };
+                pipeId = dba.AppendEntityToModelSpace(pipe);
+                dba.AddNewlyCreatedDBObject(pipe, true);
+                dba.Commit();
+            }
+            var solid = new Solid3d();
+            solid.CreateBox(100, 50, 20);
+            var support = new Support.Classes.Support { HangerMarkNo = "H1", Pipe = new Support.Classes.Pipe(219.1, new Support.Classes.Point(0, 0, 0), new Support.Classes.Vector(1, 0, 0)) };
+
+            using (var dba = DatabaseAccess.Create(doc, true))
+            {
+                var jig = new DRALAVIK.AutoCAD.Plugin.Jig.DralavikSupportJig(solid, support, Point3d.Origin, pipeId, dba);
+                var extents = jig.Entity.GeometricExtents;
+                var size = extents.MaxPoint - extents.MinPoint;
+                // The box is turned onto the pipe's frame, not flattened: its three sizes stay.
+                Assert.Equal(new[] { 20.0, 50.0, 100.0 }, new[] { size.X, size.Y, size.Z }.Select(d => Math.Round(d, 6)).OrderBy(d => d));
+            }
+        }
+
         /// <summary>2-D settings that put the part lines on their own layer.</summary>
         class PartLayer : AcPainter.ISettings2D
         {
