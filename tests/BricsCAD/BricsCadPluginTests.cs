@@ -156,5 +156,81 @@ namespace DRALAVIK.Tests.BricsCAD
                 bricscadplugin::UnitConverter.UseMeasurement = useMeasurement;
             }
         }
+
+        [Fact]
+        public void Top_point_of_a_trapeze_support_is_picked_above_the_pipe_in_a_raised_UCS()
+        {
+            Point3d top;
+            TextReader input = Console.In;
+            TextWriter output = Console.Out;
+            using (var dba = BcPlugin.DatabaseAccess.Create(Doc, false))
+            {
+                var viewport = (ViewportTableRecord)dba.GetObject(Doc.Editor.ActiveViewportId, OpenMode.ForWrite);
+                var ucs = viewport.Ucs;
+                viewport.Ucs = new CoordinateSystem3d(new Point3d(0, 0, 1000), Vector3d.XAxis, Vector3d.YAxis);
+                Console.SetIn(new StringReader("200,300,1600" + Environment.NewLine));   // 1500 above the pipe centre
+                Console.SetOut(new StringWriter());
+                try
+                {
+                    var jig = new BcPlugin.Jig.ConPointTopCenter_Conf5(5, "H", Doc, Doc.Editor, dba, new Point3d(200, 300, 100), Vector3d.XAxis,
+                                                                        300, Matrix3d.Identity, 0, 1000, 0, 10000);
+                    Assert.True(jig.StartJig());
+                    top = jig.TopCenterPoint;
+                }
+                finally
+                {
+                    Console.SetIn(input);
+                    Console.SetOut(output);
+                    viewport.Ucs = ucs;
+                }
+            }
+
+            Assert.Equal(new Point3d(200, 300, 1600), top);
+        }
+
+        [Fact]
+        public void Zoom_to_a_support_sends_its_extents_in_the_current_UCS()
+        {
+            var ucs = Doc.Editor.CurrentUserCoordinateSystem;
+            Doc.Editor.CurrentUserCoordinateSystem = Matrix3d.Displacement(new Vector3d(1000, 0, 0));
+            Doc.Pending.Clear();
+            try
+            {
+                BcPlugin.ZoomExtensions.ZoomTo(new Extents3d(Point3d.Origin, new Point3d(10, 10, 10)));
+            }
+            finally
+            {
+                Doc.Editor.CurrentUserCoordinateSystem = ucs;
+            }
+
+            // the extents grow by 100 on every side; world X 0 lies at UCS X -1000
+            Assert.Equal("_.ZOOM _W -1100,-100,-100 -890,110,110 ", Doc.Pending.Dequeue());
+        }
+
+        [Fact]
+        public void A_part_placed_again_reuses_its_block_when_the_drawing_holds_an_erased_block()
+        {
+            using (var dba = BcPlugin.DatabaseAccess.Create(Doc, false))
+            {
+                var bt = (BlockTable)dba.GetObject(dba.Database.BlockTableId, OpenMode.ForWrite);
+                var deletedSupport = new BlockTableRecord { Name = "Support_deleted" };
+                bt.Add(deletedSupport);
+                dba.AddNewlyCreatedDBObject(deletedSupport, true);
+                deletedSupport.Erase();
+            }
+            var place = typeof(BcPlugin.BlockGroupUtils).GetMethod("AddEntityToModelSpace", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var info = new BcPlugin.PartInfo("P-REUSED") { E = 100 };
+
+            for (int i = 0; i < 2; i++)
+                using (var dba = BcPlugin.DatabaseAccess.Create(Doc, false))
+                    place.Invoke(null, new object[] { dba, new Entity[] { new Line(Point3d.Origin, new Point3d(10, 0, 0)), new Line(Point3d.Origin, new Point3d(0, 10, 0)) }, Point3d.Origin, info });
+
+            using (var dba = BcPlugin.DatabaseAccess.Create(Doc, true))
+            {
+                var bt = (BlockTable)dba.GetObject(dba.Database.BlockTableId, OpenMode.ForRead);
+                var block = (BlockTableRecord)dba.GetObject(bt[BcPlugin.BlockGroupUtils.MakeBlockNameValid(BcPlugin.BlockGroupUtils.CreateBlockName(info))], OpenMode.ForRead);
+                Assert.Equal(2, block.GetBlockReferenceIds(true, false).Count);
+            }
+        }
     }
 }
