@@ -195,5 +195,19 @@ namespace DRALAVIK.Tests.Smart3D
                 ClientServiceProvider.SelectSet.SelectedObjects.Clear();
             }
         }
+
+        [Fact]
+        public void WallConnection_OnAVerticalWall_StaysOnTheWallAtPipeHeight()
+        {
+            HgrParameters parameters = PipeSupport();
+            parameters.Walls.Add(new HgrParameters.Wall { NearPosition = new Position(3, 2, 5), Normal = new Vector(-1, 0, 0) });
+            var pipeCenter = new Position(1000, 2000, 3000);
+            var points = new System.Collections.Generic.List<DRALAVIK.S3D.Plugin.HangerProg.ConPoint>();
+
+            new DRALAVIK.S3D.Plugin.HangerProg().AddWallConnection(ref parameters, ref pipeCenter, ref points);
+
+            Position origin = Assert.Single(points).Origin;
+            Assert.Equal((3000.0, 2000.0, 3000.0), (origin.X, origin.Y, origin.Z));
+        }
     }
 }
