@@ -32,5 +32,13 @@ namespace DRALAVIK.Tests.Smart3D
             Assert.Equal("4012 17-GS", CatalogsInfo.S3dPartNumber(in old, spring));
             Assert.Equal("7812", CatalogsInfo.S3dPartNumber(in old, ring));
         }
+
+        [Fact]
+        public void CatalogPath_OfACatalogueNotConfigured_IsEmpty()
+        {
+            ISupport support = SupportOf("1999", "MN");
+
+            Assert.Equal("", CatalogsInfo.S3dCatalogPath(in support));
+        }
     }
 }
