@@ -132,5 +132,16 @@ namespace DRALAVIK.Tests.TeklaStructures
             Assert.Null(DRALAVIK.TeklaStructures.RunLicad.Settings.CurrentProject);
             Assert.Null(ProjectInfo.Current);
         }
+
+        [Fact]
+        public void XmlSupport_WithoutConnectionPoints_GivesAnEmptyList()
+        {
+            var xmlSupport = new XmlSupport(MakeSupport()) { BuildingConnectionPoints = null };
+
+            var read = xmlSupport.ToISupport();
+
+            Assert.Equal("H-17", read.HangerMarkNo);
+            Assert.Empty(read.BuildingConnectionPoints);
+        }
     }
 }
