@@ -97,5 +97,16 @@ namespace DRALAVIK.Tests.OLE
             Assert.Same(remote, other.SelectedProject);
             Assert.Equal(3051, other.Port);
         }
+
+        [Fact]
+        public void LicadAnswerTakesTheVersionNumberFromTheServersPrefixedVersionText()
+        {
+            // Licad.Run passes the server's Version answer, e.g. "V 10.2"
+            var answer = LICADDATA.FromL3dXcontent(L3dxSamples.Static).ToISupport();
+            var support = new DRALAVIK.Support.OLE.Support("2020", "V10", "V 10.2", new SupportX(answer));
+
+            Assert.Equal(new DRALAVIK.Support.Classes.Version(10, 2), support.LicadVersionNumber);
+            Assert.Equal("430001", support.LicadDrwNo);
+        }
     }
 }
