@@ -6,7 +6,7 @@ namespace DRALAVIK.MicroStation.AddIn.Extensions
     /// <summary>
     /// Extensions methode for Matrix3d conversion purposes
     /// </summary>
-    public static class Matrix3dEextension
+    public static class Matrix3dExtension
     {
         /// <summary>
         /// Convert a Matrix3d element to a DMatrix3d element
