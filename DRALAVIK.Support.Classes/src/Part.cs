@@ -186,6 +186,7 @@ namespace DRALAVIK.Support.Classes
                 var x = new Exception($"Part: {PartNo} : " +
                                       $"Setting property \"{propertyName}\" to \"{value}\" failure"
                                       , ex);
+                throw x;
             }
         }
 

@@ -232,13 +232,13 @@ namespace DRALAVIK.Support.Classes
 
         /// <summary>
         /// Converts dimension text to millimetres using the current culture. Unparsable text gives
-        /// 0. In inch mode the value is multiplied by 25.4 and rounded to Inch_Digits places;
+        /// NaN. In inch mode the value is multiplied by 25.4 and rounded to Inch_Digits places;
         /// AlwaysInMM skips this conversion. For example, "2.5" in inch mode gives 63.5, and "63.4"
         /// in SI with 0 digits gives 63.
         /// </summary>
         private double Millimeter(string sValue, bool AlwaysInMM=false , int MM_Digits=0,int Inch_Digits=1)
         {
-            double.TryParse(sValue, out double d);
+            if (!double.TryParse(sValue, out double d)) d = double.NaN;
             d = (PrintUnitsAreSI || AlwaysInMM) ? d : d * 25.4; // 1 inch = 25.4mm
             return Math.Round(d, (PrintUnitsAreSI || AlwaysInMM)? MM_Digits : Inch_Digits);
         }

@@ -47,13 +47,27 @@ namespace DRALAVIK.Tests.Core
             var damper = NewPart("203912", "450");
             var clamp = NewPart("451220", "D219", length: 250);
             var beam = NewPart("762218", "40x250");
-            var support = new Support { PartList = new List<IPart> { damper, clamp, beam } };
+            var unreadable = NewPart("203912", "n/a", length: 300);
+            var support = new Support { PartList = new List<IPart> { damper, clamp, beam, unreadable } };
 
             support.PostFix();
 
             Assert.Equal(450, damper.Length);
             Assert.Equal(250, clamp.Length);
             Assert.Equal((40.0, 250.0), (beam.Width, beam.Length));
+            // text that is no number leaves the length as it was
+            Assert.Equal(300, unreadable.Length);
+        }
+
+        [Fact]
+        public void PartParameterTakesOnlyAValueOfItsType()
+        {
+            var part = NewPart("451220", "D219");
+
+            part["Weight"] = 2.5;
+            Assert.Equal(2.5, part.Weight);
+            Assert.Throws<System.Exception>(() => part["Weight"] = 3);
+            Assert.Equal(2.5, part.Weight);
         }
     }
 }
