@@ -73,6 +73,22 @@ namespace DRALAVIK.Tests.OLE
             Assert.Equal(new[] { 1, 0 }, support.PartList.Select(p => p.BotCon));
             Assert.Equal(new[] { 0, 0 }, support.PartList.Select(p => p.Ori_Bottom));
             Assert.Equal(120, support.PartList[1].Position.Z);
+
+            // a drawing number outside the pattern, or none, gives 0 instead of failing the support
+            ((DRALAVIK.Support.Classes.Support)answer).LicadDrwNo = "LI-0815";
+            Assert.Equal("0", new DRALAVIK.Support.OLE.Support(new SupportX(answer)).LicadDrwNo);
+            ((DRALAVIK.Support.Classes.Support)answer).LicadDrwNo = null;
+            Assert.Equal("0", new DRALAVIK.Support.OLE.Support(new SupportX(answer)).LicadDrwNo);
+        }
+
+        [Fact]
+        public void ServerPartKeepsTheFractionOfItsLengthAndTravel()
+        {
+            // a part object as the LICAD server hands it out, read by name
+            var part = new OlePartV10(new { Length = 1234.5, ActTrvl = 12.7 });
+
+            Assert.Equal(1234.5, part.Length);
+            Assert.Equal(12.7, part.ActTrvl);
         }
 
         [Fact]

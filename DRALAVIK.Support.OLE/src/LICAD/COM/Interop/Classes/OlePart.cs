@@ -191,9 +191,7 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
         {
             get
             {
-                // Read through the integer getter, so any fraction is lost before the value is
-                // widened to Double.
-                return GetIntPropertyValueOrDefault();
+                return GetDoublePropertyValueOrDefault();
             }
         }
 
@@ -204,9 +202,7 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes
         {
             get
             {
-                // Same integer read as the travel value; a length of 12.7 on the server would come
-                // back here as a whole number.
-                return GetIntPropertyValueOrDefault();
+                return GetDoublePropertyValueOrDefault();
             }
         }
 

@@ -76,14 +76,14 @@ namespace DRALAVIK.LICAD.COM.Interop.Classes.Converters
                 // allowed.
                 string pattern = @"([0-9]{1,5}) *- *3 *- *([0-9]{1,5})";
                 Regex rgx = new Regex(pattern);
-                Match match = rgx.Match(LicadDrwNo);
+                Match match = rgx.Match(LicadDrwNo ?? "");
+                // A drawing number that is missing or does not fit the pattern gives 0.
+                if (!match.Success) return 0;
                 string group1 = match.Groups[1].Value;
                 string group2 = match.Groups[2].Value;
                 // Second number first, leading zeros dropped on conversion: "0001-3-00043" becomes
                 // "000430001", i.e. 430001.
                 string group3 = group2 + group1;
-                // If the pattern does not match, both groups are empty and this conversion throws;
-                // a null drawing number throws in the match call.
                 long number = Convert.ToInt64(group3);
 
                 return number;
