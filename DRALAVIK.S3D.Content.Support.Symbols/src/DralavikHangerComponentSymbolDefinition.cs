@@ -248,10 +248,10 @@ namespace DRALAVIK.S3D.Content.Support.Symbols
                     InputValueInfo.Value.Item2 == ParameterType.Volume
                    )
                 {
-                    // Lengths, areas and volumes are multiplied by 1000 to reach the millimetre
-                    // values that DravarixParameter expects. A 0.25 input becomes 250. Areas and
-                    // volumes get the same single factor rather than a squared or cubed one.
-                    v = v * 1000;
+                    // Lengths, areas and volumes go from metres to the millimetre values that
+                    // DravarixParameter expects: a 0.25 length becomes 250, areas take 1000 squared
+                    // and volumes 1000 cubed.
+                    v = v * (InputValueInfo.Value.Item2 == ParameterType.Area ? 1e6 : InputValueInfo.Value.Item2 == ParameterType.Volume ? 1e9 : 1000);
                 }
 
                 pars.Add(new DravarixParameter(v, null, null, InputValueInfo.Value.Item2, InputValueInfo.Key));
