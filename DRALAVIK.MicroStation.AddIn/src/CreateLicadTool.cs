@@ -266,8 +266,9 @@ namespace DRALAVIK.MicroStation.AddIn
                 _ => OnDataButtonConfig1(ev),
             };
             // State is raised only after the config handler has run, so a handler sees the number
-            // of the click being handled: the first click sees 1, the second sees 2.
-            State++;
+            // of the click being handled: the first click sees 1, the second sees 2. A handler that
+            // finished its support returns true, and the next click picks a new pipe centre.
+            State = retVal ? 1 : State + 1;
 
             return retVal;
         }

@@ -406,18 +406,20 @@ namespace DRALAVIK.MicroStation.AddIn
 
         private double AngleIn0To360(double angleIn)
         {
-            // The C# remainder keeps the sign of the dividend. For example, -30 stays -30 and 390
-            // becomes 30, so results lie in (-360, 360), not in [0, 360).
+            // The C# remainder keeps the sign of the dividend, so a negative rest is lifted by 360.
+            // For example, -30 becomes 330 and 390 becomes 30.
             angleIn %= 360.0;
-            return angleIn;
+            return angleIn < 0 ? angleIn + 360.0 : angleIn;
         }
 
         private void AddArc(ComplexShapeElement complexShape, DgnModel activeModel, ArcSegment arc)
         {
             var startAngle = AngleIn0To360(arc.StartAngle);
-            // Both ends are reduced before subtracting. For example, a start of 350 and an end of
-            // 370 (reduced to 10) give a sweep of -340, not 20.
-            var sweepAngle = AngleIn0To360(arc.EndAngle) - startAngle;
+            // The difference of the ends is reduced too. A fillet arc is shorter than a half
+            // circle, so a reduced sweep above 180 runs clockwise. For example, a start of 350 and
+            // an end of 10 give 20, and a start of 10 and an end of 350 give -20.
+            var sweepAngle = AngleIn0To360(arc.EndAngle - startAngle);
+            if (sweepAngle > 180) sweepAngle -= 360;
 
             var dArc = DEllipse3d.FromCenterRadiusXY(arc.Center.ToDPoint3d(), arc.Radius);
             dArc.StartAngle = Angle.FromDegrees(startAngle);
