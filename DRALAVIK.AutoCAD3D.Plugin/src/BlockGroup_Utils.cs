@@ -650,8 +650,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
             {
                 blockName = blockName + "_EXT";
             }
-            // Index is appended last. After cutting to 32 characters, a long name can lose its
-            // index or dimensions, and two different parts can then share one block.
+            // Index is appended last.
             if (index != 0)
             {
                 blockName = blockName + "_I" + index;
@@ -662,16 +661,17 @@ namespace DRALAVIK.AutoCAD3D.Plugin
         private static void MakeBlockNameValid(ref string BlockName)
         {
             BlockName = BlockName.Trim();
-            // Names are cut to at most 32 characters before the character replacement, so the
-            // result never exceeds 32. A name that is empty or only whitespace after trimming
-            // throws instead of producing an empty block name.
-            BlockName = BlockName.Substring(0, Math.Min(32, BlockName.Length)).Trim();
+            // Names are cut to at most 255 characters, the longest block name AutoCAD takes, before
+            // the character replacement, so parts whose names differ late keep their own blocks. A
+            // name that is empty or only whitespace after trimming throws instead of producing an
+            // empty block name.
+            BlockName = BlockName.Substring(0, Math.Min(255, BlockName.Length)).Trim();
             if (string.IsNullOrEmpty(BlockName))
             {
                 throw new Exception(Resources.EmptyBlockNameFound);
             }
             // Every character outside ASCII letters, digits and underscore becomes "_", so "M12 x
-            // 40" becomes "M12_x_40". The length does not change, so the 32-character limit still
+            // 40" becomes "M12_x_40". The length does not change, so the 255-character limit still
             // holds.
             BlockName = Regex.Replace(BlockName, "[^a-zA-Z0-9_]", "_");
         }
@@ -706,7 +706,7 @@ namespace DRALAVIK.AutoCAD3D.Plugin
                 s = s + "_";
             }
             // The prefix is capped at 26 characters, so at least 6 characters are left for the
-            // numeric suffix within the 32-character limit.
+            // numeric suffix within 32 characters.
             s = s.Trim().Substring(0, Math.Min(26, s.Length)).Trim();
             // The suffix width is the space left up to 32, capped at 10 because int.MaxValue has
             // 10 digits. With a 20-character prefix the width is min(12, 10) = 10. With a
